@@ -1,0 +1,135 @@
+using UnityEngine;
+using System;
+using DG.Tweening;
+
+
+/// <summary>
+/// Reward shown inside a GiveAwayWeaponHolder. Coin, Health and Potions only raise events, the
+/// Beaver, Pig and Chicken NPCs unlock, and any other name is treated as a weapon.
+/// </summary>
+public class GiveAwayWeapon : MonoBehaviour {
+
+	public static event GiveAwayWeaponEvent HealthChanged;
+    public static event GiveAwayWeaponEvent CoinsRecieved;
+    public static event GiveAwayWeaponEvent PotionChanged;
+    public static event GiveAwayWeaponEvent NPCFound;
+	public static event GiveAwayWeaponCollectEvent Collect;
+	[SerializeField] private int count;
+	private SqliteDatabase database;
+	private string paramName;
+	private Weapon weaponInstance;
+	private SpriteRenderer spriteRend;
+    private HudUI hudUI;
+	public GiveAwayWeaponHolder parentRef;
+
+	public override string ToString() {
+		return string.Format(gameObject.name.ToString());
+	}
+
+	public void Initialize(string paramName, int count, GiveAwayWeaponHolder parentRef, HudUI hudUI) {
+		this.parentRef = parentRef;
+		this.count = count;
+		this.paramName = paramName;
+        this.hudUI = hudUI;
+		// Coin, Health and Potions have no weapon entry, so weaponInstance stays null for them.
+		if (paramName == "Coin" || paramName == "Health" || paramName == "Potions") {
+			
+		}
+		else {
+			this.weaponInstance = WeaponsManager.Instance.GetWeaponByName(paramName);
+		} 
+		this.spriteRend = GetComponent<SpriteRenderer>();
+	}
+
+	public void UpdateDataBase() {
+		if (paramName == "Coin") {
+            CallBackScript call = MessagePool.Instance.GetPooledObject();
+            call.transform.position = this.transform.position;
+            int count1 = count;
+            // On a cleared level, the displayed amount is divided by ReplayCoinsDevider using
+            // integer division. For example, 25 with a divider of 2 shows 12.
+            count1 = RootUI.cleared ? count1/GameData.Instance.ReplayCoinsDevider : count1;
+            string text = count1.ToString();
+            call.Tween(text);
+            if (CoinsRecieved != null) CoinsRecieved(count);
+			return;
+		}
+		else if (paramName == "Health") {
+			if (HealthChanged != null) HealthChanged(count);
+			return;
+		}
+        else if (paramName == "Potions") {
+            if (PotionChanged != null) PotionChanged(count);
+            return;
+        }
+        else if (paramName == "Beaver" || paramName == "Pig" || paramName == "Chicken") {
+            Singleton<NPCManager>.Instance.UnlockNPC(paramName, false);
+            if (NPCFound != null) NPCFound(count);
+            return;
+        }
+
+		if (database == null) database = new SqliteDatabase(GameData.DATABASE_NAME);
+		string tableName = "Weapons";
+		string query = string.Empty;
+
+		query = "select * from " + tableName;
+		DataTable result = database.ExecuteQuery(query);
+		System.Collections.Generic.List<DataRow> rows = result.Rows;
+		int newCount = 0;
+		// If several rows share the name, the last matching row wins. If none match, the stored
+		// count starts from 0.
+		foreach(DataRow data in rows) {
+			if (data["name"].ToString().Equals(paramName)) newCount = int.Parse(data["counts"].ToString());
+		}
+		newCount += count;
+		weaponInstance.Count = newCount;
+		// The transform is detached from the holder so it outlives the holder's destruction when
+		// Collect listeners take it.
+		transform.SetParent(null, true);
+		if (Collect != null) Collect(paramName, transform);
+	}
+	
+	void OnDestroy() {
+    }
+	
+	public bool Enable {
+		get {
+			return spriteRend.enabled;
+		}
+		// Enabling a Coin, Health or Potions icon shrinks it to half size over 0.25 seconds, then
+		// flies it to its HUD element over 0.5 seconds. The match is on the GameObject name, not
+		// paramName.
+		set {
+			spriteRend.enabled = value;
+            if (value) {
+                if (name == "Health" || name == "Coin" || name == "Potions") {
+                    if (hudUI != null) {
+                        Vector2 pos = Vector2.one;
+                        if (name == "Health") {
+                            pos = hudUI.HeadIcon.position;
+                        }
+                        else if (name == "Coin") {
+                            pos = hudUI.CoinsText.position;
+                        }
+                        else if (name == "Potions") {
+                            pos = hudUI.PotionsText.position;
+                        }
+                        // HUD positions are in screen space and are converted to world space so
+                        // the tween targets the matching world point.
+                        Vector2 newPos = Camera.main.ScreenToWorldPoint(pos);
+                        
+                        transform.DOScale(0.5F, 0.25F);
+                        transform.DOMove(newPos, 0.5F).SetDelay(0.25F).SetEase(Ease.InCubic);
+                    }
+                }
+                
+            }
+		}
+	}
+	
+	public Weapon WeaponInstance {
+		get {
+			return this.weaponInstance;
+		}
+	}
+}
