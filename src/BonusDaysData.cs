@@ -4,6 +4,8 @@ using MiniJSON;
 using UnityEngine;
 using UnityEngine.UI;
 
+public delegate void BonusDaysDataEvent(int successivePlayedDays, Dictionary<string, int> rewards);
+
 /// <summary>
 /// Singleton holding the daily-login streak and the timed notification reward schedule, both loaded
 /// from the BonusData table.

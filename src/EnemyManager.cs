@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+public delegate void EnemyManagerEvent(bool value);
+
 /// <summary>
 /// Drives spawning from a list of wave tokens read from the LevelData table. The GenerateEnemy
 /// coroutine consumes the tokens from the front, one token per tick.

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.Advertisements;
 
+public delegate void CoinEvent(int value);
+
 /// <summary>
 /// Singleton cache of the GameSettings row; each setter writes straight to the database.
 /// </summary>

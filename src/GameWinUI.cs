@@ -5,6 +5,8 @@ using UnityEngine.UI;
 using UnityEngine.Analytics;
 using UnityEngine.Advertisements;
 
+public delegate void GameWinUIEvent(int total);
+
 /// <summary>
 /// Description: This class is repsonsible for GameWin UI actions.
 /// </summary>

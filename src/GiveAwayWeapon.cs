@@ -1,6 +1,10 @@
 using UnityEngine;
 using System;
 using DG.Tweening;
+using BitStrap;
+
+public delegate void GiveAwayWeaponEvent(int count);
+public delegate void GiveAwayWeaponCollectEvent(string paramName, UnityEngine.Transform giveAway);
 
 
 /// <summary>

@@ -2,6 +2,8 @@ using UnityEngine;
 using DragonBones;
 using System.Collections;
 
+public delegate void GiveAwayWeaponHolderEvent(Weapon weapon);
+
 /// <summary>
 /// Floating bubble that holds one GiveAwayWeapon. Tapping reveals and grants it. It disappears if
 /// not tapped in time or when the main character is killed.

@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using DG.Tweening;
 
+public delegate void KamakazeBeeEvents(List<GameObject> enemiesAttacked);
+
 /// <summary>
 /// Bomb dropped on a slant that, once below y = 0, damages every enemy within its radius and spawns
 /// a blast.

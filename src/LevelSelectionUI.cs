@@ -6,6 +6,8 @@ using DragonBones;
 using VoxelBusters.NativePlugins;
 using UnityEngine.Analytics;
 
+public delegate void LevelSelectionUIEvent(string targetAction);
+
 /// <summary>
 /// Description: This class is responsible for managing level selection screen.
 /// Level selection screen is a main screen of the game.

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Collections.Generic;
 using DragonBones;
 
+public delegate void MainCharEvent(MainChar mainChar);
+
 
 [RequireComponent(typeof(Rigidbody2D))]
 [RequireComponent(typeof(Collider2D))]

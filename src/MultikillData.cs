@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+public delegate void MultikillEvent(MultikillData data);
+
 [System.Serializable]
 public class MultikillData {
 	private Dictionary<int,int> data;

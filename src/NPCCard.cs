@@ -3,6 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using BitStrap;
 
+public delegate void NPCCardEvent(string objectName, int cost, NPCCard source);
+
 public class NPCCard : MonoBehaviour {
 	[SerializeField] private Image fillImage;
 	[SerializeField] private Text textValue;

@@ -1,6 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 
+public delegate void PurchaseSlotEvent(string productId, int quantity);
+
 /// <summary>
 /// One purchase button; raises PurchaseBegine with its product id and quantity.
 /// </summary>

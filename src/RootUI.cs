@@ -9,6 +9,8 @@ using UnityEngine.SceneManagement;
 using VoxelBusters.NativePlugins;
 using FlurryAnalytics;
 
+public delegate void TimerEvent();
+
 /// <summary>
 /// Root of the game screen: starts analytics and ads, wires every menu to itself, and switches
 /// between menus, shop and levels.

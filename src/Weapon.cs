@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using MiniJSON;
 
+public delegate void WeaponEvents(Weapon weapon);
+
 [Serializable]
 public class Weapon {
 	

@@ -4,6 +4,8 @@ using UnityEngine;
 using BitStrap;
 using UnityEngine.UI;
 using DG.Tweening;
+
+public delegate void WeaponsUIEvent(string weaponName);
 /// <summary>
 /// Draws the chosen weapons into two primary slots and three secondary slots with their counts. It
 /// handles tap to switch, drag-out to fire secondaries, and drop collection. It listens to static
