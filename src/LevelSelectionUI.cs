@@ -22,6 +22,8 @@ public class LevelSelectionUI : MonoBehaviour {
 	public void Initialize(RootUI rootUI) {
         this.rootUI = rootUI;
         bonus.onClick.AddListener(OnBonusButtonHandler);
+        next.onClick.AddListener(OnNextNodeAddHandler);
+        previous.onClick.AddListener(OnPreviousNodeAddHandler);
         GameData.CoinsChanged += OnCoinsChangedHandler;
         GameData.PotionsChanged += OnPotionsChangedHandler;
         if (_shareArmatureComponent == null) {

@@ -468,7 +468,7 @@ public class MainChar : MonoBehaviour
 			switch (weapon.Name) {
 			case "Shotgun":
 			case "Kamikaze Bee":
-			case "Molotov":
+			case "Moltov":
 				multikillData.Add(weapon, Position);
 				break;
 			}
