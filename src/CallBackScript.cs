@@ -2,7 +2,7 @@ using UnityEngine;
 using DG.Tweening;
 
 
-public delegate void CallBackEvent(string functionName, params object[] param);
+public delegate void CallBackEvent(string functionName, string param);
 
 
 public class CallBackScript : MonoBehaviour

@@ -45,7 +45,7 @@ public class BuyShopPanel : MonoBehaviour {
 
     private void OnInAppPurchaseBegineHandler(string productId, int quantity) {
         if(purchaseSound != null) {
-            SFXManager.Instance.PlaySound(purchaseSound, isLoop: false, isMute: false);
+            SFXManager.Instance.PlaySound(purchaseSound, false, false);
         }
         currentPurchaseProductId = productId;
         VoxelBusters.NativePlugins.BillingProduct myProduct = NPBinding.Billing.GetStoreProduct(productId);
