@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The bar of NPC cards in the game HUD. Its NPCCard children are named after the helpers. Show
+/// activates the card of each unlocked helper, every enemy killed fills the shown cards with its
+/// elixir points, and a click on a charged card summons its helper (NPCCard.DispatchEvent, which
+/// calls NPCManager.Generate). Hide resets and hides the cards. The bar object itself stays
+/// active, so MainChar finds it at each round start.
+/// </summary>
+public class NPCHudUI : MonoBehaviour
+{
+    [SerializeField]
+    private List<NPCCard> cards;
+
+    /// <summary>
+    /// Cards that went through NPCCard.Activate once. Activate on an inactive card adds another
+    /// click subscription, so these are shown again with SetActive instead.
+    /// </summary>
+    private List<NPCCard> activatedCards = new List<NPCCard>();
+
+    /// <summary>
+    /// Cards currently on the bar.
+    /// </summary>
+    private List<NPCCard> shownCards = new List<NPCCard>();
+
+    private bool visible;
+
+    private void Awake()
+    {
+        CollectCards();
+
+        // Subscribed once for the life of the bar, before any MainChar subscribes, so a replay
+        // from the pause menu hides the bar before the new round shows it.
+        EnemyCharacter.Enemykilled += OnEnemyCharacterKilledHandler;
+        PauseUI.REPLAY += Hide;
+        PauseUI.SHOW_MAIN_MENU += Hide;
+    }
+
+    /// <summary>
+    /// Takes the NPCCard children when the list is not set, points them at this bar and wires
+    /// each card's button to its DispatchEvent.
+    /// </summary>
+    private void CollectCards()
+    {
+        if (cards == null)
+        {
+            cards = new List<NPCCard>();
+        }
+        if (cards.Count == 0)
+        {
+            foreach (Transform child in this.transform)
+            {
+                NPCCard card = child.GetComponent<NPCCard>();
+                if (card != null)
+                {
+                    cards.Add(card);
+                }
+            }
+        }
+        foreach (NPCCard card in cards)
+        {
+            if (card == null)
+            {
+                continue;
+            }
+            card.npcHud = this;
+            Button button = card.GetComponent<Button>();
+            if (button != null)
+            {
+                // Removed first, so the same wiring made elsewhere is not doubled.
+                button.onClick.RemoveListener(card.DispatchEvent);
+                button.onClick.AddListener(card.DispatchEvent);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Shows the bar with the card of each unlocked helper. A card that was not on the bar starts
+    /// empty; a card already shown keeps its elixir.
+    /// </summary>
+    public void Show()
+    {
+        if (!gameObject.activeSelf)
+        {
+            gameObject.SetActive(true);
+        }
+        visible = true;
+
+        List<string> unlocked = NPCManager.Instance.UnlockedNpcList;
+        foreach (NPCCard card in cards)
+        {
+            if (card == null)
+            {
+                continue;
+            }
+            bool wanted = unlocked.Contains(card.name);
+            bool onBar = shownCards.Contains(card) && card.gameObject.activeSelf;
+            if (!wanted)
+            {
+                if (onBar)
+                {
+                    HideCard(card);
+                }
+                continue;
+            }
+            if (onBar)
+            {
+                continue;
+            }
+            if (!activatedCards.Contains(card))
+            {
+                // Activate only acts on an inactive card.
+                if (card.gameObject.activeSelf)
+                {
+                    card.gameObject.SetActive(false);
+                }
+                card.Activate = true;
+                activatedCards.Add(card);
+            }
+            else
+            {
+                card.gameObject.SetActive(true);
+            }
+            card.Reset();
+            if (!shownCards.Contains(card))
+            {
+                shownCards.Add(card);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Empties and hides every card; the bar object stays active.
+    /// </summary>
+    public void Hide()
+    {
+        visible = false;
+        foreach (NPCCard card in cards)
+        {
+            if (card != null && (shownCards.Contains(card) || card.gameObject.activeSelf))
+            {
+                HideCard(card);
+            }
+        }
+        shownCards.Clear();
+    }
+
+    private void HideCard(NPCCard card)
+    {
+        if (activatedCards.Contains(card))
+        {
+            // Stops the ready shake and makes the button non-interactable.
+            card.Reset();
+        }
+        card.gameObject.SetActive(false);
+        shownCards.Remove(card);
+    }
+
+    /// <summary>
+    /// NPCCard.Start deactivates its card the first time it runs, which can be right after Show
+    /// activated it; such a card is put back on the bar.
+    /// </summary>
+    private void Update()
+    {
+        if (!visible)
+        {
+            return;
+        }
+        foreach (NPCCard card in shownCards)
+        {
+            if (card != null && !card.gameObject.activeSelf)
+            {
+                card.gameObject.SetActive(true);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Each enemy killed fills the shown cards with its elixir points; NPCCard.Fill caps the fill.
+    /// </summary>
+    private void OnEnemyCharacterKilledHandler(IEnemyCharacter enemy, Weapon weapon, Vector3 position)
+    {
+        if (!visible || enemy == null || enemy.ElixierPoints <= 0)
+        {
+            return;
+        }
+        foreach (NPCCard card in shownCards)
+        {
+            if (card != null && card.Activate)
+            {
+                card.Fill(enemy.ElixierPoints);
+            }
+        }
+    }
+
+    private void OnDestroy()
+    {
+        EnemyCharacter.Enemykilled -= OnEnemyCharacterKilledHandler;
+        PauseUI.REPLAY -= Hide;
+        PauseUI.SHOW_MAIN_MENU -= Hide;
+    }
+}
