@@ -289,7 +289,8 @@ public static partial class GameScene
         Button facebook = SceneKit.Button("Facebook", share.transform, ls.ShareViaFacebook);
         Button whatsapp = SceneKit.Button("WhatsApp", share.transform, ls.ShareViaWhatsApp);
 
-        Button bonusLevels = SceneKit.Button("BonusLevels", t);
+        // The bonus levels button opens the "level_design" scene (not in this build; the game goes on).
+        Button bonusLevels = SceneKit.Button("BonusLevels", t, rootUI.JumpLevelDesign);
         Button shopButton = SceneKit.Button("Shop", t, () => rootUI.ShowShopMenu(""));
         Text coins = SceneKit.Text("Coins", t, "0");
         Button addCoins = SceneKit.Button("AddCoins", t, () => rootUI.ShowShopMenu("3"));

@@ -184,7 +184,7 @@ public class LevelSelectionUI : MonoBehaviour {
 		if (shadow != null) {
 			shadow.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 11850 - (currentLevel * 450));
 		}
-		previous.interactable = Content.anchoredPosition.x > 0.0f;
+		previous.interactable = Content.anchoredPosition.x < 0.0f;
 		next.interactable =  Content.anchoredPosition.x >= -7050.0f;
 	}
 	private void GetNodes() {

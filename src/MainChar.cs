@@ -893,7 +893,7 @@ public class MainChar : MonoBehaviour
 				// play final wave
 				EnemyManager.Instance.GenrateFinalWave();
 			}
-			else if(EnemyManager.Instance.LevelData.Count > 0)  // check for next wave in list
+			else if(EnemyManager.Instance.LevelData.Count > 0 && enemyKilled < EnemyManager.Instance.TotalEnemy)  // check for next wave in list
 				SoundManager.Instance.PlayState(SoundManager.State.Normal);
 			else// game over
 				ShowGameOverUI(true);

@@ -545,12 +545,11 @@ public class WeaponsUI : MonoBehaviour
 
 
 	/// <summary>
-	/// pos arrives already in world space from the drag, and is converted again here. The weapon
-	/// prefab is chosen by name from secondaryWeapons. The three known weapons use a fixed start
-	/// height, for example Moltov starts at y 5 and 4 units left of the converted x.
+	/// pos arrives already in world space from the drag. The weapon prefab is chosen by name
+	/// from secondaryWeapons. The three known weapons use a fixed start height, for example
+	/// Moltov starts at y 5 and 4 units left of the release x.
 	/// </summary>
 	public void PerformAction(string weaponName,Vector3 pos){
-	     pos = Camera.main.ScreenToWorldPoint (pos);
 	     pos.z=0f;
 	     GameObject wToBeFired = null;
 	        for(int i = 0; i<secondaryWeapons.Length; i++){
