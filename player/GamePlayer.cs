@@ -48,6 +48,8 @@ public static class GamePlayer
 
         Host.SceneLoadRequested -= OnSceneLoadRequested;
         Host.SceneLoadRequested += OnSceneLoadRequested;
+        // The one scene the game loads by name that this player builds; others are not in the build.
+        Host.BuildScenes = new[] { "loading" };
 
         SplashScene.Build();
     }
@@ -56,8 +58,6 @@ public static class GamePlayer
     {
         if (name == "loading")
             GameScene.Build();
-        else
-            Console.Out.WriteLine("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
     }
 
     /// <summary>Runs one command line; prints its result; returns false on "quit".</summary>
@@ -174,6 +174,11 @@ public static class GamePlayer
             return;
         }
         Selectable target = (Selectable)go.GetComponent<Button>() ?? go.GetComponent<Toggle>();
+        // A weapon slot names its count label and its icon alike (WeaponsUI): the clickable namesake wins.
+        if (target == null && go.transform.parent != null)
+            foreach (Transform sibling in go.transform.parent)
+                if (sibling.name == go.name && target == null)
+                    target = (Selectable)sibling.GetComponent<Button>() ?? sibling.GetComponent<Toggle>();
         if (target == null)
         {
             Console.Out.WriteLine("not a button or toggle: " + path);
@@ -244,6 +249,10 @@ public static class GamePlayer
         Text text = go.GetComponent<Text>();
         if (text != null && text.enabled)
             sb.AppendLine("text   " + path + " = \"" + text.text + "\"" + scaled);
+        // The floating texts over the field (the coins of a kill) are TextMeshes.
+        TextMesh mesh = go.GetComponent<TextMesh>();
+        if (mesh != null)
+            sb.AppendLine("text   " + path + " = \"" + mesh.text + "\"");
         Button button = go.GetComponent<Button>();
         if (button != null && button.enabled)
             sb.AppendLine("button " + path + (button.interactable ? "" : " (not interactable)") + scaled);

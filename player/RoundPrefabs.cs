@@ -59,11 +59,12 @@ public static partial class RoundScene
         // Weapon icons placed in the slots: the Button's interactable follows the count; a click on a primary
         // weapon's icon switches to it (CallBackScript.OnWeaponIconClick). Secondary icons are dragged out
         // instead (a click would make the hero hold a weapon he cannot fire), so they get no listener. The
-        // Shotgun's never-empty clip is marked "infinite".
+        // Shotgun's never-empty clip is marked "infinite". The Button's transition dims an icon that is not
+        // interactable (an empty weapon): WeaponsUI only starts a drag from a fully opaque icon.
         weaponIconPrefabs = new List<Transform>();
         foreach (string name in WeaponNames)
         {
-            GameObject icon = SceneKit.Prefab(name, typeof(SpriteRenderer), typeof(Button), typeof(CallBackScript));
+            GameObject icon = SceneKit.Prefab(name, typeof(SpriteRenderer), typeof(Button), typeof(CallBackScript), typeof(IconTransition));
             CallBackScript callBack = icon.GetComponent<CallBackScript>();
             string weaponName = name;
             if (System.Array.IndexOf(PrimaryWeaponNames, name) >= 0)
@@ -133,5 +134,20 @@ public static partial class RoundScene
         GameObject go = SceneKit.Prefab(name, typeof(UnityArmatureComponent), typeof(ArmatureComponentRemoveScript));
         SceneKit.Set(go.GetComponent<ArmatureComponentRemoveScript>(), "_armatureComponent", go.GetComponent<UnityArmatureComponent>());
         return go.GetComponent<ArmatureComponentRemoveScript>();
+    }
+}
+
+/// <summary>
+/// The weapon icon's Button transition, as the Inspector set it: the icon's sprite is drawn at full alpha while
+/// the Button is interactable and at half alpha while it is not.
+/// </summary>
+public class IconTransition : MonoBehaviour
+{
+    void Update()
+    {
+        SpriteRenderer sprite = GetComponent<SpriteRenderer>();
+        Color color = sprite.color;
+        color.a = GetComponent<Button>().interactable ? 1f : 0.5f;
+        sprite.color = color;
     }
 }

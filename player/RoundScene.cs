@@ -47,7 +47,7 @@ public static partial class RoundScene
         HudUI hudUI = BuildHud();
         BuildNpcs(hudUI.transform);
         GameInit game = BuildGame(rootUI, hudUI);
-        BuildEnemyManager();
+        BuildEnemyManager(game.transform);
         BuildPools();
         BuildTutorialHandler();
         BuildCardFoundHandler();
@@ -167,9 +167,13 @@ public static partial class RoundScene
     // EnemyManager and its templates
     // ----------------------------------------------------------------------------------------------
 
-    static void BuildEnemyManager()
+    /// <summary>
+    /// Under "Game": hidden with it when a round ends (MainChar.CleanUp -> GameInit.Hide), which stops the
+    /// spawning coroutine, so a lost or quit round spawns no more waves and a new round runs a single one.
+    /// </summary>
+    static void BuildEnemyManager(Transform game)
     {
-        GameObject go = SceneKit.Root("EnemyManager", typeof(EnemyManager));
+        GameObject go = SceneKit.Obj("EnemyManager", game, typeof(EnemyManager));
         EnemyManager manager = go.GetComponent<EnemyManager>();
         Transform t = go.transform;
         Transform enemies = SceneKit.Obj("enemies", t).transform;

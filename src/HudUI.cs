@@ -50,6 +50,8 @@ public class HudUI : MonoBehaviour
         // Nothing else listens to WeaponThrown: every shot of a clip weapon empties one slot here.
         Weapon.WeaponThrown += OnWeaponThrownHandler;
         GameData.PotionsChanged += OnPotionsChangedHandler;
+        // Quitting to the main menu from the pause menu ends the round: the HUD goes with it.
+        PauseUI.SHOW_MAIN_MENU += Hide;
     }
 
     /// <summary>
@@ -220,5 +222,6 @@ public class HudUI : MonoBehaviour
     {
         Weapon.WeaponThrown -= OnWeaponThrownHandler;
         GameData.PotionsChanged -= OnPotionsChangedHandler;
+        PauseUI.SHOW_MAIN_MENU -= Hide;
     }
 }

@@ -260,6 +260,22 @@ public class RootUI : MonoBehaviour
             }
         }
 
+        // Loaded before the shop can open: its gift timer reads the bonus-day data.
+        // A notification is scheduled only when bonus-day data reports it just started.
+        bool started = BonusDaysData.Instance.Initialize();
+        if(started)
+        {
+            SendNotification();
+        }
+        
+
+        if(BonusDaysData.Instance.CanStartTimer())
+        {
+            // Each call can start another timer coroutine, and every running one raises a tick
+            // each second.
+            StartCoroutine(StartTimer());
+        }
+
         if (isFirstTimeShop)
         {
             shopUI.Show();
@@ -277,21 +293,6 @@ public class RootUI : MonoBehaviour
             else
             {
                  levelSelecionUI.Show();
-            }
-
-            // A notification is scheduled only when bonus-day data reports it just started.
-            bool started = BonusDaysData.Instance.Initialize();
-            if(started)
-            {
-                SendNotification();
-            }
-            
-
-            if(BonusDaysData.Instance.CanStartTimer())
-            {
-                // Each call can start another timer coroutine, and every running one raises a tick
-                // each second.
-                StartCoroutine(StartTimer());
             }
         }
     }

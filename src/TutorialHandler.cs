@@ -148,7 +148,7 @@ public class TutorialHandler : MonoBehaviour
         {
             database = new SqliteDatabase(GameData.DATABASE_NAME);
         }
-        database.ExecuteNonQuery("UPDATE Tutorial SET finished = 'True' WHERE id = " + id);
+        database.ExecuteNonQuery("UPDATE Tutorial SET finished = 'True' WHERE id = @id", new Dictionary<string, object> { { "@id", id } });
 
         Hide(id);
 

@@ -18,6 +18,9 @@ namespace UnityEngine
         /// <summary>Raised at the end of the frame in which SceneManager.LoadScene(name) was called,
         /// after the objects not kept by DontDestroyOnLoad were destroyed.</summary>
         public static event Action<string> SceneLoadRequested;
+        /// <summary>The scenes in the build (Unity's build settings), set by the host: SceneManager.LoadScene of
+        /// any other name logs Unity's error and loads nothing. Null: every name is loaded.</summary>
+        public static string[] BuildScenes;
         /// <summary>Raised once a frame, after Update and coroutines, with the unscaled frame step.</summary>
         internal static event Action<float> Tick;
         /// <summary>Exceptions thrown by game code inside messages, invokes and coroutines (logged too).</summary>
@@ -297,6 +300,7 @@ namespace UnityEngine
         internal static void DestroyObject(GameObject go)
         {
             if (go.destroyed) return;
+            go.destroying = true;
             DestroyTree(go);
             go.tr.parentT?.children.Remove(go.tr);
             go.tr.parentT = null;

@@ -74,6 +74,8 @@ namespace UnityEngine
         internal Transform tr;
         internal bool activeSelfFlag = true;
         internal bool dontDestroy;
+        /// <summary>Set while the object is being destroyed: as in Unity, it is inactive during its OnDisable/OnDestroy.</summary>
+        internal bool destroying;
         public int layer;
         public string tag { get; set; } = "Untagged";
 
@@ -95,7 +97,7 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public Transform transform => tr;
         public bool activeSelf => activeSelfFlag;
-        public bool activeInHierarchy => activeSelfFlag && (tr.parentT == null || tr.parentT.go.activeInHierarchy);
+        public bool activeInHierarchy => activeSelfFlag && !destroying && (tr.parentT == null || tr.parentT.go.activeInHierarchy);
         public bool CompareTag(string tag) => this.tag == tag;
 
         public void SetActive(bool value)

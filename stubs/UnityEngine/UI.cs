@@ -129,7 +129,16 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        /// <summary>The host raises Host.SceneLoadRequested at the end of this frame.</summary>
-        public static void LoadScene(string sceneName) { Host.sceneRequest = sceneName; }
+        /// <summary>The host raises Host.SceneLoadRequested at the end of this frame. A scene not in
+        /// Host.BuildScenes is not loaded: the error is logged and the current scene goes on.</summary>
+        public static void LoadScene(string sceneName)
+        {
+            if (Host.BuildScenes != null && Array.IndexOf(Host.BuildScenes, sceneName) < 0)
+            {
+                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+                return;
+            }
+            Host.sceneRequest = sceneName;
+        }
     }
 }
