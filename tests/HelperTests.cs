@@ -1,0 +1,326 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using BitStrap;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Helper animals (issue 7): the NPC card bar charges with the elixir of the enemies killed, a click
+/// summons the helper, which walks to the enemies, hits them, takes their blows and dies; it pauses
+/// with the game, and NPCManager keeps the unlocks and levels in the database.
+/// </summary>
+public class HelperTests
+{
+    /// <summary>Records the helper and enemy events of a round, one line each.</summary>
+    sealed class Events : IDisposable
+    {
+        public readonly List<string> Log = new List<string>();
+        readonly NPCCharacterHitEvent hit;
+        readonly EnemyCharacterEventNPC attack;
+        readonly NPCCharacterEvent killed;
+        readonly EnemyKilledEvent enemyKilled;
+        readonly BulletEvents shot;
+
+        public Events()
+        {
+            hit = (e, n) => Log.Add("hit by " + Name(n));
+            attack = (e, n) => Log.Add("attack " + Name(n) + " " + ((NPCCharacter)n).Health);
+            killed = n => Log.Add("killed " + Name(n));
+            enemyKilled = (e, w, p) => Log.Add("enemy killed by " + (w == null ? "helper" : w.Name));
+            shot = (o, w) => Log.Add("shot " + o.name + " " + w.Name);
+            NPCCharacter.Hit += hit;
+            EnemyCharacter.EnemyAttackNPC += attack;
+            NPCCharacter.Killed += killed;
+            EnemyCharacter.Enemykilled += enemyKilled;
+            Bullet.Hit += shot;
+        }
+
+        static string Name(object o) { return ((Component)o).name; }
+
+        public int Count(string prefix) { return Log.Count(l => l.StartsWith(prefix)); }
+
+        public void Dispose()
+        {
+            NPCCharacter.Hit -= hit;
+            EnemyCharacter.EnemyAttackNPC -= attack;
+            NPCCharacter.Killed -= killed;
+            EnemyCharacter.Enemykilled -= enemyKilled;
+            Bullet.Hit -= shot;
+        }
+    }
+
+    static void Sql(string query) { new SqliteDatabase(GameData.DATABASE_NAME).ExecuteNonQuery(query); }
+
+    static NPCCharacter Helper(string name)
+    {
+        GameObject go = Host.AllObjects.FirstOrDefault(o => o.name == name && o.tag == "NPC" && o.activeInHierarchy);
+        return go == null ? null : go.GetComponent<NPCCharacter>();
+    }
+
+    static string F(float v) { return v.ToString("F2", CultureInfo.InvariantCulture); }
+
+    /// <summary>
+    /// Every half second taps a give-away bubble, or else the front enemy, until the condition holds.
+    /// </summary>
+    static bool Play(Session s, Func<bool> until)
+    {
+        for (int i = 0; i < 120 && !until(); i++)
+        {
+            GameObject e = Host.AllObjects.Where(o => o.activeInHierarchy && o.GetComponent<GiveAwayWeapon>() != null).FirstOrDefault()
+                ?? Host.AllObjects.Where(o => o.activeInHierarchy && o.tag == "enemy" && o.transform.parent != null
+                    && o.transform.parent.name == "enemies" && o.transform.position.x < 8).OrderBy(o => o.transform.position.x).FirstOrDefault();
+            if (e != null)
+                s.Run("tap " + F(e.transform.position.x) + " " + F(e.transform.position.y));
+            s.Run("wait 0.5");
+        }
+        return until();
+    }
+
+    static void Shoot(Session s, Events ev, int kills)
+    {
+        int goal = ev.Count("enemy killed") + kills;
+        Assert.True(Play(s, () => ev.Count("enemy killed") >= goal), "enemies killed: " + ev.Count("enemy killed"));
+    }
+
+    static bool WaitFor(Session s, Func<bool> done, float seconds)
+    {
+        for (float t = 0; t < seconds && !done(); t += 0.5f)
+            s.Run("wait 0.5");
+        return done();
+    }
+
+    [Fact]
+    public void CardChargesWithKillsAndSummonsABeaverThatFightsTheEnemy()
+    {
+        using (var s = new Session().ToMenu())
+        using (var ev = new Events())
+        {
+            NPCManager.Instance.UnlockNPC("Beaver");
+            s.Run("click RootUI/MainMenu/Start", "wait 4");
+            Button card = s.Get<Button>("HudUI/NPCHudUI/Beaver");
+            Assert.True(card.gameObject.activeInHierarchy);
+            Assert.False(card.interactable);
+            Assert.False(s.Find("HudUI/NPCHudUI/Pig").activeInHierarchy);
+            Assert.Equal("3", s.Get<Text>("HudUI/NPCHudUI/Beaver/Text").text);
+
+            Shoot(s, ev, 2);
+            Assert.False(card.interactable);
+            Shoot(s, ev, 1);
+            Assert.True(card.interactable);
+            s.Run("click HudUI/NPCHudUI/Beaver");
+            NPCCharacter beaver = Helper("Beaver");
+            Assert.Equal(s.Find("NPCManager/npcs").transform, beaver.transform.parent);
+            Assert.Equal(new Vector3(-5f, -1.35f, 0f), beaver.transform.position);
+            Assert.False(card.interactable);
+
+            s.Run("wait 2");
+            Assert.True(beaver.transform.position.x > -4.5f);
+            Assert.True(WaitFor(s, () => ev.Count("enemy killed by helper") > 0, 20), string.Join("\n", ev.Log));
+            Assert.True(ev.Count("hit by Beaver") >= 1);
+            Assert.True(ev.Count("attack Beaver") >= 1);
+            Assert.True(beaver.Health < 80);
+        }
+    }
+
+    [Fact]
+    public void GiveAwayOfLevel3UnlocksTheBeaverWhoseCardThenCharges()
+    {
+        string data;
+        using (var s = new Session().ToMenu())
+        {
+            Sql("UPDATE Node SET locked = 'False'");
+            Sql("UPDATE Node SET cleared = 'True', playCount = 1 WHERE id < 3");
+            data = s.Data;
+        }
+        using (var s = new Session(data).ToMenu())
+        using (var ev = new Events())
+        {
+            s.Run("click RootUI/MainMenu/Start", "wait 2", "click RootUI/LevelSelection/Scroll View/Viewport/Content/World/Node_3/Text", "wait 4");
+            Assert.False(s.Find("HudUI/NPCHudUI/Beaver").activeInHierarchy);
+            Assert.True(Play(s, () => NPCManager.Instance.isUnlocked("Beaver")));
+            Assert.Equal("true", new SqliteDatabase(GameData.DATABASE_NAME)
+                .ExecuteQuery("select unlocked from Npc where name = 'Beaver'").Rows[0]["unlocked"].ToString());
+            Button card = s.Get<Button>("HudUI/NPCHudUI/Beaver");
+            Assert.True(card.gameObject.activeInHierarchy);
+            Assert.False(card.interactable);
+
+            Assert.True(Play(s, () => card.interactable));
+            s.Run("click HudUI/NPCHudUI/Beaver");
+            Assert.NotNull(Helper("Beaver"));
+        }
+    }
+
+    [Theory]
+    [InlineData("Beaver")]
+    [InlineData("Chicken")]
+    [InlineData("Pig")]
+    public void HelperFightsTheMinionsUntilTheirBlowsKillIt(string name)
+    {
+        using (var s = new Session().ToMenu())
+        using (var ev = new Events())
+        {
+            Sql("UPDATE Npc SET unlocked = 'True', cost = 1, health = 12");
+            // The Pig's shots do no harm here, so the minions reach it.
+            Sql("UPDATE Weapons SET damage_level_0 = 0 WHERE name = 'M29'");
+            s.Run("click RootUI/MainMenu/Start", "wait 4");
+            Shoot(s, ev, 1);
+            s.Run("click HudUI/NPCHudUI/" + name);
+            NPCCharacter helper = Helper(name);
+            Assert.NotNull(helper);
+
+            Assert.True(WaitFor(s, () => ev.Count("killed") > 0, 40), string.Join("\n", ev.Log));
+            Assert.True(ev.Count(name == "Pig" ? "shot Minion M29" : "hit by " + name) >= 1);
+            List<string> attacks = ev.Log.Where(l => l.StartsWith("attack ")).Take(3).ToList();
+            Assert.Equal(new[] { "attack " + name + " 12", "attack " + name + " 7", "attack " + name + " 2" }, attacks);
+            Assert.Equal(1, ev.Count("killed " + name));
+            Assert.False(helper.GetComponent<Collider2D>().enabled);
+
+            s.Run("wait 2");
+            Assert.Null(Helper(name));
+            Assert.Equal(1, ev.Count("killed"));
+        }
+    }
+
+    [Fact]
+    public void HelperStopsWhileTheGameIsPausedOrACardIsFound()
+    {
+        using (var s = new Session().ToMenu())
+        using (var ev = new Events())
+        {
+            Sql("UPDATE Npc SET unlocked = 'True', cost = 1 WHERE name = 'Beaver'");
+            s.Run("click RootUI/MainMenu/Start", "wait 4");
+            Shoot(s, ev, 1);
+            s.Run("click HudUI/NPCHudUI/Beaver", "wait 1");
+            Transform beaver = Helper("Beaver").transform;
+
+            float x = beaver.position.x;
+            s.Run("click HudUI/Panel/Pause", "wait 2");
+            Assert.Equal(x, beaver.position.x);
+            s.Run("click RootUI/PauseUI/Resume", "wait 1");
+            Assert.True(beaver.position.x > x);
+
+            // A give-away helper found during the round plays its card and holds the game meanwhile.
+            x = beaver.position.x;
+            NPCManager.Instance.UnlockNPC("Pig");
+            Assert.True(Singleton<CardFoundHandler>.Instance.AnimationRunning);
+            s.Run("wait 0.3");
+            Assert.Equal(x, beaver.position.x);
+            s.Run("wait 2");
+            Assert.True(beaver.position.x > x);
+        }
+    }
+
+    [Fact]
+    public void ReplayRemovesTheHelpersAndTheCardsStartEmptyAndPayOncePerClick()
+    {
+        using (var s = new Session().ToMenu())
+        using (var ev = new Events())
+        {
+            Sql("UPDATE Npc SET unlocked = 'True', cost = 1 WHERE name <> 'Pig'");
+            s.Run("click RootUI/MainMenu/Start", "wait 4");
+            Shoot(s, ev, 1);
+            s.Run("click HudUI/NPCHudUI/Beaver", "wait 1");
+            Assert.NotNull(Helper("Beaver"));
+
+            s.Run("click HudUI/Panel/Pause", "wait 1", "click RootUI/PauseUI/Replay", "wait 3");
+            Assert.Null(Helper("Beaver"));
+            Assert.Equal(0, s.Find("NPCManager/npcs").transform.childCount);
+            Assert.Equal(1, ev.Count("killed Beaver"));
+            Button card = s.Get<Button>("HudUI/NPCHudUI/Beaver");
+            Assert.True(card.gameObject.activeInHierarchy && s.Find("HudUI/NPCHudUI/Chicken").activeInHierarchy);
+            Assert.False(card.interactable);
+            Assert.Equal(1f, s.Get<Image>("HudUI/NPCHudUI/Beaver/grayScale").fillAmount);
+
+            // Two kills hold two summons of a one-elixir helper: each click pays its cost once.
+            Shoot(s, ev, 2);
+            s.Run("click HudUI/NPCHudUI/Beaver");
+            Assert.True(card.interactable);
+            s.Run("click HudUI/NPCHudUI/Beaver");
+            Assert.False(card.interactable);
+            Assert.Equal(2, s.Find("NPCManager/npcs").transform.childCount);
+        }
+    }
+
+    [Fact]
+    public void ManagerReadsTheNpcRowsAndKeepsUnlocksAndLevels()
+    {
+        string data;
+        using (var s = new Session().ToMenu())
+        using (var ev = new Events())
+        {
+            NPCManager m = NPCManager.Instance;
+            Assert.Equal(new[] { "Beaver", "Pig", "Chicken" }, m.AllNpcCharacters.Select(n => n.Name));
+            NPCCharacter beaver = m.GetNpcCharacterByName("Beaver");
+            Assert.Equal((3, 1500, 80.0, 6.0, 0.8f), (beaver.Cost, beaver.BuyCost, beaver.Health, beaver.Damage, beaver.Speed));
+            Assert.Equal(1.5f, m.GetNpcCharacterByName("Pig").Interval);
+            Assert.False(m.Available);
+            Assert.Null(m.GetNpcCharacterByName("Dragon"));
+            Assert.False(m.isUnlocked(null));
+
+            // The equipment panel writes lower-case 'true'.
+            Sql("UPDATE Npc SET unlocked = 'true' WHERE name = 'Pig'");
+            m.ParseData(1);
+            Assert.Equal(new[] { "Pig" }, m.UnlockedNpcList);
+            Assert.True(m.Available);
+
+            m.UnlockNPC("Chicken", true);
+            Assert.False(Singleton<CardFoundHandler>.Instance.AnimationRunning);
+            m.UnlockNPC("Dragon");
+            Assert.Equal(new[] { "Pig", "Chicken" }, m.UnlockedNpcList);
+            Assert.Equal("true", new SqliteDatabase(GameData.DATABASE_NAME)
+                .ExecuteQuery("select unlocked from Npc where name = 'Chicken'").Rows[0]["unlocked"].ToString());
+
+            beaver.Level = 2;
+
+            // Outside a round a helper spawns beside where the hero stands and walks off the field.
+            m.Generate("Dragon");
+            Assert.Equal(0, s.Find("NPCManager/npcs").transform.childCount);
+            m.Generate("Chicken");
+            Assert.Equal(new Vector3(-3.9f, -1.35f, 0f), Helper("Chicken").transform.position);
+            s.Run("wait 20");
+            Assert.Null(Helper("Chicken"));
+            Assert.Equal(1, ev.Count("killed Chicken"));
+            data = s.Data;
+        }
+        using (var s = new Session(data).ToMenu())
+        {
+            Assert.Equal(2, NPCManager.Instance.GetNpcCharacterByName("Beaver").Level);
+            Assert.Equal(new[] { "Pig", "Chicken" }, NPCManager.Instance.UnlockedNpcList);
+        }
+    }
+
+    [Fact]
+    public void OnlyTheHelperNamedByAnEnemyAttackIsHurtAndADeadHelperIgnoresBlows()
+    {
+        using (var s = new Session().ToMenu())
+        using (var ev = new Events())
+        {
+            s.Run("click RootUI/MainMenu/Start", "wait 4");
+            IEnemyCharacter minion = Host.AllObjects.First(o => o.activeInHierarchy && o.name == "Minion").GetComponent<IEnemyCharacter>();
+            NPCManager.Instance.Generate("Beaver");
+            NPCManager.Instance.Generate("Chicken");
+            NPCCharacter beaver = Helper("Beaver"), chicken = Helper("Chicken");
+            FieldInfo field = typeof(EnemyCharacter).GetField("EnemyAttackNPC", BindingFlags.Static | BindingFlags.NonPublic);
+            Action<NPCCharacter> attack = n => ((EnemyCharacterEventNPC)field.GetValue(null))(minion, n);
+
+            attack(beaver);
+            Assert.Equal(80 - minion.Damage, beaver.Health);
+            Assert.Equal(70, chicken.Health);
+            while (beaver.Health > 0)
+                attack(beaver);
+            double left = beaver.Health;
+            attack(beaver);
+            Assert.Equal(left, beaver.Health);
+            Assert.Equal(1, ev.Count("killed"));
+            Assert.False(beaver.GetComponent<Collider2D>().enabled);
+
+            s.Run("wait 2");
+            Assert.Null(Helper("Beaver"));
+            Assert.NotNull(Helper("Chicken"));
+        }
+    }
+}
