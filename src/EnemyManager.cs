@@ -249,7 +249,7 @@ public class EnemyManager : Singleton<EnemyManager>
                     amountDead = int.Parse(healthInfo[1]);
                     if (healthInfo.Length > 2)
                     {
-                        newHealth = int.Parse(healthInfo[2]);
+                        newHealth = int.Parse(healthInfo[2].Split('>')[0]);
                     }
                     string weaponName = WeaponsManager.Instance.GetGiveAwayWeaponName(amountDead);
                     this.stats.AddOtherStats(weaponName, newHealth);

@@ -149,7 +149,8 @@ INSERT INTO Node VALUES
 
 -- LevelData: spawn tokens; a node's rows are read in id order, joined and split on ','.
 -- 0 empty tick; E, E>H (H extra health), E>H>V (version V<V>_), E>H|D|C (drop id, count), A_B (one tick);
--- -1 wait for a clear field; -2|G|N give-away G (-1 Coin, -2 Health, 1..7 weapon, 50..52 NPC) of N;
+-- -1 wait for a clear field; -2|G|N give-away G (-1 Coin, -2 Health, 1..7 weapon, 50..52 NPC) of N,
+--   -2|G|N>T the same, closing by itself when left unopened;
 -- -3|S wait S seconds; -4 final wave; -5 coin pouch; 8 the boss.
 -- Level 1 is the tutorial level: one Minion (tutorial 1), held by -1 until it dies, then three more.
 CREATE TABLE LevelData (
@@ -160,7 +161,7 @@ CREATE TABLE LevelData (
 INSERT INTO LevelData (id, node_id, data) VALUES
  (1, 1, '1,-1,0,1>5,-3|2,1_1,-1'),
  (2, 2, '2,0,1>0>1,-3|3,2_1,-1,-2|-1|50,6,3>0|4|1,-2|5|2,-5,-1,-4,7>0>2_2,-1'),
- (3, 3, '4,0,5,-3|2,4_5,-2|-2|30,-1'),
+ (3, 3, '4,0,5,-3|2,4_5,-2|-2|30>4,-1'),
  (4, 3, '-2|50|1,7,-5,-1,-4,8,-1');
 
 -- BonusData: exactly one row; NULL last_played = first run.
