@@ -53,7 +53,7 @@ public class DrillerCarShieldedCharacter : DrillerCarCharacter
             EnemyCharacter enemy = Instantiate(refrenceEnemy, transform.position, Quaternion.identity);
             // Copies the prefab name, dropping the "(Clone)" suffix that Instantiate adds.
             enemy.gameObject.name = refrenceEnemy.name;
-            enemy.Create();
+            enemy.Create(0, 0, 0, "", true);
             enemy.transform.parent = transform.parent;
 
             // Tweens are killed before Destroy so none keep running on destroyed objects.

@@ -312,4 +312,53 @@ public class RoundTests
             TutorialHandler.END -= onEnd;
         }
     }
+
+    [Fact]
+    public void EveryEnemyType_DiesFromTaps_AndABrokenShieldLeavesItsDrillerCarWhereItBroke()
+    {
+        var born = new List<string>();
+        var killed = new List<string>();
+        bool won = false;
+        EnemyCharacterEvent onBorn = e => born.Add(e.Name);
+        EnemyKilledEvent onKill = (e, w, p) => killed.Add(e.Name + (w == null ? "" : " by " + w.Name));
+        MainCharEvent onWin = m => won = true;
+        EnemyCharacter.EnemyBorn += onBorn;
+        EnemyCharacter.Enemykilled += onKill;
+        MainChar.GameWin += onWin;
+        try
+        {
+            using (Session s = new Session().ToMenu())
+            {
+                // A fully upgraded Shotgun; level 1 sends one enemy of each type, each once the last is gone.
+                SqliteDatabase db = new SqliteDatabase(GameData.DATABASE_NAME);
+                db.ExecuteNonQuery("update Weapons set currentLevel = 6 where name = 'Shotgun'");
+                db.ExecuteNonQuery("update LevelData set data = '1,-1,2,-1,3,-1,4,-1,5,-1,6,-1,7,-1,8,-1' where node_id = 1");
+                s.Run("click RootUI/MainMenu/Start", "wait 4");
+                float shieldX = 0f, carX = 0f;
+                for (int t = 0; t < 300 && !won; t++)
+                {
+                    List<EnemyCharacter> live = Enemies();
+                    foreach (EnemyCharacter e in live.Where(e => e.name == "DrillerCarShielded"))
+                        shieldX = e.transform.position.x;
+                    if (carX == 0f && born.Count > 3)
+                        carX = live.Single(e => e.name == "DrillerCar").transform.position.x;
+                    EnemyCharacter target = live.FirstOrDefault(e => e.CharCollider.enabled && e.transform.position.x < 5.5f);
+                    if (target != null)
+                        s.Run(Tap(target.transform.position));
+                    s.Run("wait 0.5");
+                }
+                Assert.True(won);
+                Assert.Equal(new[] { "Minion", "DrillerCar", "DrillerCarShielded", "DrillerCar", "Gunner", "FlyChar", "FlyBomb", "LarvaRider", "FloatingBoss" }, born);
+                Assert.Equal(new[] { "Minion", "DrillerCar", "DrillerCar", "Gunner", "FlyChar", "FlyBomb", "LarvaRider", "FloatingBoss" }.Select(n => n + " by Shotgun"), killed);
+                // The broken shield's DrillerCar goes on from where the shield broke, not from the lane start.
+                Assert.InRange(carX, shieldX - 1f, shieldX + 0.5f);
+            }
+        }
+        finally
+        {
+            EnemyCharacter.EnemyBorn -= onBorn;
+            EnemyCharacter.Enemykilled -= onKill;
+            MainChar.GameWin -= onWin;
+        }
+    }
 }
