@@ -63,11 +63,7 @@ public static class GamePlayer
     /// <summary>Runs one command line; prints its result; returns false on "quit".</summary>
     public static bool Execute(string line)
     {
-        if (line == null)
-            return false;
         line = line.Trim();
-        if (line.Length == 0 || line.StartsWith("#"))
-            return true;
         int space = line.IndexOf(' ');
         string command = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
         string rest = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
@@ -76,18 +72,15 @@ public static class GamePlayer
             switch (command)
             {
                 case "quit":
-                case "exit":
                     return false;
                 case "wait":
                     {
-                        float seconds;
                         if (!TryFloats(rest, 1, out float[] w))
                         {
                             Console.Out.WriteLine("usage: wait SECONDS");
                             break;
                         }
-                        seconds = w[0];
-                        Host.Run(seconds);
+                        Host.Run(w[0]);
                         break;
                     }
                 case "click":
@@ -101,10 +94,7 @@ public static class GamePlayer
                             break;
                         }
                         Vector3 s = ToScreen(p[0], p[1]);
-                        Host.MouseDown(s);
-                        Host.Frame();
-                        Host.MouseUp(s);
-                        Host.Frame();
+                        Press(s, s, 0);
                         break;
                     }
                 case "drag":
@@ -114,18 +104,7 @@ public static class GamePlayer
                             Console.Out.WriteLine("usage: drag X1 Y1 X2 Y2");
                             break;
                         }
-                        Vector3 a = ToScreen(p[0], p[1]);
-                        Vector3 b = ToScreen(p[2], p[3]);
-                        Host.MouseDown(a);
-                        Host.Frame();
-                        const int steps = 10;
-                        for (int i = 1; i <= steps; i++)
-                        {
-                            Host.MouseMove(Vector3.Lerp(a, b, i / (float)steps));
-                            Host.Frame();
-                        }
-                        Host.MouseUp(b);
-                        Host.Frame();
+                        Press(ToScreen(p[0], p[1]), ToScreen(p[2], p[3]), 10);
                         break;
                     }
                 case "show":
@@ -141,6 +120,20 @@ public static class GamePlayer
             Console.Out.WriteLine("exception in '" + line + "': " + e);
         }
         return true;
+    }
+
+    /// <summary>A press at a, moved to b over that many frames, released at b: one frame each step.</summary>
+    static void Press(Vector3 a, Vector3 b, int steps)
+    {
+        Host.MouseDown(a);
+        Host.Frame();
+        for (int i = 1; i <= steps; i++)
+        {
+            Host.MouseMove(Vector3.Lerp(a, b, i / (float)steps));
+            Host.Frame();
+        }
+        Host.MouseUp(b);
+        Host.Frame();
     }
 
     static Vector3 ToScreen(float x, float y)

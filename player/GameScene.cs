@@ -1,23 +1,15 @@
 // The game scene ("loading"), built in code as Unity would load it.
 //
-// ROOT-ACTIVATION CONVENTION (player-core and player-round both follow it):
-//  - GameScene.Build() calls SceneKit.BeginScene(), then builds Main Camera, EventSystem, SoundManager, SFXManager
-//    and the RootUI tree, then
-//    calls RoundScene.Build(rootUI) (player/RoundScene.cs, player-round: `public static void Build(RootUI rootUI)`),
-//    and finally SceneKit.ActivateRoots().
-//  - Every scene ROOT object that must be active when the scene starts is created with SceneKit.Root(name, ...):
+// Root activation: GameScene.Build() calls SceneKit.BeginScene(), builds Main Camera, EventSystem, SoundManager,
+// SFXManager and the RootUI tree, then RoundScene.Build(rootUI), and finally SceneKit.ActivateRoots().
+//  - Every scene ROOT object that is active when the scene starts is created with SceneKit.Root(name, ...):
 //    it is created inactive (before any component is added) and registered; ActivateRoots() activates the
 //    registered roots in registration order, after every [SerializeField] field and listener is set, so
 //    Awake/OnEnable see their fields. Children are created with SceneKit.Obj/UI/Text/Button/Toggle under them.
-//  - A root the Inspector had INACTIVE: create it with `new GameObject(name)` + SetActive(false) and do not
-//    register it. Children the Inspector had inactive: SetActive(false) on them while building; ActivateRoots
-//    leaves them so.
+//  - Children the Inspector had inactive: SetActive(false) on them while building; ActivateRoots leaves them so.
 //  - Prefab templates go under SceneKit.Prefabs (SceneKit.Prefab(name, ...)): never active in the hierarchy.
-//  - RoundScene.Build sets RootUI's round fields itself: game, hudUI, continueUI, roundInfo, partcleImage
-//    (SceneKit.Set(rootUI, "game", gameInit) ...).
-//  - Physics layers / collision matrix: GamePlayer.Boot calls RoundScene.SetCollisionMatrix() (player-round
-//    provides `public static void SetCollisionMatrix()`, calling Physics2D.IgnoreLayerCollision for its layers).
-using System;
+//  - RoundScene.Build sets RootUI's round fields itself: game, hudUI, continueUI, roundInfo, partcleImage.
+//  - The collision matrix is set once by GamePlayer.Boot (RoundScene.SetCollisionMatrix).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -27,9 +19,6 @@ using DragonBones;
 /// <summary>Builds the game scene: camera, event system, the RootUI tree (menus, shop, popups) and the round side.</summary>
 public static partial class GameScene
 {
-    /// <summary>The RootUI of the last built game scene.</summary>
-    public static RootUI Root { get; private set; }
-
     public static void Build()
     {
         SceneKit.BeginScene();
@@ -39,16 +28,11 @@ public static partial class GameScene
         SceneKit.Root("EventSystem", typeof(EventSystem));
         BuildAudio();
 
-        GameObject rootGo = SceneKit.Root("RootUI");
-        rootGo.AddComponent<RectTransform>();
-        RootUI rootUI = rootGo.AddComponent<RootUI>();
-        Root = rootUI;
+        RootUI rootUI = SceneKit.Root("RootUI", typeof(RectTransform), typeof(RootUI)).GetComponent<RootUI>();
         BuildRootUI(rootUI);
 
-        RoundScene.Build(rootUI);
-
-        // Inspector references into the round side (set by RoundScene on RootUI).
-        GameInit gameInit = SceneKit.Get<GameInit>(rootUI, "game");
+        // Inspector references into the round side.
+        GameInit gameInit = RoundScene.Build(rootUI);
         SceneKit.Set(gameWin, "gameInit", gameInit);
         SceneKit.Set(gameLose, "gameInit", gameInit);
 
@@ -57,37 +41,6 @@ public static partial class GameScene
 
     static GameWinUI gameWin;
     static GameLoseUI gameLose;
-
-    /// <summary>A popup: RectTransform, background Image and the popup component; empty Inspector lists.</summary>
-    static T Popup<T>(string name, Transform parent) where T : PopupBase
-    {
-        T popup = SceneKit.UI(name, parent, typeof(Image), typeof(T)).GetComponent<T>();
-        SceneKit.Set(popup, "buttons", new List<Button>());
-        SceneKit.Set(popup, "toggles", new List<Toggle>());
-        SceneKit.Set(popup, "extraHidingPool", new List<Transform>());
-        return popup;
-    }
-
-    static void Buttons(PopupBase popup, params Button[] buttons)
-    {
-        SceneKit.Set(popup, "buttons", new List<Button>(buttons));
-    }
-
-    static void Toggles(PopupBase popup, params Toggle[] toggles)
-    {
-        SceneKit.Set(popup, "toggles", new List<Toggle>(toggles));
-    }
-
-    /// <summary>An object carrying a DragonBones armature (blank art).</summary>
-    static UnityArmatureComponent Armature(string name, Transform parent)
-    {
-        return SceneKit.UI(name, parent, typeof(UnityArmatureComponent)).GetComponent<UnityArmatureComponent>();
-    }
-
-    static Animator AnimatorObj(string name, Transform parent)
-    {
-        return SceneKit.UI(name, parent, typeof(Image), typeof(Animator)).GetComponent<Animator>();
-    }
 
     /// <summary>RootUI's children: every menu and popup, the shop side, and the cover panel.</summary>
     static void BuildRootUI(RootUI rootUI)
@@ -100,18 +53,18 @@ public static partial class GameScene
         BuildMiniShop(rootUI, root);
 
         // PauseUI: shown on HudUI.GAME_PAUSED; it sets animator.timeScale, so it has an armature.
-        PauseUI pause = Popup<PauseUI>("PauseUI", root);
-        Armature("Armature", pause.transform);
+        PauseUI pause = SceneKit.Popup<PauseUI>("PauseUI", root);
+        SceneKit.Armature("Armature", pause.transform);
         Button pauseMap = SceneKit.Button("LevelSelection", pause.transform, pause.ShowLevelSelection);
         Button pauseReplay = SceneKit.Button("Replay", pause.transform, pause.Replay);
         Button pauseResume = SceneKit.Button("Resume", pause.transform, pause.HideUI);
         Button pauseSettings = SceneKit.Button("Settings", pause.transform, pause.Settings);
-        Buttons(pause, pauseMap, pauseReplay, pauseResume, pauseSettings);
+        SceneKit.Buttons(pause, pauseMap, pauseReplay, pauseResume, pauseSettings);
         SceneKit.Set(pause, "rootUI", rootUI);
         SceneKit.Set(rootUI, "pauseMenu", pause);
 
         // GameSettingsUI (after PauseUI: drawn over it).
-        GameSettingsUI settings = Popup<GameSettingsUI>("GameSettingsUI", root);
+        GameSettingsUI settings = SceneKit.Popup<GameSettingsUI>("GameSettingsUI", root);
         Toggle music = SceneKit.Toggle("Music", settings.transform, _ => settings.OnMusicUpdate());
         Toggle sfxToggle = SceneKit.Toggle("Sfx", settings.transform, _ => settings.OnSfxUpdate());
         Toggle vibration = SceneKit.Toggle("Vibration", settings.transform, _ => settings.OnVibrationUpdate());
@@ -125,76 +78,81 @@ public static partial class GameScene
         SceneKit.Set(settings, "sfx", sfxToggle);
         SceneKit.Set(settings, "vibration", vibration);
         SceneKit.Set(settings, "ads", ads);
-        Buttons(settings, settingsClose);
-        Toggles(settings, music, sfxToggle, vibration, ads);
+        SceneKit.Buttons(settings, settingsClose);
+        SceneKit.Set(settings, "toggles", new List<Toggle> { music, sfxToggle, vibration, ads });
         SceneKit.Set(rootUI, "gameSettingsUI", settings);
 
         // GameWin: earning / bonus / total (Image + CanvasGroup, text at Image/Text), Panel/DoubleUp, stars.
-        gameWin = Popup<GameWinUI>("GameWin", root);
+        gameWin = SceneKit.Popup<GameWinUI>("GameWin", root);
         SceneKit.Text("Title", gameWin.transform, "Level Cleared");
         foreach (string fancy in new[] { "earning", "bonus", "total" })
         {
             GameObject f = SceneKit.UI(fancy, gameWin.transform, typeof(Image), typeof(CanvasGroup));
-            GameObject fi = SceneKit.UI("Image", f.transform, typeof(Image));
+            GameObject fi = SceneKit.UI("Image", f.transform);
             SceneKit.Text("Text", fi.transform, "0");
         }
         GameObject panel = SceneKit.UI("Panel", gameWin.transform);
         Button doubleUp = SceneKit.Button("DoubleUp", panel.transform, gameWin.OnDoubleUpClick);
         SceneKit.Text("Text", doubleUp.transform, "Double up");
-        Animator stars = AnimatorObj("Stars", gameWin.transform);
+        Animator stars = SceneKit.Animator("Stars", gameWin.transform);
         Button winNext = SceneKit.Button("Next", gameWin.transform, gameWin.HideUI);
         Button winReplay = SceneKit.Button("Replay", gameWin.transform, gameWin.Replay);
-        Buttons(gameWin, winNext, winReplay);
+        SceneKit.Buttons(gameWin, winNext, winReplay);
         SceneKit.Set(gameWin, "upgradeUI", shopUI);
         SceneKit.Set(gameWin, "doubleUp", doubleUp);
         SceneKit.Set(gameWin, "starAnimation", stars);
         SceneKit.Set(rootUI, "gameWinMenu", gameWin);
 
         // CoinsDoubleUpUI: shows the doubled total, closes itself.
-        CoinsDoubleUpUI coinsDoubleUp = Popup<CoinsDoubleUpUI>("CoinsDoubleUpUI", root);
+        CoinsDoubleUpUI coinsDoubleUp = SceneKit.Popup<CoinsDoubleUpUI>("CoinsDoubleUpUI", root);
         Text score = SceneKit.Text("Score", coinsDoubleUp.transform, "0");
         SceneKit.Set(coinsDoubleUp, "scoreToDisplay", score);
         SceneKit.Set(rootUI, "coinsDoubleUpUI", coinsDoubleUp);
 
         // GameLose.
-        gameLose = Popup<GameLoseUI>("GameLose", root);
+        gameLose = SceneKit.Popup<GameLoseUI>("GameLose", root);
         SceneKit.Text("Title", gameLose.transform, "Game Over");
         Button loseReplay = SceneKit.Button("Replay", gameLose.transform, gameLose.Replay);
         Button loseMap = SceneKit.Button("LevelMap", gameLose.transform, gameLose.ShowLevelSelection);
-        Buttons(gameLose, loseReplay, loseMap);
+        SceneKit.Buttons(gameLose, loseReplay, loseMap);
         SceneKit.Set(rootUI, "gameLoseMenu", gameLose);
 
         // DailyBonusUI.
-        DailyBonusUI daily = Popup<DailyBonusUI>("DailyBonusUI", root);
+        DailyBonusUI daily = SceneKit.Popup<DailyBonusUI>("DailyBonusUI", root);
         Text day = SceneKit.Text("Day", daily.transform, "");
         Text rewards = SceneKit.Text("Rewards", daily.transform, "");
         Button dailyClose = SceneKit.Button("Close", daily.transform, daily.HideUI);
         SceneKit.Set(daily, "dayText", day);
         SceneKit.Set(daily, "rewardsText", rewards);
-        Buttons(daily, dailyClose);
+        SceneKit.Buttons(daily, dailyClose);
         SceneKit.Set(rootUI, "dailyBonusUI", daily);
 
         // WheelOfFortune.
-        WheelOfFortune wheel = Popup<WheelOfFortune>("WheelOfFortune", root);
-        SceneKit.Image("Wheel", wheel.transform);
+        WheelOfFortune wheel = SceneKit.Popup<WheelOfFortune>("WheelOfFortune", root);
         Button wheelClose = SceneKit.Button("Close", wheel.transform, wheel.HideUI);
-        Buttons(wheel, wheelClose);
+        SceneKit.Buttons(wheel, wheelClose);
         SceneKit.Set(rootUI, "wheelOfFortune", wheel);
 
         // PotionPurchaseConfirmPopup (ContinueUI's potion purchases).
-        PotionPurchaseConfirmPopup potionConfirm = Popup<PotionPurchaseConfirmPopup>("PotionPurchaseConfirmPopup", root);
-        Text potionTitle = SceneKit.Text("Title", potionConfirm.transform, "");
-        Text potionDescription = SceneKit.Text("Description", potionConfirm.transform, "");
-        Button potionOkay = SceneKit.Button("Okay", potionConfirm.transform);
-        SceneKit.Set(potionConfirm, "okay", potionOkay);
-        SceneKit.Set(potionConfirm, "title", potionTitle);
-        SceneKit.Set(potionConfirm, "description", potionDescription);
-        Buttons(potionConfirm, potionOkay);
-        SceneKit.Set(rootUI, "potionPurchaseConfirmPopup", potionConfirm);
+        SceneKit.Set(rootUI, "potionPurchaseConfirmPopup", ConfirmPopup<PotionPurchaseConfirmPopup>("PotionPurchaseConfirmPopup", root));
 
         // The cover panel: fades out once RootUI has initialised, then the main menu shows.
         Image dummy = SceneKit.Image("DummyPanel", root);
         SceneKit.Set(rootUI, "dummyLayer", dummy);
+    }
+
+    /// <summary>A purchase result popup: its Title and Description texts and its Okay button.</summary>
+    static T ConfirmPopup<T>(string name, Transform parent) where T : PurchaseConfirmPopup
+    {
+        T popup = SceneKit.Popup<T>(name, parent);
+        Text title = SceneKit.Text("Title", popup.transform, "");
+        Text description = SceneKit.Text("Description", popup.transform, "");
+        Button okay = SceneKit.Button("Okay", popup.transform);
+        SceneKit.Set(popup, "okay", okay);
+        SceneKit.Set(popup, "title", title);
+        SceneKit.Set(popup, "description", description);
+        SceneKit.Buttons(popup, okay);
+        return popup;
     }
 
     /// <summary>
@@ -206,27 +164,18 @@ public static partial class GameScene
         GameObject sound = SceneKit.Root("SoundManager", typeof(AudioSource), typeof(SoundManager));
         SoundManager soundManager = sound.GetComponent<SoundManager>();
         foreach (string clip in new[] { "menu", "normal", "endLoop", "gameOver", "intense", "breaks" })
-            SceneKit.Set(soundManager, clip, Clip(clip));
+            SceneKit.Set(soundManager, clip, SceneKit.Clip(clip));
         SceneKit.Set(soundManager, "clips", new List<AudioClip>());
-        soundManager.tap = Clip("tap");
+        soundManager.tap = SceneKit.Clip("tap");
         GameObject sfx = SceneKit.Root("SFXManager", typeof(AudioSource), typeof(SFXManager));
         SFXManager sfxManager = sfx.GetComponent<SFXManager>();
-        sfxManager.tap = Clip("tap");
-        sfxManager.Handgun = Clip("Handgun");
-        sfxManager.Mp5 = Clip("Mp5");
-        sfxManager.M29 = Clip("M29");
-        sfxManager.Shotgun = Clip("Shotgun");
-        sfxManager.Shotgun2 = Clip("Shotgun2");
-        sfxManager.ShotgunReload = Clip("ShotgunReload");
-    }
-
-    /// <summary>A blank audio clip (no audio device): named, one second long.</summary>
-    static AudioClip Clip(string name)
-    {
-        AudioClip clip = new AudioClip();
-        clip.name = name;
-        clip.length = 1f;
-        return clip;
+        sfxManager.tap = SceneKit.Clip("tap");
+        sfxManager.Handgun = SceneKit.Clip("Handgun");
+        sfxManager.Mp5 = SceneKit.Clip("Mp5");
+        sfxManager.M29 = SceneKit.Clip("M29");
+        sfxManager.Shotgun = SceneKit.Clip("Shotgun");
+        sfxManager.Shotgun2 = SceneKit.Clip("Shotgun2");
+        sfxManager.ShotgunReload = SceneKit.Clip("ShotgunReload");
     }
 
     static void BuildMainMenu(RootUI rootUI, Transform root)
@@ -251,15 +200,15 @@ public static partial class GameScene
 
     static void BuildLevelSelection(RootUI rootUI, Transform root)
     {
-        GameObject go = SceneKit.UI("LevelSelection", root, typeof(Image), typeof(LevelSelectionUI));
+        GameObject go = SceneKit.UI("LevelSelection", root, typeof(LevelSelectionUI));
         LevelSelectionUI ls = go.GetComponent<LevelSelectionUI>();
         Transform t = go.transform;
 
-        GameObject scroll = SceneKit.UI("Scroll View", t, typeof(Image), typeof(ScrollRect));
-        GameObject viewport = SceneKit.UI("Viewport", scroll.transform, typeof(Image));
+        GameObject scroll = SceneKit.UI("Scroll View", t, typeof(ScrollRect));
+        GameObject viewport = SceneKit.UI("Viewport", scroll.transform);
         GameObject content = SceneKit.UI("Content", viewport.transform);
         GameObject world = SceneKit.UI("World", content.transform);
-        Image shadow = SceneKit.Image("Shadow", content.transform);
+        GameObject shadow = SceneKit.UI("Shadow", content.transform);
 
         // One NodeUI per Node row (3). Each: armature, start_rating, icon_1..3 (Animators), Text (+ Button).
         List<NodeUI> nodes = new List<NodeUI>();
@@ -268,11 +217,11 @@ public static partial class GameScene
             GameObject n = SceneKit.UI("Node_" + i, world.transform, typeof(NodeUI));
             n.GetComponent<RectTransform>().anchoredPosition = new Vector2((i - 1) * 450, 0);
             NodeUI node = n.GetComponent<NodeUI>();
-            UnityArmatureComponent arm = Armature("Armature", n.transform);
-            Animator rating = AnimatorObj("start_rating", n.transform);
-            Animator icon1 = AnimatorObj("icon_1", n.transform);
-            Animator icon2 = AnimatorObj("icon_2", n.transform);
-            Animator icon3 = AnimatorObj("icon_3", n.transform);
+            UnityArmatureComponent arm = SceneKit.Armature("Armature", n.transform);
+            Animator rating = SceneKit.Animator("start_rating", n.transform);
+            Animator icon1 = SceneKit.Animator("icon_1", n.transform);
+            Animator icon2 = SceneKit.Animator("icon_2", n.transform);
+            Animator icon3 = SceneKit.Animator("icon_3", n.transform);
             Text label = SceneKit.Text("Text", n.transform, i.ToString());
             label.gameObject.AddComponent<Button>();
             SceneKit.Set(node, "_armatureComponent", arm);
@@ -285,7 +234,7 @@ public static partial class GameScene
         }
 
         // Share armature with the two share buttons (hidden together once shared).
-        UnityArmatureComponent share = Armature("Share", t);
+        UnityArmatureComponent share = SceneKit.Armature("Share", t);
         Button facebook = SceneKit.Button("Facebook", share.transform, ls.ShareViaFacebook);
         Button whatsapp = SceneKit.Button("WhatsApp", share.transform, ls.ShareViaWhatsApp);
 
@@ -317,7 +266,7 @@ public static partial class GameScene
         SceneKit.Set(ls, "whatsapp", whatsapp);
         SceneKit.Set(ls, "coinsText", coins);
         SceneKit.Set(ls, "potionsText", potions);
-        SceneKit.Set(ls, "shadow", shadow.rectTransform);
+        SceneKit.Set(ls, "shadow", shadow.GetComponent<RectTransform>());
         SceneKit.Set(rootUI, "levelSelecionUI", ls);
         go.SetActive(false);
     }

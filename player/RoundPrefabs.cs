@@ -2,6 +2,7 @@
 // bullets, the weapon icons, the secondary weapons, the give-away rewards and their bubble, the coin pouch,
 // the effects, and the pooled tap effect, multikill text and coin message.
 using System.Collections.Generic;
+using System.Linq;
 using DragonBones;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,7 +28,7 @@ public static partial class RoundScene
     static void BuildPrefabs()
     {
         // The bullet of the hero's guns (and of the Pig): a small trigger on the bullet layer.
-        GameObject bullet = SceneKit.Prefab("Bullet", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(TrailRenderer), typeof(SpriteRenderer), typeof(Bullet));
+        GameObject bullet = SceneKit.Prefab("Bullet", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(TrailRenderer), typeof(Bullet));
         bullet.layer = BulletLayer;
         BoxCollider2D bulletBox = bullet.GetComponent<BoxCollider2D>();
         bulletBox.size = new Vector2(0.3f, 0.3f);
@@ -50,7 +51,7 @@ public static partial class RoundScene
         heroPrefab.BulletRef = bulletPrefab;
 
         // The FlyChar's and Gunner's shot: tweened to its target (Chicken ignores it by name).
-        enemyBulletPrefab = SceneKit.Prefab("EnemyBullet", typeof(BoxCollider2D), typeof(SpriteRenderer));
+        enemyBulletPrefab = SceneKit.Prefab("EnemyBullet", typeof(BoxCollider2D));
         enemyBulletPrefab.tag = "enemy";
         enemyBulletPrefab.layer = EnemyLayer;
         enemyBulletPrefab.GetComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
@@ -67,10 +68,10 @@ public static partial class RoundScene
             GameObject icon = SceneKit.Prefab(name, typeof(SpriteRenderer), typeof(Button), typeof(CallBackScript), typeof(IconTransition));
             CallBackScript callBack = icon.GetComponent<CallBackScript>();
             string weaponName = name;
-            if (System.Array.IndexOf(PrimaryWeaponNames, name) >= 0)
+            if (PrimaryWeaponNames.Contains(name))
                 icon.GetComponent<Button>().onClick.AddListener(() => callBack.OnWeaponIconClick(weaponName));
             if (name == "Shotgun")
-                SceneKit.Obj("infinite", icon.transform, typeof(SpriteRenderer));
+                SceneKit.Obj("infinite", icon.transform);
             weaponIconPrefabs.Add(icon.transform);
         }
 
@@ -81,13 +82,13 @@ public static partial class RoundScene
         penguin.GetComponent<Penguin>().feetObject = Effect("PenguinFeet");
         secondaryWeaponPrefabs.Add(penguin);
 
-        GameObject bee = SceneKit.Prefab("Kamikaze Bee", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(KamikazeBee));
+        GameObject bee = SceneKit.Prefab("Kamikaze Bee", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(KamikazeBee));
         bee.layer = BulletLayer;
         GameObject beeBlast = SceneKit.Prefab("BeeBlast", typeof(UnityArmatureComponent), typeof(Blast));
         bee.GetComponent<KamikazeBee>().blast = beeBlast;
         secondaryWeaponPrefabs.Add(bee);
 
-        GameObject molotov = SceneKit.Prefab("Moltov", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(Molotov));
+        GameObject molotov = SceneKit.Prefab("Moltov", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(Molotov));
         molotov.layer = BulletLayer;
         molotov.GetComponent<Molotov>().blast = Effect("MolotovBlast").gameObject;
         GameObject arm = SceneKit.Prefab("FireArm", typeof(UnityArmatureComponent), typeof(FireArms));
@@ -96,9 +97,7 @@ public static partial class RoundScene
 
         // Give-away rewards: one per weapon and per reward name, shown inside the bubble.
         giveAwayPrefabs = new List<GiveAwayWeapon>();
-        foreach (string name in WeaponNames)
-            giveAwayPrefabs.Add(SceneKit.Prefab(name, typeof(SpriteRenderer), typeof(GiveAwayWeapon)).GetComponent<GiveAwayWeapon>());
-        foreach (string name in RewardNames)
+        foreach (string name in WeaponNames.Concat(RewardNames))
             giveAwayPrefabs.Add(SceneKit.Prefab(name, typeof(SpriteRenderer), typeof(GiveAwayWeapon)).GetComponent<GiveAwayWeapon>());
 
         // The give-away bubble, tapped to reveal its reward.
@@ -121,7 +120,7 @@ public static partial class RoundScene
         SceneKit.Set(coinPouchPrefab, "coll", pouch.GetComponent<BoxCollider2D>());
 
         // Pooled effects: the hit tap, the multikill text and the floating coin message.
-        tapPrefab = SceneKit.Prefab("Tap", typeof(SpriteRenderer), typeof(CallBackScript));
+        tapPrefab = SceneKit.Prefab("Tap", typeof(CallBackScript), typeof(TapClip));
         multikillPrefab = SceneKit.Prefab("Multikill", typeof(UnityArmatureComponent), typeof(MultikillReleaseScript));
         GameObject message = SceneKit.Prefab("Message", typeof(CallBackScript));
         SceneKit.Obj("Text", message.transform, typeof(TextMesh));
@@ -149,5 +148,26 @@ public class IconTransition : MonoBehaviour
         Color color = sprite.color;
         color.a = GetComponent<Button>().interactable ? 1f : 0.5f;
         sprite.color = color;
+    }
+}
+
+/// <summary>
+/// The hit effect's animation clip, as the Animator played it: the clip lasts half a second and its
+/// closing animation event calls CallBackScript.Release, which returns the effect to TapObjectPool.
+/// </summary>
+public class TapClip : MonoBehaviour
+{
+    float left;
+
+    void OnEnable()
+    {
+        left = 0.5f;
+    }
+
+    void Update()
+    {
+        left -= Time.deltaTime;
+        if (left <= 0f)
+            GetComponent<CallBackScript>().Release();
     }
 }

@@ -39,8 +39,11 @@ public static partial class RoundScene
     /// <summary>Where the hero stands: enemies walk to (-5.4, -1) and must touch him there.</summary>
     static readonly Vector3 HeroPosition = new Vector3(-6.5f, -1f, 0f);
 
-    /// <summary>Builds the round side; its roots are registered with SceneKit.Root and activated by GameScene.</summary>
-    public static void Build(RootUI rootUI)
+    /// <summary>
+    /// Builds the round side; its roots are registered with SceneKit.Root and activated by GameScene.
+    /// Returns GameInit, which the win and lose screens reference.
+    /// </summary>
+    public static GameInit Build(RootUI rootUI)
     {
         BuildPrefabs();
 
@@ -66,6 +69,7 @@ public static partial class RoundScene
         SceneKit.Set(rootUI, "continueUI", continueUI);
         SceneKit.Set(rootUI, "roundInfo", roundInfo.GetComponent<CanvasGroup>());
         SceneKit.Set(rootUI, "partcleImage", particle.GetComponent<Image>());
+        return game;
     }
 
     // ----------------------------------------------------------------------------------------------
@@ -119,20 +123,15 @@ public static partial class RoundScene
         WeaponsUI weaponsUI = go.GetComponent<WeaponsUI>();
         Transform t = go.transform;
 
-        Transform base1 = Slot("base_1", t, new Vector3(-8.6f, -4.5f, 0f), true, out Text base1Text);
-        Transform base2 = Slot("base_2", t, new Vector3(-7.4f, -4.5f, 0f), true, out Text base2Text);
-        Transform secondary1 = Slot("secondary_base_1", t, new Vector3(-5.9f, -4.5f, 0f), false, out Text secondary1Text);
-        Transform secondary2 = Slot("secondary_base_2", t, new Vector3(-4.7f, -4.5f, 0f), false, out Text secondary2Text);
-        Transform secondary3 = Slot("secondary_base_3", t, new Vector3(-3.5f, -4.5f, 0f), false, out Text secondary3Text);
+        Slot(weaponsUI, "base_1", "primary_base_1_text", new Vector3(-8.6f, -4.5f, 0f), true);
+        Slot(weaponsUI, "base_2", "primary_base_2_text", new Vector3(-7.4f, -4.5f, 0f), true);
+        Slot(weaponsUI, "secondary_base_1", "secondary_base_1_text", new Vector3(-5.9f, -4.5f, 0f), false);
+        Slot(weaponsUI, "secondary_base_2", "secondary_base_2_text", new Vector3(-4.7f, -4.5f, 0f), false);
+        Slot(weaponsUI, "secondary_base_3", "secondary_base_3_text", new Vector3(-3.5f, -4.5f, 0f), false);
 
         Transform weapons = SceneKit.Obj("Weapons", t).transform;
         Transform giveAways = SceneKit.Obj("GiveAways", t).transform;
 
-        SceneKit.Set(weaponsUI, "base_1", base1);
-        SceneKit.Set(weaponsUI, "base_2", base2);
-        SceneKit.Set(weaponsUI, "secondary_base_1", secondary1);
-        SceneKit.Set(weaponsUI, "secondary_base_2", secondary2);
-        SceneKit.Set(weaponsUI, "secondary_base_3", secondary3);
         SceneKit.Set(weaponsUI, "primaryBases", new List<Transform>());
         SceneKit.Set(weaponsUI, "secondaryBases", new List<Transform>());
         SceneKit.Set(weaponsUI, "hudUI", hudUI);
@@ -143,24 +142,23 @@ public static partial class RoundScene
         weaponsUI.giveAwayWeapons = new List<GiveAwayWeapon>(giveAwayPrefabs);
         SceneKit.Set(weaponsUI, "weaponsContainer", weapons);
         SceneKit.Set(weaponsUI, "giveAwayContainers", giveAways);
-        SceneKit.Set(weaponsUI, "primary_base_1_text", base1Text);
-        SceneKit.Set(weaponsUI, "primary_base_2_text", base2Text);
-        SceneKit.Set(weaponsUI, "secondary_base_1_text", secondary1Text);
-        SceneKit.Set(weaponsUI, "secondary_base_2_text", secondary2Text);
-        SceneKit.Set(weaponsUI, "secondary_base_3_text", secondary3Text);
         SceneKit.Set(weaponsUI, "countList", new List<Text>());
     }
 
-    static Transform Slot(string name, Transform parent, Vector3 position, bool primary, out Text count)
+    /// <summary>A slot under WeaponsUI, set as its field (name) with its count Text (textField).</summary>
+    static void Slot(WeaponsUI weaponsUI, string name, string textField, Vector3 position, bool primary)
     {
+        Transform parent = weaponsUI.transform;
+        // A primary slot's Animator plays the selection of its icon (WeaponsUI.MainCharWeaponChanged).
         GameObject go = primary
-            ? SceneKit.Obj(name, parent, position, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(Animator))
-            : SceneKit.Obj(name, parent, position, typeof(BoxCollider2D), typeof(SpriteRenderer));
+            ? SceneKit.Obj(name, parent, position, typeof(BoxCollider2D), typeof(Animator))
+            : SceneKit.Obj(name, parent, position, typeof(BoxCollider2D));
         go.tag = "slots";
         go.GetComponent<BoxCollider2D>().size = new Vector2(1.1f, 1.1f);
-        count = SceneKit.Text("Text", go.transform, "");
+        Text count = SceneKit.Text("Text", go.transform, "");
         count.transform.position = position + new Vector3(0f, -0.45f, 0f);
-        return go.transform;
+        SceneKit.Set(weaponsUI, name, go.transform);
+        SceneKit.Set(weaponsUI, textField, count);
     }
 
     // ----------------------------------------------------------------------------------------------
@@ -216,7 +214,7 @@ public static partial class RoundScene
         box.size = size ?? new Vector2(1f, 1.5f);
         box.isTrigger = true;
 
-        float top = (size ?? new Vector2(1f, 1.5f)).y / 2f + 0.3f;
+        float top = box.size.y / 2f + 0.3f;
         GameObject bar = SceneKit.Obj("Base", go.transform, new Vector3(0f, top, 0f), typeof(SpriteRenderer));
         GameObject scaler = SceneKit.Obj("Scaler", bar.transform, new Vector3(0f, top, 0f));
         SceneKit.Obj("UI", scaler.transform, new Vector3(0f, top, 0f), typeof(SpriteRenderer));
@@ -245,7 +243,7 @@ public static partial class RoundScene
         GameObject panel = SceneKit.UI("Panel", go.transform);
         Button pause = SceneKit.Button("Pause", panel.transform);
         pause.transform.position = new Vector3(60f, 1020f, 0f);
-        GameObject head = SceneKit.UI("HeadIcon", panel.transform, typeof(Image));
+        GameObject head = SceneKit.UI("HeadIcon", panel.transform);
         head.transform.position = new Vector3(100f, 1000f, 0f);
         Image healthBar = SceneKit.Image("HealthBar", panel.transform);
         healthBar.transform.position = new Vector3(300f, 1000f, 0f);
@@ -258,12 +256,12 @@ public static partial class RoundScene
         Text quiverText = SceneKit.Text("QuiverText", panel.transform, "");
         quiverText.transform.position = new Vector3(300f, 940f, 0f);
 
+        // One QuiverManager per weapon with a clip, with a child (Animator) per slot it can show.
         List<QuiverManager> quivers = new List<QuiverManager>();
-        string[] names = { "Shotgun", "Mp5", "M29", "Handgun" };
         int[] slots = { 11, 30, 6, 12 };
-        for (int i = 0; i < names.Length; i++)
+        for (int i = 0; i < PrimaryWeaponNames.Length; i++)
         {
-            GameObject q = SceneKit.UI(names[i], panel.transform, typeof(QuiverManager));
+            GameObject q = SceneKit.UI(PrimaryWeaponNames[i], panel.transform, typeof(QuiverManager));
             q.transform.position = new Vector3(300f, 960f, 0f);
             for (int n = 1; n <= slots[i]; n++)
                 SceneKit.UI(n.ToString(), q.transform, typeof(Animator));
@@ -288,7 +286,8 @@ public static partial class RoundScene
         GameObject go = SceneKit.Root("NPCManager", typeof(NPCManager));
         Transform t = go.transform;
         Transform npcs = SceneKit.Obj("npcs", t).transform;
-        foreach (Type type in new[] { typeof(Beaver), typeof(Pig), typeof(Chicken) })
+        Type[] helpers = { typeof(Beaver), typeof(Pig), typeof(Chicken) };
+        foreach (Type type in helpers)
         {
             GameObject npc = SceneKit.Obj(type.Name, t, typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(UnityArmatureComponent), type);
             npc.tag = "NPC";
@@ -315,12 +314,12 @@ public static partial class RoundScene
         bar.transform.position = new Vector3(960f, 90f, 0f);
         NPCHudUI npcHud = bar.GetComponent<NPCHudUI>();
         List<NPCCard> cards = new List<NPCCard>();
-        string[] names = { "Beaver", "Pig", "Chicken" };
-        for (int i = 0; i < names.Length; i++)
+        for (int i = 0; i < helpers.Length; i++)
         {
-            Button button = SceneKit.Button(names[i], bar.transform);
+            Button button = SceneKit.Button(helpers[i].Name, bar.transform);
             button.transform.position = new Vector3(840f + 120f * i, 90f, 0f);
             NPCCard card = button.gameObject.AddComponent<NPCCard>();
+            button.onClick.AddListener(card.DispatchEvent);
             Image gray = SceneKit.Image("grayScale", button.transform);
             Text cost = SceneKit.Text("Text", button.transform, "");
             SceneKit.Set(card, "fillImage", gray);
@@ -345,7 +344,7 @@ public static partial class RoundScene
     static void BuildTutorialHandler()
     {
         GameObject go = SceneKit.Root("TutorialHandler", typeof(TutorialHandler));
-        GameObject hint = SceneKit.Obj("Hint", go.transform, typeof(SpriteRenderer));
+        GameObject hint = SceneKit.Obj("Hint", go.transform);
         Text text = SceneKit.Text("Text", hint.transform, "");
         hint.SetActive(false);
         SceneKit.Set(go.GetComponent<TutorialHandler>(), "hint", hint);
@@ -356,7 +355,7 @@ public static partial class RoundScene
     static void BuildCardFoundHandler()
     {
         GameObject go = SceneKit.Root("CardFoundHandler", typeof(RectTransform), typeof(CardFoundHandler));
-        UnityArmatureComponent armature = SceneKit.UI("Armature", go.transform, typeof(UnityArmatureComponent)).GetComponent<UnityArmatureComponent>();
+        UnityArmatureComponent armature = SceneKit.Armature("Armature", go.transform);
         SceneKit.Set(go.GetComponent<CardFoundHandler>(), "_armatureComponent", armature);
     }
 
@@ -366,22 +365,18 @@ public static partial class RoundScene
     /// </summary>
     static ContinueUI BuildContinueUI(RootUI rootUI)
     {
-        GameObject go = SceneKit.Root("ContinueUI", typeof(RectTransform), typeof(Image), typeof(ContinueUI));
-        ContinueUI continueUI = go.GetComponent<ContinueUI>();
-        SceneKit.Text("Title", go.transform, "Continue?");
-        Image meter = SceneKit.Image("Meter", go.transform);
-        Button buy = SceneKit.Button("Buy", go.transform);
+        ContinueUI continueUI = SceneKit.Popup<ContinueUI>("ContinueUI", null);
+        Transform t = continueUI.transform;
+        SceneKit.Text("Title", t, "Continue?");
+        Image meter = SceneKit.Image("Meter", t);
+        Button buy = SceneKit.Button("Buy", t);
         SceneKit.Text("Text", buy.transform, "Use potions");
         Text buyCost = SceneKit.Text("BuyCost", buy.transform, "1");
-        Button watch = SceneKit.Button("Watch", go.transform);
+        Button watch = SceneKit.Button("Watch", t);
         SceneKit.Text("Text", watch.transform, "Watch ad");
 
-        SceneKit.Set(continueUI, "background", go.GetComponent<Image>());
-        SceneKit.Set(continueUI, "rectTrans", go.GetComponent<RectTransform>());
         SceneKit.Set(continueUI, "rootUI", rootUI);
-        SceneKit.Set(continueUI, "buttons", new List<Button> { buy, watch });
-        SceneKit.Set(continueUI, "toggles", new List<Toggle>());
-        SceneKit.Set(continueUI, "extraHidingPool", new List<Transform>());
+        SceneKit.Buttons(continueUI, buy, watch);
         SceneKit.Set(continueUI, "meter", meter);
         SceneKit.Set(continueUI, "buyButton", buy);
         SceneKit.Set(continueUI, "watchButton", watch);

@@ -1,8 +1,8 @@
 // Small helpers the player uses to build scenes in code, as Unity's scene loader and Inspector would.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using DragonBones;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -20,21 +20,22 @@ public static class SceneKit
     /// <summary>Creates a GameObject, parents it (null: scene root) and adds the components.</summary>
     public static GameObject Obj(string name, Transform parent, params Type[] components)
     {
-        GameObject go = new GameObject(name);
-        if (parent != null)
-            go.transform.SetParent(parent, false);
-        foreach (Type t in components)
-            go.AddComponent(t);
-        return go;
+        return Make(name, parent, null, components);
     }
 
     /// <summary>Same, placed at a world position.</summary>
     public static GameObject Obj(string name, Transform parent, Vector3 position, params Type[] components)
     {
+        return Make(name, parent, position, components);
+    }
+
+    static GameObject Make(string name, Transform parent, Vector3? position, Type[] components)
+    {
         GameObject go = new GameObject(name);
         if (parent != null)
             go.transform.SetParent(parent, false);
-        go.transform.position = position;
+        if (position.HasValue)
+            go.transform.position = position.Value;
         foreach (Type t in components)
             go.AddComponent(t);
         return go;
@@ -48,18 +49,6 @@ public static class SceneKit
     {
         GameObject go = new GameObject(name);
         go.SetActive(false);
-        foreach (Type t in components)
-            go.AddComponent(t);
-        roots.Add(go);
-        return go;
-    }
-
-    /// <summary>Same as Root, at a world position.</summary>
-    public static GameObject Root(string name, Vector3 position, params Type[] components)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        go.transform.position = position;
         foreach (Type t in components)
             go.AddComponent(t);
         roots.Add(go);
@@ -106,96 +95,26 @@ public static class SceneKit
         return Obj(name, Prefabs, components);
     }
 
-    /// <summary>
-    /// Sets a field (any access, searched through the base classes) or a property by name; returns target.
-    /// A List&lt;T&gt; or T[] member also accepts any IEnumerable of fitting items.
-    /// </summary>
-    public static T Set<T>(T target, string member, object value)
+    /// <summary>Sets a field (any access, searched through the base classes) by name, as the Inspector would.</summary>
+    public static void Set(object target, string member, object value)
     {
-        if (target == null)
-            throw new ArgumentNullException(nameof(target), "SceneKit.Set(" + member + "): target is null");
-        Type type = target.GetType();
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public |
-            BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        for (Type t = type; t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(member, flags);
-            if (f != null)
-            {
-                f.SetValue(f.IsStatic ? null : (object)target, Convert(value, f.FieldType, type, member));
-                return target;
-            }
-            PropertyInfo p = t.GetProperty(member, flags);
-            if (p != null && p.CanWrite)
-            {
-                p.SetValue(target, Convert(value, p.PropertyType, type, member));
-                return target;
-            }
-        }
-        throw new MissingMemberException("SceneKit.Set: " + type.Name + " has no field or settable property '" + member + "'");
-    }
-
-    /// <summary>Reads a field (any access, searched through the base classes) or property by name.</summary>
-    public static T Get<T>(object target, string member)
-    {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public |
-            BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         for (Type t = target.GetType(); t != null; t = t.BaseType)
         {
             FieldInfo f = t.GetField(member, flags);
             if (f != null)
-                return (T)f.GetValue(f.IsStatic ? null : target);
-            PropertyInfo p = t.GetProperty(member, flags);
-            if (p != null && p.CanRead)
-                return (T)p.GetValue(target);
-        }
-        throw new MissingMemberException("SceneKit.Get: " + target.GetType().Name + " has no field or property '" + member + "'");
-    }
-
-    static object Convert(object value, Type to, Type owner, string member)
-    {
-        if (value == null || to.IsInstanceOfType(value))
-            return value;
-        if (value is IEnumerable items && !(value is string))
-        {
-            if (to.IsArray)
             {
-                List<object> l = new List<object>();
-                foreach (object o in items) l.Add(o);
-                Array a = Array.CreateInstance(to.GetElementType(), l.Count);
-                for (int i = 0; i < l.Count; i++) a.SetValue(Convert(l[i], to.GetElementType(), owner, member), i);
-                return a;
-            }
-            if (to.IsGenericType && to.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                IList list = (IList)Activator.CreateInstance(to);
-                Type e = to.GetGenericArguments()[0];
-                foreach (object o in items) list.Add(Convert(o, e, owner, member));
-                return list;
+                f.SetValue(target, value);
+                return;
             }
         }
-        // a GameObject given where one of its components is wanted, or a component where its GameObject is wanted
-        if (value is GameObject go && typeof(Component).IsAssignableFrom(to))
-        {
-            Component c = go.GetComponent(to);
-            if (c != null) return c;
-        }
-        if (value is Component comp && to == typeof(GameObject))
-            return comp.gameObject;
-        if (value is Component comp2 && to == typeof(Transform))
-            return comp2.transform;
-        if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(to) && !to.IsEnum)
-            return System.Convert.ChangeType(value, to);
-        throw new InvalidCastException("SceneKit.Set: " + owner.Name + "." + member + " is " + to.Name +
-            ", value is " + value.GetType().Name);
+        throw new MissingMemberException("SceneKit.Set: " + target.GetType().Name + " has no field '" + member + "'");
     }
 
     /// <summary>A UI child: an object with a RectTransform and the given components.</summary>
     public static GameObject UI(string name, Transform parent, params Type[] components)
     {
-        GameObject go = Obj(name, parent);
-        if (go.GetComponent<RectTransform>() == null)
-            go.AddComponent<RectTransform>();
+        GameObject go = Obj(name, parent, typeof(RectTransform));
         foreach (Type t in components)
             go.AddComponent(t);
         return go;
@@ -209,21 +128,19 @@ public static class SceneKit
         return text;
     }
 
-    /// <summary>A child with an Image and a Button; onClick (if given) is wired as the Inspector would.</summary>
+    /// <summary>A child with a Button; onClick (if given) is wired as the Inspector would.</summary>
     public static Button Button(string name, Transform parent, UnityAction onClick = null)
     {
-        GameObject go = UI(name, parent, typeof(Image), typeof(Button));
-        Button button = go.GetComponent<Button>();
+        Button button = UI(name, parent, typeof(Button)).GetComponent<Button>();
         if (onClick != null)
             button.onClick.AddListener(onClick);
         return button;
     }
 
-    /// <summary>A child with an Image and a Toggle; onChanged (if given) is wired as the Inspector would.</summary>
+    /// <summary>A child with a Toggle; onChanged (if given) is wired as the Inspector would.</summary>
     public static Toggle Toggle(string name, Transform parent, UnityAction<bool> onChanged = null)
     {
-        GameObject go = UI(name, parent, typeof(Image), typeof(Toggle));
-        Toggle toggle = go.GetComponent<Toggle>();
+        Toggle toggle = UI(name, parent, typeof(Toggle)).GetComponent<Toggle>();
         if (onChanged != null)
             toggle.onValueChanged.AddListener(onChanged);
         return toggle;
@@ -233,6 +150,50 @@ public static class SceneKit
     public static Image Image(string name, Transform parent)
     {
         return UI(name, parent, typeof(Image)).GetComponent<Image>();
+    }
+
+    /// <summary>A UI child carrying a DragonBones armature (blank art).</summary>
+    public static UnityArmatureComponent Armature(string name, Transform parent)
+    {
+        return UI(name, parent, typeof(UnityArmatureComponent)).GetComponent<UnityArmatureComponent>();
+    }
+
+    /// <summary>A UI child with a Unity Animator.</summary>
+    public static Animator Animator(string name, Transform parent)
+    {
+        return UI(name, parent, typeof(Animator)).GetComponent<Animator>();
+    }
+
+    /// <summary>A blank audio clip (no audio device): named, one second long.</summary>
+    public static AudioClip Clip(string name)
+    {
+        AudioClip clip = new AudioClip();
+        clip.name = name;
+        clip.length = 1f;
+        return clip;
+    }
+
+    /// <summary>
+    /// A popup (PopupBase): RectTransform, background Image and the popup component, with the Inspector's empty
+    /// lists (an empty list stays empty; a null one would be filled from the children). A null parent makes it a
+    /// scene root.
+    /// </summary>
+    public static T Popup<T>(string name, Transform parent) where T : PopupBase
+    {
+        GameObject go = parent == null
+            ? Root(name, typeof(RectTransform), typeof(Image), typeof(T))
+            : UI(name, parent, typeof(Image), typeof(T));
+        T popup = go.GetComponent<T>();
+        Set(popup, "buttons", new List<Button>());
+        Set(popup, "toggles", new List<Toggle>());
+        Set(popup, "extraHidingPool", new List<Transform>());
+        return popup;
+    }
+
+    /// <summary>The popup's buttons list, as the Inspector held it.</summary>
+    public static void Buttons(PopupBase popup, params Button[] buttons)
+    {
+        Set(popup, "buttons", new List<Button>(buttons));
     }
 }
 

@@ -1,6 +1,5 @@
 // The shop side of the game scene (part of GameScene): ShopUI with its panels and popups, the equipment
 // panel with the gift case, and the mini shop.
-using System;
 using System.Collections.Generic;
 using DragonBones;
 using UnityEngine;
@@ -15,10 +14,10 @@ public static partial class GameScene
     /// </summary>
     static ShopUI BuildShop(RootUI rootUI, Transform root)
     {
-        ShopUI shop = Popup<ShopUI>("ShopUI", root);
+        ShopUI shop = SceneKit.Popup<ShopUI>("ShopUI", root);
         Transform t = shop.transform;
 
-        Image baseImage = SceneKit.Image("Base", t);
+        GameObject baseImage = SceneKit.UI("Base", t);
         Text title = SceneKit.Text("Title", t, "Primary Weapons");
         Text coins = SceneKit.Text("Coins", t, "0");
         Button coinPurchase = SceneKit.Button("CoinPurchase", t);
@@ -38,21 +37,17 @@ public static partial class GameScene
             categories.Add(tab);
         }
 
-        GameObject scroll = SceneKit.UI("Scroll View", t, typeof(Image), typeof(ScrollRect));
-        GameObject viewport = SceneKit.UI("Viewport", scroll.transform, typeof(Image));
+        GameObject scroll = SceneKit.UI("Scroll View", t);
+        GameObject viewport = SceneKit.UI("Viewport", scroll.transform);
         GameObject content = SceneKit.UI("Content", viewport.transform);
 
         Button map = SceneKit.Button("Map", t, shop.OnMapClick);
         SceneKit.Text("Text", map.transform, "Map");
 
         // Slot prefab: Image + Button + Animator (locked look), an armature child, equip / unequip buttons.
-        GameObject slotGo = SceneKit.Prefab("SlotButton");
-        slotGo.AddComponent<RectTransform>();
-        slotGo.AddComponent<Image>();
-        slotGo.AddComponent<Button>();
-        slotGo.AddComponent<Animator>();
-        SlotsButton slotRef = slotGo.AddComponent<SlotsButton>();
-        UnityArmatureComponent slotArm = Armature("Armature", slotGo.transform);
+        GameObject slotGo = SceneKit.UI("SlotButton", SceneKit.Prefabs, typeof(Image), typeof(Button), typeof(Animator), typeof(SlotsButton));
+        SlotsButton slotRef = slotGo.GetComponent<SlotsButton>();
+        UnityArmatureComponent slotArm = SceneKit.Armature("Armature", slotGo.transform);
         Button equip = SceneKit.Button("Equip", slotGo.transform);
         Button unEquip = SceneKit.Button("UnEquip", slotGo.transform);
         SceneKit.Set(slotRef, "_armatureComponent", slotArm);
@@ -67,42 +62,35 @@ public static partial class GameScene
         BuildEquipmentHandler(rootUI, t);
 
         // Popups inside the shop: active at build so their Start runs; ShopUI.Show hides them.
-        NotEnoughCoinsPopup notEnough = Popup<NotEnoughCoinsPopup>("NotEnoughCoinsPopup", t);
+        NotEnoughCoinsPopup notEnough = SceneKit.Popup<NotEnoughCoinsPopup>("NotEnoughCoinsPopup", t);
         SceneKit.Text("Title", notEnough.transform, "Not enough coins");
         Button okay = SceneKit.Button("Okay", notEnough.transform);
         Button buyCoins = SceneKit.Button("Buy", notEnough.transform);
         SceneKit.Set(notEnough, "okay", okay);
         SceneKit.Set(notEnough, "buy", buyCoins);
         SceneKit.Set(notEnough, "shopUI", shop);
-        Buttons(notEnough, okay, buyCoins);
+        SceneKit.Buttons(notEnough, okay, buyCoins);
 
-        PurchaseConfirmPopup confirm = Popup<PurchaseConfirmPopup>("PurchaseConfirmPopup", t);
-        Text confirmTitle = SceneKit.Text("Title", confirm.transform, "");
-        Text confirmDescription = SceneKit.Text("Description", confirm.transform, "");
-        Button confirmOkay = SceneKit.Button("Okay", confirm.transform);
-        SceneKit.Set(confirm, "okay", confirmOkay);
-        SceneKit.Set(confirm, "title", confirmTitle);
-        SceneKit.Set(confirm, "description", confirmDescription);
-        Buttons(confirm, confirmOkay);
+        PurchaseConfirmPopup confirm = ConfirmPopup<PurchaseConfirmPopup>("PurchaseConfirmPopup", t);
 
         // Shop tutorial (first shop visit): step 1 is a stand-in upgrade button over the real one; the
         // Map button (actual object) stays hidden until the step is done.
         GameObject tutorialGo = SceneKit.UI("ShopTutorial", t, typeof(ShopTutorial));
         ShopTutorial tutorial = tutorialGo.GetComponent<ShopTutorial>();
-        GameObject step1 = SceneKit.UI("Step1", tutorialGo.transform, typeof(Image));
+        GameObject step1 = SceneKit.UI("Step1", tutorialGo.transform);
         Button tutorialUpgrade = SceneKit.Button("Upgrade", step1.transform);
         tutorialUpgrade.onClick.AddListener(info.OnUpgradeClick);
         tutorialUpgrade.onClick.AddListener(() => tutorial.CompleteStep(1));
         Text tutorialCost = SceneKit.Text("Cost", tutorialUpgrade.transform, "0");
         SceneKit.Text("Hint", step1.transform, "Upgrade your Shotgun!");
-        GameObject step2 = SceneKit.UI("Step2", tutorialGo.transform, typeof(Image));
+        GameObject step2 = SceneKit.UI("Step2", tutorialGo.transform);
         step2.SetActive(false);
         SceneKit.Set(tutorial, "objects", new List<GameObject> { step1, step2 });
         SceneKit.Set(tutorial, "actualObjects", new List<GameObject> { map.gameObject });
         SceneKit.Set(tutorial, "upgradeButtonText", tutorialCost);
         tutorialGo.SetActive(false);
 
-        SceneKit.Set(shop, "baseImage", baseImage.rectTransform);
+        SceneKit.Set(shop, "baseImage", baseImage.GetComponent<RectTransform>());
         SceneKit.Set(shop, "_categories", categories);
         SceneKit.Set(shop, "content", content.transform);
         SceneKit.Set(shop, "slotButtonRef", slotRef);
@@ -118,19 +106,19 @@ public static partial class GameScene
         SceneKit.Set(shop, "shopTutorial", tutorial);
         List<Button> shopButtons = new List<Button> { map, coinPurchase, potionPurchase };
         shopButtons.AddRange(categories);
-        Buttons(shop, shopButtons.ToArray());
+        SceneKit.Buttons(shop, shopButtons.ToArray());
         SceneKit.Set(rootUI, "shopUI", shop);
         return shop;
     }
 
     static ShopInfoPanel BuildShopInfoPanel(ShopUI shop, Transform parent)
     {
-        GameObject go = SceneKit.UI("ShopInfoPanel", parent, typeof(Image), typeof(ShopInfoPanel));
+        GameObject go = SceneKit.UI("ShopInfoPanel", parent, typeof(ShopInfoPanel));
         ShopInfoPanel info = go.GetComponent<ShopInfoPanel>();
         Transform t = go.transform;
 
-        UnityArmatureComponent arm = Armature("Armature", t);
-        UnityArmatureComponent effect = Armature("Effect", t);
+        UnityArmatureComponent arm = SceneKit.Armature("Armature", t);
+        UnityArmatureComponent effect = SceneKit.Armature("Effect", t);
         Text title = SceneKit.Text("Title", t, "");
         Text subTitle = SceneKit.Text("SubTitle", t, "");
         Text quantityTitle = SceneKit.Text("QuantityTitle", t, "");
@@ -139,17 +127,17 @@ public static partial class GameScene
         Text level = SceneKit.Text("Level", levelBase.transform, "");
         List<Animator> slots = new List<Animator>();
         for (int i = 1; i <= 6; i++)
-            slots.Add(AnimatorObj("Slot_" + i, levelBase.transform));
+            slots.Add(SceneKit.Animator("Slot_" + i, levelBase.transform));
         Text description = SceneKit.Text("Description", t, "");
 
         Button buy = SceneKit.Button("Buy", t, info.OnBuyClick);
         Text buyTitle = SceneKit.Text("Title", buy.transform, "Buy");
         Text buyCost = SceneKit.Text("Cost", buy.transform, "");
-        Animator buyShining = AnimatorObj("Shining", buy.transform);
+        Animator buyShining = SceneKit.Animator("Shining", buy.transform);
         Button upgrade = SceneKit.Button("Upgrade", t, info.OnUpgradeClick);
         SceneKit.Text("Title", upgrade.transform, "Upgrade");
         Text upgradeCost = SceneKit.Text("Cost", upgrade.transform, "");
-        Animator upgradeShining = AnimatorObj("Shining", upgrade.transform);
+        Animator upgradeShining = SceneKit.Animator("Shining", upgrade.transform);
         Text max = SceneKit.Text("Max", t, "");
 
         SceneKit.Set(info, "baseRect", go.GetComponent<RectTransform>());
@@ -172,14 +160,14 @@ public static partial class GameScene
         SceneKit.Set(info, "_shopUI", shop);
         SceneKit.Set(info, "_armatureComponent", arm);
         SceneKit.Set(info, "_effectArmatureComponent", effect);
-        SceneKit.Set(info, "purchaseSound", Clip("purchase"));
+        SceneKit.Set(info, "purchaseSound", SceneKit.Clip("purchase"));
         return info;
     }
 
     /// <summary>The extras tab: one PurchaseSlot per InAppPurchase row (6).</summary>
     static BuyShopPanel BuildBuyShopPanel(Transform parent)
     {
-        GameObject go = SceneKit.UI("BuyShopPanel", parent, typeof(Image), typeof(BuyShopPanel));
+        GameObject go = SceneKit.UI("BuyShopPanel", parent, typeof(BuyShopPanel));
         BuyShopPanel panel = go.GetComponent<BuyShopPanel>();
         GameObject content = SceneKit.UI("Content", go.transform);
         List<PurchaseSlot> slots = new List<PurchaseSlot>();
@@ -188,14 +176,14 @@ public static partial class GameScene
         SceneKit.Set(panel, "baseRect", go.GetComponent<RectTransform>());
         SceneKit.Set(panel, "content", content.GetComponent<RectTransform>());
         SceneKit.Set(panel, "slots", slots);
-        SceneKit.Set(panel, "purchaseSound", Clip("purchase"));
+        SceneKit.Set(panel, "purchaseSound", SceneKit.Clip("purchase"));
         return panel;
     }
 
-    /// <summary>A purchase button: Image + Button + PurchaseSlot, with Cost and Quantity texts.</summary>
+    /// <summary>A purchase button: Button + PurchaseSlot, with Cost and Quantity texts.</summary>
     static PurchaseSlot PurchaseSlotObj(string name, Transform parent)
     {
-        GameObject go = SceneKit.UI(name, parent, typeof(Image), typeof(Button));
+        GameObject go = SceneKit.UI(name, parent, typeof(Button));
         Text cost = SceneKit.Text("Cost", go.transform, "");
         Text quantity = SceneKit.Text("Quantity", go.transform, "");
         PurchaseSlot slot = go.AddComponent<PurchaseSlot>();
@@ -210,23 +198,20 @@ public static partial class GameScene
     /// </summary>
     static void BuildEquipmentHandler(RootUI rootUI, Transform parent)
     {
-        GameObject go = SceneKit.UI("EquipmentHandler", parent, typeof(Image));
+        GameObject go = SceneKit.UI("EquipmentHandler", parent);
         Transform t = go.transform;
-        GameObject scroll = SceneKit.UI("Scroll View", t, typeof(Image), typeof(ScrollRect));
-        GameObject viewport = SceneKit.UI("Viewport", scroll.transform, typeof(Image));
+        GameObject scroll = SceneKit.UI("Scroll View", t);
+        GameObject viewport = SceneKit.UI("Viewport", scroll.transform);
         GameObject content = SceneKit.UI("Content", viewport.transform);
 
         Button briefcase = SceneKit.Button("BrifcaseHolder", t);
-        UnityArmatureComponent briefcaseArm = Armature("Armature", briefcase.transform);
+        UnityArmatureComponent briefcaseArm = SceneKit.Armature("Armature", briefcase.transform);
         Text timer = SceneKit.Text("Timer", briefcase.transform, "");
 
         // Equip card prefab: Button + Animator + CardEquipButton; its click removes the card (Remove).
-        GameObject card = SceneKit.Prefab("EquipButton");
-        card.AddComponent<RectTransform>();
-        card.AddComponent<Image>();
-        Button cardButton = card.AddComponent<Button>();
-        card.AddComponent<Animator>();
-        CardEquipButton cardEquip = card.AddComponent<CardEquipButton>();
+        GameObject card = SceneKit.UI("EquipButton", SceneKit.Prefabs, typeof(Button), typeof(Animator), typeof(CardEquipButton));
+        Button cardButton = card.GetComponent<Button>();
+        CardEquipButton cardEquip = card.GetComponent<CardEquipButton>();
         // Instantiate re-points listeners aimed at the prefab's own components to the clone's.
         cardButton.onClick.AddListener(cardEquip.Remove);
 
@@ -251,12 +236,12 @@ public static partial class GameScene
     {
         GameObject go = SceneKit.UI("NotificationGift", parent, typeof(Image), typeof(NotificationGift));
         NotificationGift gift = go.GetComponent<NotificationGift>();
-        UnityArmatureComponent caseArm = Armature("Case", go.transform);
+        UnityArmatureComponent caseArm = SceneKit.Armature("Case", go.transform);
         List<GameObject> cards = new List<GameObject>();
         for (int i = 1; i <= 2; i++)
         {
             Button c = SceneKit.Button("Card_" + i, go.transform);
-            Armature("Armature", c.transform);
+            SceneKit.Armature("Armature", c.transform);
             SceneKit.Text("Text", c.transform, "");
             cards.Add(c.gameObject);
         }
@@ -271,7 +256,7 @@ public static partial class GameScene
     /// <summary>MiniShopUI (child of RootUI): three potion packs, opened from ContinueUI.</summary>
     static void BuildMiniShop(RootUI rootUI, Transform root)
     {
-        MiniShopUI mini = Popup<MiniShopUI>("MiniShopUI", root);
+        MiniShopUI mini = SceneKit.Popup<MiniShopUI>("MiniShopUI", root);
         SceneKit.Text("Title", mini.transform, "Potions");
         GameObject slotsGo = SceneKit.UI("Slots", mini.transform);
         List<PurchaseSlot> slots = new List<PurchaseSlot>();
@@ -279,7 +264,7 @@ public static partial class GameScene
             slots.Add(PurchaseSlotObj("Slot_" + i, slotsGo.transform));
         Button close = SceneKit.Button("Close", mini.transform, mini.Closepopup);
         SceneKit.Set(mini, "slots", slots);
-        Buttons(mini, close);
+        SceneKit.Buttons(mini, close);
         SceneKit.Set(rootUI, "miniShopUI", mini);
     }
 }

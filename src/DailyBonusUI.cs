@@ -32,19 +32,15 @@ public class DailyBonusUI : PopupBase {
 	private void ShowPopup(int successivePlayedDays, Dictionary<string, int> rewards) {
 		this.rewards = rewards;
 
-		if (dayText != null) {
-			dayText.text = "Day " + successivePlayedDays;
-		}
-		if (rewardsText != null) {
-			string lines = string.Empty;
-			foreach (KeyValuePair<string, int> reward in rewards) {
-				if (lines.Length > 0) {
-					lines += "\n";
-				}
-				lines += reward.Value + " " + reward.Key;
+		dayText.text = "Day " + successivePlayedDays;
+		string lines = string.Empty;
+		foreach (KeyValuePair<string, int> reward in rewards) {
+			if (lines.Length > 0) {
+				lines += "\n";
 			}
-			rewardsText.text = lines;
+			lines += reward.Value + " " + reward.Key;
 		}
+		rewardsText.text = lines;
 		Show();
 	}
 

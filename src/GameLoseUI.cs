@@ -9,7 +9,7 @@ using UnityEngine.Analytics;
 public class GameLoseUI : PopupBase {
 
 	/// <summary>
-	/// Reference to gameInit script; taken from the losing MainChar when not set in the Inspector.
+	/// Reference to gameInit script.
 	/// </summary>
 	[SerializeField]
 	protected GameInit gameInit;
@@ -26,9 +26,6 @@ public class GameLoseUI : PopupBase {
 	/// </summary>
 	/// <param name="mainChar">Main char.</param>
 	protected virtual void ShowPopup(MainChar mainChar) {
-		if (gameInit == null && mainChar != null) {
-			gameInit = mainChar.gameInit;
-		}
 		Show();
 	}
 

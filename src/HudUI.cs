@@ -109,10 +109,7 @@ public class HudUI : MonoBehaviour
             fill = Mathf.Clamp((float)(health / maxHealth), 0f, 1f);
         }
         healthBar.fillAmount = fill;
-        if (healthText != null)
-        {
-            healthText.text = System.Math.Max(0, System.Math.Round(health)) + "/" + System.Math.Round(maxHealth);
-        }
+        healthText.text = System.Math.Max(0, System.Math.Round(health)) + "/" + System.Math.Round(maxHealth);
     }
 
     /// <summary>
@@ -186,10 +183,7 @@ public class HudUI : MonoBehaviour
 
     private void UpdateQuiverText()
     {
-        if (quiverText != null)
-        {
-            quiverText.text = currentQuiver != null ? QuiverCounter + "/" + MaxQuiver : string.Empty;
-        }
+        quiverText.text = currentQuiver != null ? QuiverCounter + "/" + MaxQuiver : string.Empty;
     }
 
     public int QuiverCounter

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// What the hero, the helpers, the weapons and the spawner see of an enemy.
 /// </summary>
@@ -10,20 +8,10 @@ public interface IEnemyCharacter
     void ShowEffect(bool show = false);
     void HitEnemy(Weapon weapon);
 
-    Collider2D CharCollider { get; }
-    int Id { get; }
-    float StopAt { get; }
     string Name { get; }
     double Health { get; }
     bool CanFly { get; }
-    float Speed { get; }
-    float Interval { get; }
     double Damage { get; }
-    bool isImmortal { get; }
-    int Signature { get; }
-    string Version { get; }
-    bool IsShooting { get; }
     int Coins { get; }
     int ElixierPoints { get; }
-    string Extra { get; }
 }

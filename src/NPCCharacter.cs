@@ -66,7 +66,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
     protected bool paused, cardFoundAnim;
 
     // dead: health ran out and Killed was raised; removed: RemoveObject ran.
-    private bool created, dead, removed, eventsAdded, listening;
+    private bool created, dead, removed;
 
     /// <summary>
     /// Static: every enemy hears every hit, and only the enemy named first reacts.
@@ -125,11 +125,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
         if (_armatureComponent != null)
         {
             animator = _armatureComponent.armature.animation;
-            if (!listening)
-            {
-                _armatureComponent.AddEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);
-                listening = true;
-            }
+            _armatureComponent.AddEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);
 
             // Helpers draw in their own band, above the enemies' 1000 + n.
             EnemyManager enemyManager = EnemyManager.Instance;
@@ -162,10 +158,6 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
 
     private void AddEvents()
     {
-        if (eventsAdded)
-        {
-            return;
-        }
         HudUI.GAME_PAUSED += OnGamePausedHandler;
         PauseUI.GAME_UN_PAUSED += OnGameUnPausedHandler;
         CardFoundHandler.GAME_PAUSED += CardFoundHandler_GAME_PAUSED;
@@ -173,7 +165,6 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
         EnemyCharacter.Enemykilled += OnEnemyCharacterKilledHandler;
         MainChar.Killed += OnMainCharacterKilledHandler;
         MainChar.RoundOver += OnRoundOverHandler;
-        eventsAdded = true;
     }
 
     protected virtual void RemoveEvents()
@@ -185,7 +176,6 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
         EnemyCharacter.Enemykilled -= OnEnemyCharacterKilledHandler;
         MainChar.Killed -= OnMainCharacterKilledHandler;
         MainChar.RoundOver -= OnRoundOverHandler;
-        eventsAdded = false;
     }
 
     /// <summary>
@@ -450,10 +440,9 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
     private void OnRoundOverHandler(MainChar mainChar)
     {
         canMove = false;
-        if (_armatureComponent != null && listening)
+        if (_armatureComponent != null)
         {
             _armatureComponent.RemoveEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);
-            listening = false;
         }
     }
 
@@ -470,17 +459,8 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
 
     private static bool IsAlive(IEnemyCharacter enemy)
     {
-        if (enemy == null)
-        {
-            return false;
-        }
-        UnityEngine.Object unityObject = enemy as UnityEngine.Object;
-        if ((object)unityObject == null)
-        {
-            return true;
-        }
         // A destroyed engine object compares equal to null.
-        return unityObject != null;
+        return (enemy as UnityEngine.Object) != null;
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// The bar of NPC cards in the game HUD. Its NPCCard children are named after the helpers. Show
@@ -21,15 +20,12 @@ public class NPCHudUI : MonoBehaviour
     private List<NPCCard> activatedCards = new List<NPCCard>();
 
     /// <summary>
-    /// Cards currently on the bar.
+    /// Cards currently on the bar; none while the bar is hidden.
     /// </summary>
     private List<NPCCard> shownCards = new List<NPCCard>();
 
-    private bool visible;
-
     private void Awake()
     {
-        CollectCards();
 
         // Subscribed once for the life of the bar, before any MainChar subscribes, so a replay
         // from the pause menu hides the bar before the new round shows it.
@@ -39,62 +35,14 @@ public class NPCHudUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Takes the NPCCard children when the list is not set, points them at this bar and wires
-    /// each card's button to its DispatchEvent.
-    /// </summary>
-    private void CollectCards()
-    {
-        if (cards == null)
-        {
-            cards = new List<NPCCard>();
-        }
-        if (cards.Count == 0)
-        {
-            foreach (Transform child in this.transform)
-            {
-                NPCCard card = child.GetComponent<NPCCard>();
-                if (card != null)
-                {
-                    cards.Add(card);
-                }
-            }
-        }
-        foreach (NPCCard card in cards)
-        {
-            if (card == null)
-            {
-                continue;
-            }
-            card.npcHud = this;
-            Button button = card.GetComponent<Button>();
-            if (button != null)
-            {
-                // Removed first, so the same wiring made elsewhere is not doubled.
-                button.onClick.RemoveListener(card.DispatchEvent);
-                button.onClick.AddListener(card.DispatchEvent);
-            }
-        }
-    }
-
-    /// <summary>
     /// Shows the bar with the card of each unlocked helper. A card that was not on the bar starts
     /// empty; a card already shown keeps its elixir.
     /// </summary>
     public void Show()
     {
-        if (!gameObject.activeSelf)
-        {
-            gameObject.SetActive(true);
-        }
-        visible = true;
-
         List<string> unlocked = NPCManager.Instance.UnlockedNpcList;
         foreach (NPCCard card in cards)
         {
-            if (card == null)
-            {
-                continue;
-            }
             bool wanted = unlocked.Contains(card.name);
             bool onBar = shownCards.Contains(card) && card.gameObject.activeSelf;
             if (!wanted)
@@ -136,10 +84,9 @@ public class NPCHudUI : MonoBehaviour
     /// </summary>
     public void Hide()
     {
-        visible = false;
         foreach (NPCCard card in cards)
         {
-            if (card != null && (shownCards.Contains(card) || card.gameObject.activeSelf))
+            if (shownCards.Contains(card) || card.gameObject.activeSelf)
             {
                 HideCard(card);
             }
@@ -159,39 +106,17 @@ public class NPCHudUI : MonoBehaviour
     }
 
     /// <summary>
-    /// NPCCard.Start deactivates its card the first time it runs, which can be right after Show
-    /// activated it; such a card is put back on the bar.
-    /// </summary>
-    private void Update()
-    {
-        if (!visible)
-        {
-            return;
-        }
-        foreach (NPCCard card in shownCards)
-        {
-            if (card != null && !card.gameObject.activeSelf)
-            {
-                card.gameObject.SetActive(true);
-            }
-        }
-    }
-
-    /// <summary>
     /// Each enemy killed fills the shown cards with its elixir points; NPCCard.Fill caps the fill.
     /// </summary>
     private void OnEnemyCharacterKilledHandler(IEnemyCharacter enemy, Weapon weapon, Vector3 position)
     {
-        if (!visible || enemy == null || enemy.ElixierPoints <= 0)
+        if (enemy.ElixierPoints <= 0)
         {
             return;
         }
         foreach (NPCCard card in shownCards)
         {
-            if (card != null && card.Activate)
-            {
-                card.Fill(enemy.ElixierPoints);
-            }
+            card.Fill(enemy.ElixierPoints);
         }
     }
 

@@ -1,7 +1,6 @@
 using BitStrap;
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -12,16 +11,13 @@ using UnityEngine;
 public class NPCManager : Singleton<NPCManager>
 {
     /// <summary>
-    /// Container of the spawned helpers; the child "npcs" is used, or made, when empty.
+    /// Container of the spawned helpers.
     /// </summary>
     [SerializeField]
     private Transform npcs;
 
     [SerializeField]
     private List<NPCCharacter> npcCharacterList;
-
-    [SerializeField]
-    private int currentLevelId;
 
     /// <summary>
     /// A spawned helper appears this far to the right of the hero, on this ground line (the middle
@@ -75,13 +71,11 @@ public class NPCManager : Singleton<NPCManager>
 
     /// <summary>
     /// Reads every Npc row onto the template of the same name and rebuilds AllNpcCharacters (in
-    /// row order) and UnlockedNpcList. Rows whose name matches no template are skipped.
+    /// row order) and UnlockedNpcList. Rows whose name matches no template are skipped. Every level
+    /// has the same helpers, so the level is not read.
     /// </summary>
-    public void ParseData(int levelId = 1)
+    public void ParseData(int levelId)
     {
-        this.currentLevelId = levelId;
-        CollectTemplates();
-
         SqliteDatabase sqlDB = new SqliteDatabase(GameData.DATABASE_NAME);
         DataTable dt = sqlDB.ExecuteQuery("select * from Npc");
 
@@ -89,30 +83,28 @@ public class NPCManager : Singleton<NPCManager>
         List<string> unlocked = new List<string>();
         foreach (DataRow row in dt.Rows)
         {
-            string name = AsString(row["name"]);
+            string name = row["name"].ToString();
             NPCCharacter npc = GetTemplate(name);
             if (npc == null)
             {
                 Debug.Log("NPCManager: no template for " + name);
                 continue;
             }
-            npc.Initialize(AsInt(row["id"]),
+            npc.Initialize(Convert.ToInt32(row["id"]),
                 name,
-                AsInt(row["level"]),
-                AsInt(row["buy_cost"]),
-                AsInt(row["cost"]),
-                AsDouble(row["health"]),
-                AsDouble(row["damage"]),
-                AsDouble(row["speed"]),
-                AsDouble(row["interval"]),
-                AsString(row["subTitle"]),
-                AsString(row["description"]));
-            if (!all.Contains(npc))
-            {
-                all.Add(npc);
-            }
-            // The shop writes 'True', the equipment panel lower-case 'true'.
-            if (AsString(row["unlocked"]).Trim().Equals("true", StringComparison.OrdinalIgnoreCase) && !unlocked.Contains(name))
+                Convert.ToInt32(row["level"]),
+                Convert.ToInt32(row["buy_cost"]),
+                Convert.ToInt32(row["cost"]),
+                Convert.ToDouble(row["health"]),
+                Convert.ToDouble(row["damage"]),
+                Convert.ToDouble(row["speed"]),
+                Convert.ToDouble(row["interval"]),
+                row["subTitle"].ToString(),
+                row["description"].ToString());
+            all.Add(npc);
+            // The data holds 'True'/'False'; UnlockNPC and the equipment panel write lower-case
+            // 'true'. Convert.ToBoolean takes either.
+            if (Convert.ToBoolean(row["unlocked"].ToString()))
             {
                 unlocked.Add(name);
             }
@@ -164,7 +156,7 @@ public class NPCManager : Singleton<NPCManager>
 
     public bool isUnlocked(string name)
     {
-        return name != null && UnlockedNpcList.Contains(name);
+        return UnlockedNpcList.Contains(name);
     }
 
     /// <summary>
@@ -178,10 +170,6 @@ public class NPCManager : Singleton<NPCManager>
 
     private NPCCharacter GetTemplate(string name)
     {
-        if (name == null || npcCharacterList == null)
-        {
-            return null;
-        }
         foreach (NPCCharacter npc in npcCharacterList)
         {
             if (npc != null && npc.name.Equals(name))
@@ -208,13 +196,8 @@ public class NPCManager : Singleton<NPCManager>
         Dictionary<string, object> parameters = new Dictionary<string, object>();
         parameters.Add("@id", npc.Id);
         database.ExecuteNonQuery("UPDATE Npc SET unlocked = 'true' where id = @id", parameters);
-        ParseData(currentLevelId);
-
-        CardFoundHandler cardFoundHandler = Singleton<CardFoundHandler>.Instance;
-        if (cardFoundHandler != null)
-        {
-            cardFoundHandler.ShowAnimation(name, fromShop);
-        }
+        ParseData(1);
+        Singleton<CardFoundHandler>.Instance.ShowAnimation(name, fromShop);
     }
 
     /// <summary>
@@ -230,7 +213,7 @@ public class NPCManager : Singleton<NPCManager>
         }
         NPCCharacter npc = Instantiate(template);
         npc.gameObject.name = template.name;
-        npc.transform.SetParent(GetContainer(), true);
+        npc.transform.SetParent(npcs, true);
         npc.transform.position = GetSpawnPosition();
         npc.Create();
     }
@@ -241,25 +224,10 @@ public class NPCManager : Singleton<NPCManager>
     /// </summary>
     public void RemoveAllNPC()
     {
-        foreach (Transform child in GetContainer())
+        foreach (Transform child in npcs)
         {
             Destroy(child.gameObject);
         }
-    }
-
-    private Transform GetContainer()
-    {
-        if (npcs == null)
-        {
-            npcs = this.transform.Find("npcs");
-        }
-        if (npcs == null)
-        {
-            GameObject container = new GameObject("npcs");
-            container.transform.SetParent(this.transform, false);
-            npcs = container.transform;
-        }
-        return npcs;
     }
 
     private Vector3 GetSpawnPosition()
@@ -272,36 +240,5 @@ public class NPCManager : Singleton<NPCManager>
             heroX = mainChar.transform.position.x;
         }
         return new Vector3(heroX + spawnOffsetX, spawnY, 0f);
-    }
-
-    private static string AsString(object value)
-    {
-        return value == null ? string.Empty : value.ToString();
-    }
-
-    private static int AsInt(object value)
-    {
-        if (value == null)
-        {
-            return 0;
-        }
-        if (value is string)
-        {
-            return (int)double.Parse((string)value, CultureInfo.InvariantCulture);
-        }
-        return Convert.ToInt32(value, CultureInfo.InvariantCulture);
-    }
-
-    private static double AsDouble(object value)
-    {
-        if (value == null)
-        {
-            return 0;
-        }
-        if (value is string)
-        {
-            return double.Parse((string)value, CultureInfo.InvariantCulture);
-        }
-        return Convert.ToDouble(value, CultureInfo.InvariantCulture);
     }
 }

@@ -3,9 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Pool of copies of the hit effect, made on demand under this object; a copy is free again once it
-/// is inactive. The effect returns itself through CallBackScript.Release (an animation event), and
-/// any copy still out after lifeTime seconds is returned here. Also holds the multikill prefab that
-/// MainChar instantiates.
+/// is inactive. The effect returns itself through CallBackScript.Release (an animation event). Also
+/// holds the multikill prefab that MainChar instantiates.
 /// </summary>
 public class TapObjectPool : MonoBehaviour
 {
@@ -16,13 +15,7 @@ public class TapObjectPool : MonoBehaviour
     [SerializeField]
     private GameObject pooledObject;
 
-    [SerializeField]
-    private float lifeTime = 0.5f;
-
     private List<GameObject> pool = new List<GameObject>();
-
-    // Time at which each copy of pool, by index, is returned.
-    private List<float> releaseTimes = new List<float>();
 
     public static TapObjectPool Instance
     {
@@ -46,14 +39,12 @@ public class TapObjectPool : MonoBehaviour
         {
             if (pool[i] != null && !pool[i].activeSelf)
             {
-                releaseTimes[i] = Time.time + lifeTime;
                 return pool[i];
             }
         }
 
         GameObject copy = Instantiate(pooledObject, transform);
         pool.Add(copy);
-        releaseTimes.Add(Time.time + lifeTime);
         return copy;
     }
 
@@ -62,17 +53,6 @@ public class TapObjectPool : MonoBehaviour
         if (pooled != null)
         {
             pooled.SetActive(false);
-        }
-    }
-
-    private void Update()
-    {
-        for (int i = 0; i < pool.Count; i++)
-        {
-            if (pool[i] != null && pool[i].activeSelf && Time.time >= releaseTimes[i])
-            {
-                DestroyPooledObject(pool[i]);
-            }
         }
     }
 }

@@ -68,10 +68,6 @@ public class TutorialHandler : MonoBehaviour
     /// </summary>
     public Tutorial GetUnfinishedTutorialById(int id)
     {
-        if (tutorials == null)
-        {
-            Initialize();
-        }
         Tutorial tutorial;
         if (tutorials.TryGetValue(id, out tutorial) && !tutorial.Finished)
         {
@@ -100,10 +96,7 @@ public class TutorialHandler : MonoBehaviour
         shownId = id;
         hint.transform.position = position;
         hint.SetActive(true);
-        if (descriptionText != null)
-        {
-            descriptionText.text = tutorial.Description;
-        }
+        descriptionText.text = tutorial.Description;
         if (item != null)
         {
             item.SetParent(hint.transform, true);
@@ -144,10 +137,6 @@ public class TutorialHandler : MonoBehaviour
         }
 
         tutorials[id] = new Tutorial(tutorial.Id, tutorial.Description, true);
-        if (database == null)
-        {
-            database = new SqliteDatabase(GameData.DATABASE_NAME);
-        }
         database.ExecuteNonQuery("UPDATE Tutorial SET finished = 'True' WHERE id = @id", new Dictionary<string, object> { { "@id", id } });
 
         Hide(id);
@@ -168,10 +157,7 @@ public class TutorialHandler : MonoBehaviour
             return;
         }
         shownId = 0;
-        if (hint != null)
-        {
-            hint.SetActive(false);
-        }
+        hint.SetActive(false);
         RemoveItem();
     }
 

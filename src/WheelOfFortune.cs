@@ -10,11 +10,7 @@ public class WheelOfFortune : PopupBase {
 	/// This method initializes all event handlers of this particular script.
 	/// </summary>
 	protected override void InitializeEvents() {
-		LevelSelectionUI.WheelOfFortuneDisplay += ShowPopup;
-	}
-
-	private void ShowPopup(string targetAction) {
-		Show(targetAction);
+		LevelSelectionUI.WheelOfFortuneDisplay += Show;
 	}
 
 	/// <summary>
@@ -30,6 +26,6 @@ public class WheelOfFortune : PopupBase {
 	/// </summary>
 	protected override void RemoveEvents() {
 		base.RemoveEvents();
-		LevelSelectionUI.WheelOfFortuneDisplay -= ShowPopup;
+		LevelSelectionUI.WheelOfFortuneDisplay -= Show;
 	}
 }

@@ -15,10 +15,9 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InExpo, OutExpo, InOutExpo, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce }
+    public enum Ease { Linear, InCubic, InExpo, InOutExpo, OutBounce }
 
-    public enum ScrambleMode { None, All, Uppercase, Lowercase, Numerals, Custom }
+    public enum ScrambleMode { None, Numerals }
 
     /// <summary>One running tween. begin() is called when the tween starts (after its delay), takes the
     /// start value and returns the setter for progress t in [0, 1].</summary>
@@ -27,7 +26,6 @@ namespace DG.Tweening
         internal object target;
         internal float duration, delay, elapsed;
         internal bool started, paused, killed;
-        internal Ease ease = Ease.Linear;
         internal TweenCallback onComplete;
         internal Func<Action<float>> begin;
         internal Action<float> apply;
@@ -43,7 +41,7 @@ namespace DG.Tweening
         internal void Finish()
         {
             if (killed) return;
-            if (target is UnityEngine.Object o && o == null) { killed = true; return; }
+            if (DOTween.Dead(target)) { killed = true; return; }
             Start();
             apply(1f);
             killed = true;
@@ -75,7 +73,7 @@ namespace DG.Tweening
             return Add(new Tweener { target = target, duration = duration, begin = begin });
         }
 
-        static bool Dead(object target)
+        internal static bool Dead(object target)
         {
             return target is UnityEngine.Object o && o == null;
         }
@@ -104,7 +102,7 @@ namespace DG.Tweening
                     if (run >= t.duration - 1e-4f) t.Finish();
                     else t.apply(run / t.duration);
                 }
-                catch (Exception e) { t.killed = true; Debug.LogException(e); }
+                catch (Exception e) { t.killed = true; Engine.LogException(e); }
             }
             tweens.RemoveAll(t => t.killed);
         }
@@ -128,7 +126,13 @@ namespace DG.Tweening
 
         public static int Kill(object targetOrId, bool complete = false)
         {
-            return Apply(targetOrId, true, t => { if (complete) t.Finish(); else t.killed = true; });
+            return Kill(targetOrId, complete, true);
+        }
+
+        // Stops the target's tweens, or with complete jumps them to their end first.
+        internal static int Kill(object target, bool complete, bool byGameObject)
+        {
+            return Apply(target, byGameObject, t => { if (complete) t.Finish(); else t.killed = true; });
         }
     }
 
@@ -262,7 +266,7 @@ namespace DG.Tweening
 
         public static int DOKill(this Component target, bool complete = false)
         {
-            return DOTween.Apply(target, false, t => { if (complete) t.Finish(); else t.killed = true; });
+            return DOTween.Kill(target, complete, false);
         }
 
         public static int DOPause(this Component target)
@@ -279,6 +283,6 @@ namespace DG.Tweening
         public static T Play<T>(this T t) where T : Tween { t.paused = false; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween { return t; }
     }
 }

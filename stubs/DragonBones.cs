@@ -11,21 +11,17 @@ namespace DragonBones
     public class AnimationState
     {
         public string name;
-        public int playTimes;
-        public int currentPlayTimes;
-        public float currentTime;
+        internal int playTimes;
+        internal int currentPlayTimes;
+        internal float currentTime;
     }
 
     public class EventObject
     {
         public const string START = "start";
         public const string LOOP_COMPLETE = "loopComplete";
-        public const string COMPLETE = "complete";
-        public const string FRAME_EVENT = "frameEvent";
 
-        public string type;
         public AnimationState animationState;
-        public UnityArmatureComponent armature;
     }
 
     public class Armature
@@ -38,13 +34,13 @@ namespace DragonBones
     /// <summary>Plays one state at a time; every cycle lasts 1 second.</summary>
     public class Animation
     {
-        public const float CycleSeconds = 1f;
+        const float CycleSeconds = 1f;
         readonly UnityArmatureComponent owner;
         internal Animation(UnityArmatureComponent owner) { this.owner = owner; }
 
         public float timeScale = 1f;
-        public bool isPlaying { get; private set; }
-        public AnimationState lastAnimationState { get; private set; }
+        bool isPlaying;
+        AnimationState lastAnimationState;
         public string lastAnimationName { get { return lastAnimationState == null ? null : lastAnimationState.name; } }
 
         /// <summary>Starts the named state (null replays the last one); playTimes 0 or -1 loops forever.</summary>
@@ -62,9 +58,10 @@ namespace DragonBones
             return state;
         }
 
+        /// <summary>The game calls it without a name: the state that plays stops.</summary>
         public void Stop(string animationName = null)
         {
-            if (animationName == null || animationName == lastAnimationName) isPlaying = false;
+            isPlaying = false;
         }
 
         internal void Advance(float dt)
@@ -80,7 +77,6 @@ namespace DragonBones
                 bool last = state.playTimes > 0 && state.currentPlayTimes >= state.playTimes;
                 if (last) { isPlaying = false; state.currentTime = CycleSeconds; }
                 owner.Dispatch(EventObject.LOOP_COMPLETE, state);
-                if (last && lastAnimationState == state) owner.Dispatch(EventObject.COMPLETE, state);
             }
         }
     }
@@ -130,7 +126,7 @@ namespace DragonBones
             Ensure();
             if (this == null || !gameObject.activeInHierarchy) return;
             if (!listeners.TryGetValue(type, out var list) || list.Count == 0) return;
-            EventObject e = new EventObject { type = type, animationState = state, armature = this };
+            EventObject e = new EventObject { animationState = state };
             foreach (ListenerDelegate<EventObject> l in list.ToArray()) l(type, e);
         }
 

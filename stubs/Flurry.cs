@@ -9,7 +9,6 @@ namespace FlurryAnalytics
     /// <summary>Result of LogEvent. Only Recorded is ever returned here.</summary>
     public enum EventRecordStatus
     {
-        Failed,
         Recorded
     }
 

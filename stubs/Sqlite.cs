@@ -15,18 +15,17 @@ public class SqliteDatabase
 {
     private readonly string connectionString;
 
+    private readonly string path;
+
     public SqliteDatabase(string dbName)
     {
-        Path = System.IO.Path.Combine(Application.persistentDataPath, dbName);
-        connectionString = new SqliteConnectionStringBuilder { DataSource = Path, Pooling = false }.ToString();
-        if (!File.Exists(Path))
+        path = Path.Combine(Application.persistentDataPath, dbName);
+        connectionString = new SqliteConnectionStringBuilder { DataSource = path, Pooling = false }.ToString();
+        if (!File.Exists(path))
         {
-            CreateFromScript(System.IO.Path.Combine(Application.streamingAssetsPath, dbName + ".sql"));
+            CreateFromScript(Path.Combine(Application.streamingAssetsPath, dbName + ".sql"));
         }
     }
-
-    /// <summary>The database file.</summary>
-    public string Path { get; private set; }
 
     private void CreateFromScript(string scriptPath)
     {
@@ -34,9 +33,9 @@ public class SqliteDatabase
         {
             throw new FileNotFoundException("Database script not found", scriptPath);
         }
-        Directory.CreateDirectory(System.IO.Path.GetDirectoryName(Path));
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
         // Built under a temporary name and moved in place, so a failed script leaves no half database.
-        string temporary = Path + ".new";
+        string temporary = path + ".new";
         File.Delete(temporary);
         string temporaryConnection = new SqliteConnectionStringBuilder { DataSource = temporary, Pooling = false }.ToString();
         using (SqliteConnection connection = new SqliteConnection(temporaryConnection))
@@ -48,25 +47,17 @@ public class SqliteDatabase
                 command.ExecuteNonQuery();
             }
         }
-        File.Move(temporary, Path, true);
+        File.Move(temporary, path, true);
     }
 
     /// <summary>Runs the statement and returns the rows it gives (none for an INSERT or UPDATE).</summary>
     public DataTable ExecuteQuery(string query)
     {
-        return ExecuteQuery(query, null);
-    }
-
-    /// <summary>
-    /// As ExecuteQuery(query), with values bound to named parameters (e.g. "@id" in the query, key "@id").
-    /// </summary>
-    public DataTable ExecuteQuery(string query, IDictionary<string, object> parameters)
-    {
         DataTable table = new DataTable();
         using (SqliteConnection connection = new SqliteConnection(connectionString))
         {
             connection.Open();
-            using (SqliteCommand command = CreateCommand(connection, query, parameters))
+            using (SqliteCommand command = CreateCommand(connection, query, null))
             using (SqliteDataReader reader = command.ExecuteReader())
             {
                 do

@@ -7,8 +7,6 @@ namespace UnityEngine.Advertisements
     /// <summary>How an ad ended.</summary>
     public enum ShowResult
     {
-        Failed,
-        Skipped,
         Finished
     }
 

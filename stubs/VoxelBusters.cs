@@ -78,7 +78,6 @@ namespace VoxelBusters.NativePlugins
 
     public enum eBillingTransactionVerificationState
     {
-        NOT_CHECKED,
         SUCCESS,
         FAILED
     }
@@ -86,22 +85,16 @@ namespace VoxelBusters.NativePlugins
     /// <summary>The outcome of one purchase.</summary>
     public class BillingTransaction
     {
-        public BillingTransaction(string productIdentifier, eBillingTransactionState transactionState,
-            eBillingTransactionVerificationState verificationState, string error)
+        public BillingTransaction(eBillingTransactionState transactionState,
+            eBillingTransactionVerificationState verificationState)
         {
-            ProductIdentifier = productIdentifier;
             TransactionState = transactionState;
             VerificationState = verificationState;
-            Error = error;
         }
-
-        public string ProductIdentifier { get; private set; }
 
         public eBillingTransactionState TransactionState { get; private set; }
 
         public eBillingTransactionVerificationState VerificationState { get; private set; }
-
-        public string Error { get; private set; }
     }
 
     /// <summary>A store that takes no money: every purchase fails, unless a test paid for the next one.</summary>
@@ -151,14 +144,11 @@ namespace VoxelBusters.NativePlugins
             if (_product != null && payNextPurchase)
             {
                 payNextPurchase = false;
-                transaction = new BillingTransaction(_product.ProductIdentifier, eBillingTransactionState.PURCHASED,
-                    eBillingTransactionVerificationState.SUCCESS, null);
+                transaction = new BillingTransaction(eBillingTransactionState.PURCHASED, eBillingTransactionVerificationState.SUCCESS);
             }
             else
             {
-                transaction = new BillingTransaction(_product == null ? null : _product.ProductIdentifier,
-                    eBillingTransactionState.FAILED, eBillingTransactionVerificationState.FAILED,
-                    _product == null ? "unknown product" : "no store here");
+                transaction = new BillingTransaction(eBillingTransactionState.FAILED, eBillingTransactionVerificationState.FAILED);
             }
             Debug.Log("[Billing] BuyProduct " + (_product == null ? "null" : _product.ProductIdentifier) + ": " +
                 transaction.TransactionState + "/" + transaction.VerificationState);

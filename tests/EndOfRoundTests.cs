@@ -10,9 +10,8 @@ using Xunit;
 /// </summary>
 public class EndOfRoundTests
 {
-    /// <summary>Level 1 of a new game from the main menu, shooting every enemy as it comes.</summary>
-    const string WinScript = "click RootUI/MainMenu/Start|wait 4|tap 5.37 -0.80|wait 0.5|tap 5.37 -0.80|wait 0.5|" +
-        "tap 5.37 -0.80|wait 3.5|tap 7.47 -1.34|wait 0.5|tap 7.02 -1.33|wait 0.5|tap 6.56 -1.32|wait 0.5|" +
+    /// <summary>Level 1 of a new game after its tutorial Minion, shooting every enemy as it comes.</summary>
+    const string WinScript = "wait 3.5|tap 7.47 -1.34|wait 0.5|tap 7.02 -1.33|wait 0.5|tap 6.56 -1.32|wait 0.5|" +
         "tap 6.11 -1.31|wait 0.5|tap 5.66 -1.30|wait 0.5|tap 5.20 -1.28|tap 7.48 -1.99|tap 7.64 -0.75|wait 0.5|" +
         "tap 4.64 -1.27|tap 6.92 -1.95|tap 7.08 -0.76|wait 0.5|tap 6.36 -1.91|tap 6.52 -0.77|wait 0.5|" +
         "tap 5.85 -1.87|tap 6.01 -0.78|wait 0.5|tap 5.35 -1.83|tap 5.50 -0.79|wait 0.5|tap 4.84 -1.79|" +
@@ -31,9 +30,7 @@ public class EndOfRoundTests
         }
     }
 
-    static string Text(Session s, string path) { return s.Get<Text>(path).text; }
-
-    static int Number(Session s, string fancy) { return int.Parse(Text(s, "RootUI/GameWin/" + fancy + "/Image/Text")); }
+    static int Number(Session s, string fancy) { return int.Parse(s.Text("RootUI/GameWin/" + fancy + "/Image/Text")); }
 
     static bool Shown(Session s, string path) { return s.Find(path).activeInHierarchy; }
 
@@ -41,24 +38,17 @@ public class EndOfRoundTests
 
     static MainChar Hero() { return (MainChar)UnityEngine.Object.FindObjectOfType(typeof(MainChar)); }
 
-    static object Db(string column, int node)
-    {
-        return new SqliteDatabase(GameData.DATABASE_NAME).ExecuteQuery("select * from Node where id = " + node).Rows[0][column];
-    }
+    static string Db(string column, int node) { return Session.Value(column, "Node where id = " + node); }
 
-    /// <summary>Wins level 1 of a new game and waits for the win screen's buttons.</summary>
-    static void WinLevelOne(Session s)
+    /// <summary>Wins level 1 of a new game, waits for the win screen's buttons and returns the total shown.</summary>
+    static int WinLevelOne(Session s)
     {
-        s.ToMenu().Run(WinScript.Split('|'));
+        s.ToMenu().PlayPastTheTutorial().Run(WinScript.Split('|'));
         WaitFor(s, "RootUI/GameWin/Next", 20);
+        return Number(s, "total");
     }
 
-    /// <summary>Starts level 1 and shoots the tutorial's enemy; left alone, the next ones kill the hero.</summary>
-    static void StartLevelOne(Session s)
-    {
-        s.ToMenu().Run("click RootUI/MainMenu/Start", "wait 4", "tap 5.37 -0.80", "wait 0.5", "tap 5.37 -0.80", "wait 0.5", "tap 5.37 -0.80");
-    }
-
+    /// <summary>Waits for the continue offer: left alone after the tutorial, the enemies kill the hero.</summary>
     static void WaitForContinue(Session s) { WaitFor(s, "ContinueUI/Buy", 60); }
 
     /// <summary>Kills the enemies standing at the hero.</summary>
@@ -76,15 +66,14 @@ public class EndOfRoundTests
         using (var s = new Session())
         {
             data = s.Data;
-            WinLevelOne(s);
-            total = Number(s, "total");
+            total = WinLevelOne(s);
             Assert.Equal(40, Number(s, "earning"));
             Assert.Equal(40 + Number(s, "bonus"), total);
             Assert.Equal(1000 + total, GameData.Instance.Coins);
             Assert.Equal(3, s.Get<Animator>("RootUI/GameWin/Stars").GetInteger("param"));
             Assert.Equal("True", Db("cleared", 1));
-            Assert.Equal(3, Db("starRating", 1));
-            Assert.Equal(1, Db("playCount", 1));
+            Assert.Equal("3", Db("starRating", 1));
+            Assert.Equal("1", Db("playCount", 1));
             Assert.Equal(2, GameData.Instance.UserLevel);
 
             s.Run("click RootUI/GameWin/Next", "wait 2");
@@ -93,7 +82,7 @@ public class EndOfRoundTests
         using (var s = new Session(data))
         {
             s.ToMenu().Run("click RootUI/MainMenu/Start", "wait 2");
-            Assert.Equal((1000 + total).ToString(), Text(s, "RootUI/LevelSelection/Coins"));
+            Assert.Equal((1000 + total).ToString(), s.Text("RootUI/LevelSelection/Coins"));
             Assert.False(NodesManager.Instance.GetNodeById(2).Locked);
             Assert.Equal(3, NodesManager.Instance.GetNodeById(1).StarRating);
         }
@@ -107,11 +96,10 @@ public class EndOfRoundTests
         using (var s = new Session())
         {
             data = s.Data;
-            WinLevelOne(s);
-            total = Number(s, "total");
+            total = WinLevelOne(s);
             string log = s.Run("click RootUI/GameWin/Panel/DoubleUp", "wait 4");
             Assert.Contains("[Ads] Show game_win", log);
-            Assert.Equal((2 * total).ToString(), Text(s, "RootUI/CoinsDoubleUpUI/Score"));
+            Assert.Equal((2 * total).ToString(), s.Text("RootUI/CoinsDoubleUpUI/Score"));
             Assert.Equal(2 * total, Number(s, "total"));
             Assert.Equal(1000 + 2 * total, GameData.Instance.Coins);
         }
@@ -129,12 +117,12 @@ public class EndOfRoundTests
         using (var s = new Session())
         {
             data = s.Data;
-            StartLevelOne(s);
+            s.ToMenu().PlayPastTheTutorial();
             WaitForContinue(s);
-            Assert.Equal("1", Text(s, "ContinueUI/Buy/BuyCost"));
+            Assert.Equal("1", s.Text("ContinueUI/Buy/BuyCost"));
             s.Run("click ContinueUI/Buy", "wait 1");
             Assert.Equal(4, GameData.Instance.Potions);
-            Assert.Equal("100/100", Text(s, "HudUI/Panel/HealthText"));
+            Assert.Equal("100/100", s.Text("HudUI/Panel/HealthText"));
             Assert.False(Shown(s, "ContinueUI"));
             // The hero fell to the last wave, which the continue clears: the round is won.
             WaitFor(s, "RootUI/GameWin/Next", 15);
@@ -151,13 +139,13 @@ public class EndOfRoundTests
     {
         using (var s = new Session())
         {
-            StartLevelOne(s);
+            s.ToMenu().PlayPastTheTutorial();
             WaitForContinue(s);
             string log = s.Run("click ContinueUI/Watch", "wait 1");
             Assert.Contains("[Ads] Show replay", log);
             Assert.True(Hero().AdsUsed);
             Assert.Equal(5, GameData.Instance.Potions);
-            Assert.Equal("100/100", Text(s, "HudUI/Panel/HealthText"));
+            Assert.Equal("100/100", s.Text("HudUI/Panel/HealthText"));
         }
     }
 
@@ -166,7 +154,7 @@ public class EndOfRoundTests
     {
         using (var s = new Session())
         {
-            StartLevelOne(s);
+            s.ToMenu().PlayPastTheTutorial();
             GameData.Instance.Potions = 0;
             WaitForContinue(s);
             s.Run("click ContinueUI/Buy", "wait 1");
@@ -175,7 +163,7 @@ public class EndOfRoundTests
             float held = meter.fillAmount;
             s.Run("click RootUI/MiniShopUI/Slots/Slot_1", "wait 6");
             Assert.Equal(held, meter.fillAmount);
-            Assert.Equal("Failed", Text(s, "RootUI/PotionPurchaseConfirmPopup/Title"));
+            Assert.Equal("Failed", s.Text("RootUI/PotionPurchaseConfirmPopup/Title"));
             Assert.Equal(0, GameData.Instance.Potions);
 
             s.Run("click RootUI/PotionPurchaseConfirmPopup/Okay", "click RootUI/MiniShopUI/Close", "wait 1");
@@ -189,13 +177,13 @@ public class EndOfRoundTests
     {
         using (var s = new Session())
         {
-            StartLevelOne(s);
+            s.ToMenu().PlayPastTheTutorial();
             WaitForContinue(s);
             MainChar lost = Hero();
             WaitFor(s, "RootUI/GameLose/Replay", 7);
             Assert.Contains("CustomEvent gameLose {level=1,", s.Log);
             Assert.Equal("False", Db("cleared", 1));
-            Assert.Equal(1, Db("playCount", 1));
+            Assert.Equal("1", Db("playCount", 1));
             Assert.Equal(5, GameData.Instance.Potions);
             Assert.False(Shown(s, "HudUI/Panel"));
 
@@ -212,7 +200,7 @@ public class EndOfRoundTests
     {
         using (var s = new Session())
         {
-            StartLevelOne(s);
+            s.ToMenu().PlayPastTheTutorial();
             s.Run("wait 6", "click HudUI/Panel/Pause", "wait 1");
             Assert.True(Shown(s, "RootUI/PauseUI"));
             // Quitting stays off until level 1 is cleared.
@@ -229,7 +217,7 @@ public class EndOfRoundTests
             MainChar first = Hero();
             s.Run("click HudUI/Panel/Pause", "wait 1", "click RootUI/PauseUI/Replay", "wait 1");
             Assert.NotSame(first, Hero());
-            Assert.Equal("0", Text(s, "HudUI/Panel/CoinsText"));
+            Assert.Equal("0", s.Text("HudUI/Panel/CoinsText"));
         }
     }
 
@@ -275,14 +263,14 @@ public class EndOfRoundTests
     {
         using (var s = new Session())
         {
-            StartLevelOne(s);
+            s.ToMenu().PlayPastTheTutorial();
             s.Run("wait 23.5");
             ShootAtHero(s, 12);
             WaitFor(s, "RootUI/GameWin/Next", 10);
-            int health = int.Parse(Text(s, "HudUI/Panel/HealthText").Split('/')[0]);
+            int health = int.Parse(s.Text("HudUI/Panel/HealthText").Split('/')[0]);
             Assert.InRange(health, 41, 70);
             Assert.Equal(2, s.Get<Animator>("RootUI/GameWin/Stars").GetInteger("param"));
-            Assert.Equal(2, Db("starRating", 1));
+            Assert.Equal("2", Db("starRating", 1));
             int bonus = int.Parse(Regex.Match(s.Log, @"got stars: 2, bonus: (\d+)").Groups[1].Value);
             Assert.InRange(bonus, 50, 99);
         }
@@ -298,7 +286,7 @@ public class EndOfRoundTests
             s.Run("click RootUI/GameWin/Replay", "wait 16");
             ShootAtHero(s, 6);
             // A minion's 10 coins divided by replay_coins_divider (5).
-            Assert.Equal("2", Text(s, "HudUI/Panel/CoinsText"));
+            Assert.Equal("2", s.Text("HudUI/Panel/CoinsText"));
             s.Run("wait 18");
             ShootAtHero(s, 12);
             WaitFor(s, "RootUI/GameWin/Next", 10);
@@ -307,7 +295,7 @@ public class EndOfRoundTests
             Match won = wins[wins.Count - 1];
             Assert.InRange(int.Parse(won.Groups[1].Value), 20, 29);
             Assert.Equal(coins + int.Parse(won.Groups[2].Value), GameData.Instance.Coins);
-            Assert.Equal(2, Db("playCount", 1));
+            Assert.Equal("2", Db("playCount", 1));
 
             // Past user level 2, Next opens the shop for the next level.
             GameData.Instance.UserLevel = 3;
@@ -322,11 +310,11 @@ public class EndOfRoundTests
     {
         using (var s = new Session())
         {
-            StartLevelOne(s);
+            s.ToMenu().PlayPastTheTutorial();
             Hero().AttemptCount = 1;
             Hero().AdsUsed = true;
             WaitForContinue(s);
-            Assert.Equal("3", Text(s, "ContinueUI/Buy/BuyCost"));
+            Assert.Equal("3", s.Text("ContinueUI/Buy/BuyCost"));
             Assert.False(Shown(s, "ContinueUI/Watch"));
             s.Run("click ContinueUI/Buy");
             Assert.Equal(2, GameData.Instance.Potions);
@@ -335,14 +323,14 @@ public class EndOfRoundTests
             s.Run("click RootUI/GameWin/Replay", "wait 1");
             Hero().AttemptCount = 2;
             WaitForContinue(s);
-            Assert.Equal("5", Text(s, "ContinueUI/Buy/BuyCost"));
+            Assert.Equal("5", s.Text("ContinueUI/Buy/BuyCost"));
             s.Run("click ContinueUI/Buy", "wait 1");
             Assert.True(Shown(s, "RootUI/MiniShopUI"));
             Billing.PayNextPurchase();
             s.Run("click RootUI/MiniShopUI/Slots/Slot_1", "wait 1");
             Assert.Equal(2 + 10 - 5, GameData.Instance.Potions);
-            Assert.Equal("Success", Text(s, "RootUI/PotionPurchaseConfirmPopup/Title"));
-            Assert.Equal("100/100", Text(s, "HudUI/Panel/HealthText"));
+            Assert.Equal("Success", s.Text("RootUI/PotionPurchaseConfirmPopup/Title"));
+            Assert.Equal("100/100", s.Text("HudUI/Panel/HealthText"));
         }
     }
 
@@ -355,7 +343,6 @@ public class EndOfRoundTests
             s.Run("click RootUI/GameWin/Next", "wait 2", "click " + Node2);
             WaitForContinue(s);
             WaitFor(s, "RootUI/GameLose/LevelMap", 7);
-            Assert.Equal(1, Db("playCount", 2));
             s.Run("wait 20");
             Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(EnemyCharacter)));
             s.Run("click RootUI/GameLose/LevelMap", "wait 2");

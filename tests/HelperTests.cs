@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using BitStrap;
@@ -53,15 +52,11 @@ public class HelperTests
         }
     }
 
-    static void Sql(string query) { new SqliteDatabase(GameData.DATABASE_NAME).ExecuteNonQuery(query); }
-
     static NPCCharacter Helper(string name)
     {
         GameObject go = Host.AllObjects.FirstOrDefault(o => o.name == name && o.tag == "NPC" && o.activeInHierarchy);
         return go == null ? null : go.GetComponent<NPCCharacter>();
     }
-
-    static string F(float v) { return v.ToString("F2", CultureInfo.InvariantCulture); }
 
     /// <summary>
     /// Every half second taps a give-away bubble, or else the front enemy, until the condition holds.
@@ -74,7 +69,7 @@ public class HelperTests
                 ?? Host.AllObjects.Where(o => o.activeInHierarchy && o.tag == "enemy" && o.transform.parent != null
                     && o.transform.parent.name == "enemies" && o.transform.position.x < 8).OrderBy(o => o.transform.position.x).FirstOrDefault();
             if (e != null)
-                s.Run("tap " + F(e.transform.position.x) + " " + F(e.transform.position.y));
+                s.Run(Session.Tap(e.transform.position));
             s.Run("wait 0.5");
         }
         return until();
@@ -84,6 +79,15 @@ public class HelperTests
     {
         int goal = ev.Count("enemy killed") + kills;
         Assert.True(Play(s, () => ev.Count("enemy killed") >= goal), "enemies killed: " + ev.Count("enemy killed"));
+    }
+
+    /// <summary>Starts level 1 with the helpers the statement unlocks, shoots one enemy and summons the Beaver.</summary>
+    static void SummonBeaver(Session s, Events ev, string unlock)
+    {
+        s.Sql(unlock);
+        s.Run("click RootUI/MainMenu/Start", "wait 4");
+        Shoot(s, ev, 1);
+        s.Run("click HudUI/NPCHudUI/Beaver", "wait 1");
     }
 
     static bool WaitFor(Session s, Func<bool> done, float seconds)
@@ -129,21 +133,14 @@ public class HelperTests
     [Fact]
     public void GiveAwayOfLevel3UnlocksTheBeaverWhoseCardThenCharges()
     {
-        string data;
-        using (var s = new Session().ToMenu())
-        {
-            Sql("UPDATE Node SET locked = 'False'");
-            Sql("UPDATE Node SET cleared = 'True', playCount = 1 WHERE id < 3");
-            data = s.Data;
-        }
+        string data = Session.Prepared(s => s.Sql("UPDATE Node SET locked = 'False'", "UPDATE Node SET cleared = 'True', playCount = 1 WHERE id < 3"));
         using (var s = new Session(data).ToMenu())
         using (var ev = new Events())
         {
             s.Run("click RootUI/MainMenu/Start", "wait 2", "click RootUI/LevelSelection/Scroll View/Viewport/Content/World/Node_3/Text", "wait 4");
             Assert.False(s.Find("HudUI/NPCHudUI/Beaver").activeInHierarchy);
             Assert.True(Play(s, () => NPCManager.Instance.isUnlocked("Beaver")));
-            Assert.Equal("true", new SqliteDatabase(GameData.DATABASE_NAME)
-                .ExecuteQuery("select unlocked from Npc where name = 'Beaver'").Rows[0]["unlocked"].ToString());
+            Assert.Equal("true", Session.Value("unlocked", "Npc where name = 'Beaver'"));
             Button card = s.Get<Button>("HudUI/NPCHudUI/Beaver");
             Assert.True(card.gameObject.activeInHierarchy);
             Assert.False(card.interactable);
@@ -163,9 +160,8 @@ public class HelperTests
         using (var s = new Session().ToMenu())
         using (var ev = new Events())
         {
-            Sql("UPDATE Npc SET unlocked = 'True', cost = 1, health = 12");
             // The Pig's shots do no harm here, so the minions reach it.
-            Sql("UPDATE Weapons SET damage_level_0 = 0 WHERE name = 'M29'");
+            s.Sql("UPDATE Npc SET unlocked = 'True', cost = 1, health = 12", "UPDATE Weapons SET damage_level_0 = 0 WHERE name = 'M29'");
             s.Run("click RootUI/MainMenu/Start", "wait 4");
             Shoot(s, ev, 1);
             s.Run("click HudUI/NPCHudUI/" + name);
@@ -191,10 +187,7 @@ public class HelperTests
         using (var s = new Session().ToMenu())
         using (var ev = new Events())
         {
-            Sql("UPDATE Npc SET unlocked = 'True', cost = 1 WHERE name = 'Beaver'");
-            s.Run("click RootUI/MainMenu/Start", "wait 4");
-            Shoot(s, ev, 1);
-            s.Run("click HudUI/NPCHudUI/Beaver", "wait 1");
+            SummonBeaver(s, ev, "UPDATE Npc SET unlocked = 'True', cost = 1 WHERE name = 'Beaver'");
             Transform beaver = Helper("Beaver").transform;
 
             float x = beaver.position.x;
@@ -220,10 +213,7 @@ public class HelperTests
         using (var s = new Session().ToMenu())
         using (var ev = new Events())
         {
-            Sql("UPDATE Npc SET unlocked = 'True', cost = 1 WHERE name <> 'Pig'");
-            s.Run("click RootUI/MainMenu/Start", "wait 4");
-            Shoot(s, ev, 1);
-            s.Run("click HudUI/NPCHudUI/Beaver", "wait 1");
+            SummonBeaver(s, ev, "UPDATE Npc SET unlocked = 'True', cost = 1 WHERE name <> 'Pig'");
             Assert.NotNull(Helper("Beaver"));
 
             s.Run("click HudUI/Panel/Pause", "wait 1", "click RootUI/PauseUI/Replay", "wait 3");
@@ -262,7 +252,7 @@ public class HelperTests
             Assert.False(m.isUnlocked(null));
 
             // The equipment panel writes lower-case 'true'.
-            Sql("UPDATE Npc SET unlocked = 'true' WHERE name = 'Pig'");
+            s.Sql("UPDATE Npc SET unlocked = 'true' WHERE name = 'Pig'");
             m.ParseData(1);
             Assert.Equal(new[] { "Pig" }, m.UnlockedNpcList);
             Assert.True(m.Available);
@@ -271,8 +261,7 @@ public class HelperTests
             Assert.False(Singleton<CardFoundHandler>.Instance.AnimationRunning);
             m.UnlockNPC("Dragon");
             Assert.Equal(new[] { "Pig", "Chicken" }, m.UnlockedNpcList);
-            Assert.Equal("true", new SqliteDatabase(GameData.DATABASE_NAME)
-                .ExecuteQuery("select unlocked from Npc where name = 'Chicken'").Rows[0]["unlocked"].ToString());
+            Assert.Equal("true", Session.Value("unlocked", "Npc where name = 'Chicken'"));
 
             beaver.Level = 2;
 

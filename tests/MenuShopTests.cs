@@ -19,18 +19,17 @@ public class MenuShopTests
     const string Info = Shop + "/ShopInfoPanel";
 
     /// <summary>A data folder where levels 1..cleared were won (stars 3, 2), with that many coins.</summary>
-    static string Prepared(int cleared, int coins, int shopTutorial = -1)
+    static string Prepared(int cleared, int coins, int shopTutorial = -1, params string[] statements)
     {
-        using (var s = new Session())
+        return Session.Prepared(s =>
         {
-            s.ToMenu();
             for (int id = 1; id <= cleared; id++)
                 NodesManager.Instance.UpdateNode(id, true, 4 - id);
             GameData.Instance.Coins = coins;
             if (shopTutorial >= 0)
                 PlayerPrefs.SetInt("ShopTutorial", shopTutorial);
-            return s.Data;
-        }
+            s.Sql(statements);
+        });
     }
 
     static Session MapSession(string data)
@@ -55,14 +54,6 @@ public class MenuShopTests
         if (equip)
             s.Run("click " + Slots + "/" + item + "/Equip", "wait 1");
     }
-
-    static string Db(string column, string from)
-    {
-        object value = new SqliteDatabase(GameData.DATABASE_NAME).ExecuteQuery("select " + column + " as v from " + from).Rows[0]["v"];
-        return value == null ? null : value.ToString();
-    }
-
-    static string Text(Session s, string path) { return s.Get<Text>(path).text; }
 
     static string State(Session s, string path) { return s.Get<Animator>(path).currentState; }
 
@@ -89,7 +80,7 @@ public class MenuShopTests
             s.ToMenu().Run("click RootUI/MainMenu/Music", "click RootUI/MainMenu/Sfx");
             Assert.True(s.Get<AudioSource>("SoundManager").mute);
             Assert.True(s.Get<AudioSource>("SFXManager").mute);
-            Assert.Equal("False/False", Db("music || '/' || sfx", "GameSettings"));
+            Assert.Equal("False/False", Session.Value("music || '/' || sfx", "GameSettings"));
         }
         using (var s = new Session(data))
         {
@@ -99,7 +90,7 @@ public class MenuShopTests
             Assert.True(s.Get<AudioSource>("SoundManager").mute);
             s.Run("click RootUI/MainMenu/Sfx");
             Assert.False(s.Get<AudioSource>("SFXManager").mute);
-            Assert.Equal("True", Db("sfx", "GameSettings"));
+            Assert.Equal("True", Session.Value("sfx", "GameSettings"));
         }
     }
 
@@ -131,8 +122,8 @@ public class MenuShopTests
             Assert.Equal("none", State(s, World + "/Node_2/start_rating"));
             Assert.Equal("Crate", State(s, World + "/Node_2/icon_1"));
             Assert.Equal("Locked", Armature(s, "Node_3"));
-            Assert.Equal("1234", Text(s, Map + "/Coins"));
-            Assert.Equal("5", Text(s, Map + "/Potions"));
+            Assert.Equal("1234", s.Text(Map + "/Coins"));
+            Assert.Equal("5", s.Text(Map + "/Potions"));
 
             // Next and previous scroll the map by three nodes.
             RectTransform content = s.Get<RectTransform>(Map + "/Scroll View/Viewport/Content");
@@ -163,30 +154,30 @@ public class MenuShopTests
         {
             // The map is scrolled before the shop opens; its map button comes back to it so.
             s.Run("click " + Map + "/Next", "wait 1", "click " + Map + "/Shop", "wait 1");
-            Assert.Equal("Primary Weapons", Text(s, Shop + "/Title"));
+            Assert.Equal("Primary Weapons", s.Text(Shop + "/Title"));
             Assert.Equal(new List<string> { "Shotgun", "Mp5", "M29", "Handgun" }, Children(s, Slots));
 
             s.Run("click " + Shop + "/Secondary", "wait 1", "click " + Slots + "/Kamikaze Bee", "wait 1.5");
-            Assert.Equal("Unlock", Text(s, Info + "/Buy/Title"));
-            Assert.Equal("1000", Text(s, Info + "/Buy/Cost"));
+            Assert.Equal("Unlock", s.Text(Info + "/Buy/Title"));
+            Assert.Equal("1000", s.Text(Info + "/Buy/Cost"));
             Buy(s, "Kamikaze Bee");
             Assert.True(s.Find(Slots + "/Kamikaze Bee/Equip").activeInHierarchy);
 
             Buy(s, "Moltov");
             s.Run("click " + Info + "/Upgrade", "wait 1");
-            Assert.Equal("6", Text(s, Info + "/Quantity"));
-            Assert.Equal("Level: 2", Text(s, Info + "/LevelBase/Level"));
+            Assert.Equal("6", s.Text(Info + "/Quantity"));
+            Assert.Equal("Level: 2", s.Text(Info + "/LevelBase/Level"));
 
             s.Run("click " + Shop + "/NPC", "wait 1");
             Buy(s, "Beaver");
             s.Run("click " + Info + "/Upgrade", "wait 1");
-            Assert.Equal("Level: 2", Text(s, Info + "/LevelBase/Level"));
+            Assert.Equal("Level: 2", s.Text(Info + "/LevelBase/Level"));
 
             s.Run("click " + Shop + "/Primary", "wait 1", "click " + Slots + "/Shotgun", "wait 1.5");
-            Assert.Equal("Bigger Clip", Text(s, Info + "/Buy/Title"));
+            Assert.Equal("Bigger Clip", s.Text(Info + "/Buy/Title"));
             Buy(s, "Shotgun");
-            Assert.Equal("7", Text(s, Info + "/Quantity"));
-            Assert.Equal("900", Text(s, Shop + "/Coins"));
+            Assert.Equal("7", s.Text(Info + "/Quantity"));
+            Assert.Equal("900", s.Text(Shop + "/Coins"));
 
             s.Run("click " + Shop + "/Map", "wait 1");
             Assert.True(s.Find(Map).activeInHierarchy);
@@ -194,13 +185,13 @@ public class MenuShopTests
         }
         using (var s = ShopSession(data))
         {
-            Assert.Equal("900", Text(s, Shop + "/Coins"));
-            Assert.Equal("1", Db("count(*)", "Unlocked_Weapon where name = 'Kamikaze Bee'"));
-            Assert.Equal("6/1", Db("counts || '/' || currentLevel", "Weapons where name = 'Moltov'"));
-            Assert.Equal("true/1", Db("unlocked || '/' || level", "Npc where name = 'Beaver'"));
+            Assert.Equal("900", s.Text(Shop + "/Coins"));
+            Assert.Equal("1", Session.Value("count(*)", "Unlocked_Weapon where name = 'Kamikaze Bee'"));
+            Assert.Equal("6/1", Session.Value("counts || '/' || currentLevel", "Weapons where name = 'Moltov'"));
+            Assert.Equal("true/1", Session.Value("unlocked || '/' || level", "Npc where name = 'Beaver'"));
             s.Run("click " + Slots + "/Shotgun", "wait 1.5");
-            Assert.Equal("7", Text(s, Info + "/Quantity"));
-            Assert.Equal("1000", Text(s, Info + "/Buy/Cost"));
+            Assert.Equal("7", s.Text(Info + "/Quantity"));
+            Assert.Equal("1000", s.Text(Info + "/Buy/Cost"));
         }
     }
 
@@ -212,11 +203,11 @@ public class MenuShopTests
             Buy(s, "Mp5");
             Assert.True(s.Find(Shop + "/NotEnoughCoinsPopup").activeInHierarchy);
             Assert.Equal(1999, GameData.Instance.Coins);
-            Assert.Equal("0", Db("count(*)", "Unlocked_Weapon where name = 'Mp5'"));
+            Assert.Equal("0", Session.Value("count(*)", "Unlocked_Weapon where name = 'Mp5'"));
 
             s.Run("click " + Shop + "/NotEnoughCoinsPopup/Buy", "wait 1");
             Assert.False(s.Find(Shop + "/NotEnoughCoinsPopup").activeInHierarchy);
-            Assert.Equal("Extras", Text(s, Shop + "/Title"));
+            Assert.Equal("Extras", s.Text(Shop + "/Title"));
         }
     }
 
@@ -229,10 +220,10 @@ public class MenuShopTests
             Assert.Equal(0, PlayerPrefs.GetInt("ShopTutorial", -1));
             Assert.True(s.Find(Shop + "/ShopTutorial").activeInHierarchy);
             Assert.False(s.Find(Shop + "/Map").activeSelf);
-            Assert.Equal("300", Text(s, Shop + "/ShopTutorial/Step1/Upgrade/Cost"));
+            Assert.Equal("300", s.Text(Shop + "/ShopTutorial/Step1/Upgrade/Cost"));
             s.Run("click " + Shop + "/ShopTutorial/Step1/Upgrade", "wait 1");
             Assert.False(s.Find(Shop + "/ShopTutorial").activeSelf);
-            Assert.Equal("1", Db("currentLevel", "Weapons where name = 'Shotgun'"));
+            Assert.Equal("1", Session.Value("currentLevel", "Weapons where name = 'Shotgun'"));
             Assert.Equal(700, GameData.Instance.Coins);
             s.Run("click " + Shop + "/Map", "wait 1");
             Assert.True(s.Find(Map).activeInHierarchy);
@@ -253,18 +244,18 @@ public class MenuShopTests
             Buy(s, "Mp5", true);
             Buy(s, "M29", true);
             // Two primary weapons at most: the newest takes the second place.
-            Assert.Equal("M29", Db("primary_weapon_2", "Player"));
+            Assert.Equal("M29", Session.Value("primary_weapon_2", "Player"));
             Assert.Equal(new List<string> { "Shotgun", "M29" }, Children(s, Cards));
             Assert.Equal("M29", State(s, Cards + "/M29"));
             s.Run("click " + Cards + "/Shotgun", "wait 1");
-            Assert.Equal("Shotgun", Db("primary_weapon_1", "Player"));
+            Assert.Equal("Shotgun", Session.Value("primary_weapon_1", "Player"));
 
             s.Run("click " + Shop + "/Secondary", "wait 1");
             Buy(s, "Kamikaze Bee", true);
             Buy(s, "Penguin", true);
             Assert.Equal(new List<string> { "Moltov", "Kamikaze Bee", "Penguin" }, Children(s, Cards));
             s.Run("click " + Cards + "/Kamikaze Bee", "wait 1");
-            Assert.Null(Db("secondary_weapon_2", "Player"));
+            Assert.Null(Session.Value("secondary_weapon_2", "Player"));
             Assert.Equal(new List<string> { "Moltov", "Penguin" }, Children(s, Cards));
             Assert.True(s.Find(Slots + "/Kamikaze Bee/Equip").activeInHierarchy);
 
@@ -290,21 +281,21 @@ public class MenuShopTests
         using (var s = MapSession(data))
         {
             s.Run("click " + Map + "/AddCoins", "wait 1");
-            Assert.Equal("Extras", Text(s, Shop + "/Title"));
+            Assert.Equal("Extras", s.Text(Shop + "/Title"));
 
             s.Run("click " + Extras + "/Slot_1", "wait 1");
-            Assert.Equal("Failed", Text(s, Shop + "/PurchaseConfirmPopup/Title"));
+            Assert.Equal("Failed", s.Text(Shop + "/PurchaseConfirmPopup/Title"));
             Assert.Equal(1000, GameData.Instance.Coins);
             s.Run("click " + Shop + "/PurchaseConfirmPopup/Okay", "wait 1");
 
             Billing.PayNextPurchase();
             s.Run("click " + Extras + "/Slot_4", "wait 1");
-            Assert.Equal("Thank you for purahsing 10 Potions!", Text(s, Shop + "/PurchaseConfirmPopup/Description"));
+            Assert.Equal("Thank you for purahsing 10 Potions!", s.Text(Shop + "/PurchaseConfirmPopup/Description"));
             s.Run("click " + Shop + "/PurchaseConfirmPopup/Okay", "wait 1");
             Billing.PayNextPurchase();
             s.Run("click " + Extras + "/Slot_2", "wait 1");
-            Assert.Equal("8500", Text(s, Shop + "/Coins"));
-            Assert.Equal("15", Text(s, Shop + "/Potions"));
+            Assert.Equal("8500", s.Text(Shop + "/Coins"));
+            Assert.Equal("15", s.Text(Shop + "/Potions"));
         }
         using (var s = new Session(data).ToMenu())
         {
@@ -339,15 +330,13 @@ public class MenuShopTests
     [Fact]
     public void ShopButtonsStopAtTheMaximum()
     {
-        string data = Prepared(2, 20000, 1);
-        using (new Session(data))
-            new SqliteDatabase(GameData.DATABASE_NAME).ExecuteNonQuery(
-                "update Weapons set counts = 28 where name = 'Moltov'; update Npc set unlocked = 'true', level = 5 where name = 'Pig'");
+        string data = Prepared(2, 20000, 1, "update Weapons set counts = 28 where name = 'Moltov'",
+            "update Npc set unlocked = 'true', level = 5 where name = 'Pig'");
         using (var s = ShopSession(data))
         {
             // Moltov: 28 + 3 would pass its maximum of 30, so buying ammo is closed.
             s.Run("click " + Shop + "/Secondary", "wait 1", "click " + Slots + "/Moltov", "wait 1.5");
-            Assert.Equal("Maximum", Text(s, Info + "/Max"));
+            Assert.Equal("Maximum", s.Text(Info + "/Max"));
             Assert.False(s.Get<Button>(Info + "/Buy").interactable);
 
             // The Shotgun's clip grows three times, then only the upgrade is left.
@@ -355,13 +344,13 @@ public class MenuShopTests
             for (int i = 0; i < 3; i++)
                 Buy(s, "Shotgun");
             Assert.Equal(20000 - 3500, GameData.Instance.Coins);
-            Assert.Equal("Maximum", Text(s, Info + "/Max"));
+            Assert.Equal("Maximum", s.Text(Info + "/Max"));
             Assert.False(s.Find(Info + "/Buy").activeSelf);
 
             // A helper at level 5 takes one last upgrade to 6, then shows no buttons.
             s.Run("click " + Shop + "/NPC", "wait 1", "click " + Slots + "/Pig", "wait 1.5", "click " + Info + "/Upgrade", "wait 1");
-            Assert.Equal("6", Db("level", "Npc where name = 'Pig'"));
-            Assert.Equal("0", Text(s, Info + "/Upgrade/Cost"));
+            Assert.Equal("6", Session.Value("level", "Npc where name = 'Pig'"));
+            Assert.Equal("0", s.Text(Info + "/Upgrade/Cost"));
             Assert.False(s.Find(Info + "/Upgrade").activeSelf);
             Assert.False(s.Find(Info + "/Buy").activeSelf);
         }

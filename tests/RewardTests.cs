@@ -15,11 +15,6 @@ public class RewardTests
 {
     const string Equipment = "RootUI/ShopUI/EquipmentHandler/";
 
-    static SqliteDatabase Db() { return new SqliteDatabase(GameData.DATABASE_NAME); }
-
-    /// <summary>The first row's column "v" of the query.</summary>
-    static string Value(string query) { return Db().ExecuteQuery(query).Rows[0]["v"].ToString(); }
-
     static string Day(int days) { return DateTime.Now.AddDays(days).ToString("yyyy-MM-dd"); }
 
     static string Time(double hours) { return DateTime.Now.AddHours(hours).ToString("yyyy-MM-dd HH:mm:ss"); }
@@ -28,9 +23,9 @@ public class RewardTests
     static Dictionary<string, int> Amounts()
     {
         var amounts = new Dictionary<string, int>();
-        amounts["Coins"] = int.Parse(Value("select coins as v from GameSettings"));
-        amounts["Potions"] = int.Parse(Value("select potions as v from GameSettings"));
-        foreach (DataRow row in Db().ExecuteQuery("select name, counts from Weapons").Rows)
+        amounts["Coins"] = int.Parse(Session.Value("coins", "GameSettings"));
+        amounts["Potions"] = int.Parse(Session.Value("potions", "GameSettings"));
+        foreach (DataRow row in new SqliteDatabase(GameData.DATABASE_NAME).ExecuteQuery("select name, counts from Weapons").Rows)
             amounts[row["name"].ToString()] = Convert.ToInt32(row["counts"]);
         return amounts;
     }
@@ -41,14 +36,11 @@ public class RewardTests
     /// </summary>
     static Session Player(int level, string lastPlayed, string lastGift, int streak = 1)
     {
-        var s = new Session();
-        SqliteDatabase db = Db();
-        db.ExecuteNonQuery("UPDATE GameSettings SET userLevel = " + level);
-        db.ExecuteNonQuery("UPDATE Node SET locked = 'False', cleared = 'True', playCount = 1, starRating = 3 WHERE id < " + level);
-        db.ExecuteNonQuery("UPDATE Node SET locked = 'False' WHERE id = " + level);
-        db.ExecuteNonQuery("UPDATE BonusData SET successive_played_days = " + streak +
+        return new Session().Sql("UPDATE GameSettings SET userLevel = " + level,
+            "UPDATE Node SET locked = 'False', cleared = 'True', playCount = 1, starRating = 3 WHERE id < " + level,
+            "UPDATE Node SET locked = 'False' WHERE id = " + level,
+            "UPDATE BonusData SET successive_played_days = " + streak +
             (lastPlayed == null ? "" : ", last_played = '" + lastPlayed + "', last_notification = '" + lastGift + "'"));
-        return s;
     }
 
     static Session ToMap(int level, string lastPlayed, string lastGift)
@@ -76,7 +68,7 @@ public class RewardTests
                 before[parts[1]] = after[parts[1]];
             }
             Assert.Equal(before, after);
-            Assert.Equal(Day(0) + " 2", Value("select last_played || ' ' || successive_played_days as v from BonusData"));
+            Assert.Equal(Day(0) + " 2", Session.Value("last_played || ' ' || successive_played_days", "BonusData"));
 
             s.Run("click RootUI/DailyBonusUI/Close", "wait 1");
             Assert.False(s.Find("RootUI/DailyBonusUI").activeSelf);
@@ -103,7 +95,7 @@ public class RewardTests
             Assert.Contains("[Notification] ScheduleLocalNotification", log);
             Assert.False(s.Find(Equipment + "NotificationGift").activeSelf);
             Assert.StartsWith("02:59:", s.Get<Text>(Equipment + "BrifcaseHolder/Timer").text);
-            DateTime stamped = DateTime.Parse(Value("select last_notification as v from BonusData"), CultureInfo.InvariantCulture);
+            DateTime stamped = DateTime.Parse(Session.Value("last_notification", "BonusData"), CultureInfo.InvariantCulture);
             Assert.InRange((DateTime.Now - stamped).TotalSeconds, 0, 60);
         }
     }
@@ -117,7 +109,7 @@ public class RewardTests
             Assert.True(s.Find("RootUI/LevelSelection/Share").activeInHierarchy);
             s.Run("click RootUI/LevelSelection/Share/Facebook", "wait 1");
             Assert.Equal(coins + 3000, Amounts()["Coins"]);
-            Assert.Equal("True", Value("select code_shared as v from GameSettings"));
+            Assert.Equal("True", Session.Value("code_shared", "GameSettings"));
             Assert.False(s.Find("RootUI/LevelSelection/Share").activeInHierarchy);
         }
     }
@@ -141,10 +133,10 @@ public class RewardTests
     {
         using (Session s = ToMap(3, Day(0), Time(-1)))
         {
-            RootUI root = GameScene.Root;
+            RootUI root = s.Get<RootUI>("RootUI");
             string log = s.Run("click RootUI/LevelSelection/BonusLevels", "wait 1");
             Assert.Contains("Scene 'level_design' couldn't be loaded", log);
-            Assert.Same(root, GameScene.Root);
+            Assert.Same(root, s.Get<RootUI>("RootUI"));
             Assert.True(s.Find("RootUI/LevelSelection").activeInHierarchy);
             s.Run("click RootUI/LevelSelection/Shop", "wait 1");
             Assert.True(s.Find("RootUI/ShopUI").activeInHierarchy);
@@ -176,7 +168,7 @@ public class RewardTests
                 Assert.False(rewards.ContainsKey("Kamikaze Bee"));
             }
             raised = shown;
-            return Value("select last_played || ' ' || successive_played_days as v from BonusData");
+            return Session.Value("last_played || ' ' || successive_played_days", "BonusData");
         }
     }
 
@@ -212,11 +204,11 @@ public class RewardTests
             Assert.Equal(2, rewards.Count);
 
             BonusDaysData.Instance.UpdatNotificationeDates();
-            DateTime stamped = DateTime.Parse(Value("select last_notification as v from BonusData"), CultureInfo.InvariantCulture);
+            DateTime stamped = DateTime.Parse(Session.Value("last_notification", "BonusData"), CultureInfo.InvariantCulture);
             Assert.Equal(stamped.AddSeconds(10800), BonusDaysData.Instance.NextNotificationTime);
 
             // A user level with no entry draws nothing.
-            Db().ExecuteNonQuery("UPDATE GameSettings SET userLevel = 9");
+            s.Sql("UPDATE GameSettings SET userLevel = 9");
             GameData.Instance.Initialize();
             Assert.Null(BonusDaysData.Instance.GetNotificationRewards());
         }
@@ -247,8 +239,7 @@ public class RewardTests
     {
         using (Session s = Player(3, Day(0), Time(-4)))
         {
-            Db().ExecuteNonQuery("UPDATE GameSettings SET ad_choice = 'False'");
-            s.ToMenu().Run("click RootUI/MainMenu/Start", "wait 1", "click RootUI/LevelSelection/Shop", "wait 1",
+            s.Sql("UPDATE GameSettings SET ad_choice = 'False'").ToMenu().Run("click RootUI/MainMenu/Start", "wait 1", "click RootUI/LevelSelection/Shop", "wait 1",
                 "click " + Equipment + "BrifcaseHolder", "wait 1", "click " + Equipment + "NotificationGift/Card_1", "wait 3");
             Assert.False(s.Find(Equipment + "NotificationGift").activeSelf);
             Assert.False(s.Find(Equipment + "NotificationGift/Card_2").activeSelf);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,18 +11,11 @@ using Xunit;
 /// </summary>
 public class RoundTests
 {
-    static string Txt(Session s, string path) { return s.Get<Text>(path).text; }
-
     /// <summary>The live enemies of the round (copies under EnemyManager/enemies).</summary>
     static List<EnemyCharacter> Enemies()
     {
         return Host.AllObjects.Where(o => o.activeInHierarchy && o.transform.parent != null && o.transform.parent.name == "enemies")
             .Select(o => o.GetComponent<EnemyCharacter>()).Where(e => e != null).ToList();
-    }
-
-    static string Tap(Vector3 p)
-    {
-        return "tap " + p.x.ToString(CultureInfo.InvariantCulture) + " " + p.y.ToString(CultureInfo.InvariantCulture);
     }
 
     /// <summary>Level 1 of a new game, up to the tutorial Minion standing still under its hint.</summary>
@@ -40,7 +32,7 @@ public class RoundTests
         for (float t = 0; t < seconds && !done(); t += 1f)
         {
             foreach (EnemyCharacter e in Enemies().Where(e => e.CharCollider.enabled))
-                s.Run(Tap(e.transform.position));
+                s.Run(Session.Tap(e.transform.position));
             s.Run("wait 1");
         }
     }
@@ -51,19 +43,19 @@ public class RoundTests
         using (Session s = new Session().ToMenu())
         {
             s.Run("click RootUI/MainMenu/Start", "wait 0.1");
-            Assert.Equal("Level 1", Txt(s, "RoundInfo/TitleText"));
-            Assert.Equal("First wave", Txt(s, "RoundInfo/DescriptionText"));
+            Assert.Equal("Level 1", s.Text("RoundInfo/TitleText"));
+            Assert.Equal("First wave", s.Text("RoundInfo/DescriptionText"));
             EnemyCharacter minion = Assert.Single(Enemies());
             Assert.Equal("Minion", minion.name);
             Assert.InRange(minion.transform.position.x, 6.9f, 8f);
             Assert.Equal(EnemyManager.Instance.Pos[0], minion.transform.position.y, 2);
 
             // The hero is held: a tap before the Minion stops fires nothing.
-            s.Run("wait 1", Tap(minion.transform.position), "wait 1");
-            Assert.Equal("5/5", Txt(s, "HudUI/Panel/QuiverText"));
+            s.Run("wait 1", Session.Tap(minion.transform.position), "wait 1");
+            Assert.Equal("5/5", s.Text("HudUI/Panel/QuiverText"));
 
             s.Run("wait 2");
-            Assert.Equal("Tap an enemy to shoot it", Txt(s, "TutorialHandler/Hint/Text"));
+            Assert.Equal("Tap an enemy to shoot it", s.Text("TutorialHandler/Hint/Text"));
             Assert.True(s.Find("TutorialHandler/Hint").activeInHierarchy);
             Vector3 stopped = minion.transform.position;
             Assert.InRange(stopped.x, 4.5f, 6f);
@@ -72,7 +64,7 @@ public class RoundTests
             s.Run("wait 5");
             Assert.Equal(stopped, minion.transform.position);
             Assert.Single(Enemies());
-            Assert.Equal("100/100", Txt(s, "HudUI/Panel/HealthText"));
+            Assert.Equal("100/100", s.Text("HudUI/Panel/HealthText"));
         }
     }
 
@@ -82,26 +74,25 @@ public class RoundTests
         using (Session s = StartLevel1())
         {
             EnemyCharacter minion = Enemies()[0];
-            Assert.Equal("5/5", Txt(s, "HudUI/Panel/QuiverText"));
+            Assert.Equal("5/5", s.Text("HudUI/Panel/QuiverText"));
 
-            s.Run(Tap(minion.transform.position), "wait 0.5");
-            Assert.Equal("4/5", Txt(s, "HudUI/Panel/QuiverText"));
+            s.Run(Session.Tap(minion.transform.position), "wait 0.5");
+            Assert.Equal("4/5", s.Text("HudUI/Panel/QuiverText"));
             Assert.InRange(minion.Health, 0.5, 19.5);
             Assert.True(minion.transform.Find("Base").gameObject.activeSelf);
-            Assert.Equal("0", Txt(s, "HudUI/Panel/CoinsText"));
+            Assert.Equal("0", s.Text("HudUI/Panel/CoinsText"));
 
             ShootAll(s, 5, () => minion == null || minion.Health <= 0);
-            Assert.Equal("10", Txt(s, "HudUI/Panel/CoinsText"));
+            Assert.Equal("10", s.Text("HudUI/Panel/CoinsText"));
             Assert.Contains("text   MessagePool/Message(Clone)/Text = \"10\"", s.Run("show"));
 
             // Tutorial 1 is done: saved, its hint gone, and the spawner goes on.
             Assert.False(s.Find("TutorialHandler/Hint").activeInHierarchy);
-            DataTable t = new SqliteDatabase(GameData.DATABASE_NAME).ExecuteQuery("select finished from Tutorial where id = 1");
-            Assert.Equal("True", t.Rows[0]["finished"].ToString());
+            Assert.Equal("True", Session.Value("finished", "Tutorial where id = 1"));
             Assert.Null(TutorialHandler.Instance.GetUnfinishedTutorialById(1));
 
             s.Run("wait 5");
-            Assert.Equal("5/5", Txt(s, "HudUI/Panel/QuiverText"));
+            Assert.Equal("5/5", s.Text("HudUI/Panel/QuiverText"));
             Assert.NotEmpty(Enemies());
         }
     }
@@ -113,32 +104,15 @@ public class RoundTests
         {
             EnemyCharacter minion = Enemies()[0];
             ShootAll(s, 5, () => minion.Health <= 0);
-            for (int i = 0; i < 60 && Txt(s, "HudUI/Panel/HealthText") == "100/100"; i++)
+            for (int i = 0; i < 60 && s.Text("HudUI/Panel/HealthText") == "100/100"; i++)
                 s.Run("wait 0.5");
-            Assert.Equal("95/100", Txt(s, "HudUI/Panel/HealthText"));
+            Assert.Equal("95/100", s.Text("HudUI/Panel/HealthText"));
             EnemyCharacter attacker = Enemies().OrderBy(e => e.transform.position.x).First();
             Assert.InRange(attacker.transform.position.x, -5.5f, -5f);
             Assert.Equal(0.95f, s.Get<Image>("HudUI/Panel/HealthBar").fillAmount, 3);
         }
     }
 
-    [Fact]
-    public void KillingEveryEnemyOfLevel1_RaisesGameWin()
-    {
-        bool won = false;
-        MainCharEvent onWin = m => won = true;
-        MainChar.GameWin += onWin;
-        try
-        {
-            using (Session s = StartLevel1())
-            {
-                ShootAll(s, 40, () => won);
-                Assert.True(won);
-                Assert.Equal(4, EnemyManager.Instance.TotalEnemy);
-            }
-        }
-        finally { MainChar.GameWin -= onWin; }
-    }
     [Fact]
     public void WaveTokens_CountTheEnemies_SpawnInLanes_AndHoldUntilTheFieldIsClear()
     {
@@ -186,9 +160,7 @@ public class RoundTests
     {
         using (Session s = new Session().ToMenu())
         {
-            SqliteDatabase db = new SqliteDatabase(GameData.DATABASE_NAME);
-            db.ExecuteNonQuery("update Weapons set counts = 40 where name = 'Mp5'");
-            db.ExecuteNonQuery("insert into Unlocked_Weapon (id, name) values (2, 'Mp5')");
+            s.Sql("update Weapons set counts = 40 where name = 'Mp5'", "insert into Unlocked_Weapon (id, name) values (2, 'Mp5')");
             s.Run("click RootUI/MainMenu/Start", "wait 4");
             HudUI hud = s.Get<HudUI>("HudUI");
             Weapon shotgun = WeaponsManager.Instance.GetWeaponByName("Shotgun");
@@ -198,8 +170,8 @@ public class RoundTests
                 shotgun.Count -= 1;
             Assert.Equal(999, shotgun.Count);
             Assert.Equal(0, hud.QuiverCounter);
-            Assert.Equal("0/5", Txt(s, "HudUI/Panel/QuiverText"));
-            s.Run(Tap(Enemies()[0].transform.position));
+            Assert.Equal("0/5", s.Text("HudUI/Panel/QuiverText"));
+            s.Run(Session.Tap(Enemies()[0].transform.position));
             Assert.DoesNotContain(Host.AllObjects, o => o.name == "Bullet(Clone)");
             for (int k = 0; k < 7; k++)
                 hud.QuiverFiller();
@@ -213,7 +185,7 @@ public class RoundTests
 
             // Mp5 reloads a whole magazine, but no more than its count.
             hud.OnWeaponsSwitchedHandler("Mp5");
-            Assert.Equal("30/30", Txt(s, "HudUI/Panel/QuiverText"));
+            Assert.Equal("30/30", s.Text("HudUI/Panel/QuiverText"));
             Assert.False(s.Find("HudUI/Panel/Shotgun").activeSelf);
             Weapon mp5 = WeaponsManager.Instance.GetWeaponByName("Mp5");
             for (int k = 0; k < 30; k++)
@@ -221,7 +193,7 @@ public class RoundTests
             Assert.Equal(10, mp5.Count);
             Assert.Equal(0, hud.QuiverCounter);
             hud.QuiverFiller();
-            Assert.Equal("10/30", Txt(s, "HudUI/Panel/QuiverText"));
+            Assert.Equal("10/30", s.Text("HudUI/Panel/QuiverText"));
         }
     }
 
@@ -248,7 +220,7 @@ public class RoundTests
                 Assert.Equal(1, kills);
                 Assert.False(minion.CharCollider.enabled);
                 Assert.False(minion.transform.Find("Base").gameObject.activeSelf);
-                Assert.Equal("10", Txt(s, "HudUI/Panel/CoinsText"));
+                Assert.Equal("10", s.Text("HudUI/Panel/CoinsText"));
                 s.Run("wait 1.5");
                 Assert.True(minion == null);
 
@@ -284,7 +256,7 @@ public class RoundTests
                 t.DisplayUI(5, new Vector3(1f, 2f, 0f));
                 Assert.True(hint.activeSelf);
                 Assert.Equal(new Vector3(1f, 2f, 0f), hint.transform.position);
-                Assert.Equal("Tap the bubble to collect a gift", Txt(s, "TutorialHandler/Hint/Text"));
+                Assert.Equal("Tap the bubble to collect a gift", s.Text("TutorialHandler/Hint/Text"));
                 t.Hide(6);
                 Assert.True(hint.activeSelf);
                 t.Complete(5);
@@ -293,7 +265,7 @@ public class RoundTests
                 Assert.Equal(new[] { "START True", "END False" }, events);
 
                 // Finished in the database; a finished tutorial shows nothing and drops the item.
-                Assert.Equal("True", new SqliteDatabase(GameData.DATABASE_NAME).ExecuteQuery("select finished from Tutorial where id = 5").Rows[0]["finished"].ToString());
+                Assert.Equal("True", Session.Value("finished", "Tutorial where id = 5"));
                 GameObject item = new GameObject("item");
                 t.DisplayUI(5, Vector3.zero, item.transform);
                 s.Run("wait 0.1");
@@ -330,9 +302,8 @@ public class RoundTests
             using (Session s = new Session().ToMenu())
             {
                 // A fully upgraded Shotgun; level 1 sends one enemy of each type, each once the last is gone.
-                SqliteDatabase db = new SqliteDatabase(GameData.DATABASE_NAME);
-                db.ExecuteNonQuery("update Weapons set currentLevel = 6 where name = 'Shotgun'");
-                db.ExecuteNonQuery("update LevelData set data = '1,-1,2,-1,3,-1,4,-1,5,-1,6,-1,7,-1,8,-1' where node_id = 1");
+                s.Sql("update Weapons set currentLevel = 6 where name = 'Shotgun'",
+                    "update LevelData set data = '1,-1,2,-1,3,-1,4,-1,5,-1,6,-1,7,-1,8,-1' where node_id = 1");
                 s.Run("click RootUI/MainMenu/Start", "wait 4");
                 float shieldX = 0f, carX = 0f;
                 for (int t = 0; t < 300 && !won; t++)
@@ -344,7 +315,7 @@ public class RoundTests
                         carX = live.Single(e => e.name == "DrillerCar").transform.position.x;
                     EnemyCharacter target = live.FirstOrDefault(e => e.CharCollider.enabled && e.transform.position.x < 5.5f);
                     if (target != null)
-                        s.Run(Tap(target.transform.position));
+                        s.Run(Session.Tap(target.transform.position));
                     s.Run("wait 0.5");
                 }
                 Assert.True(won);

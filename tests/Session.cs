@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -43,9 +45,50 @@ public sealed class Session : IDisposable
         return this;
     }
 
+    /// <summary>From the main menu, starts level 1 of a new game and shoots its tutorial Minion (three taps).</summary>
+    public Session PlayPastTheTutorial()
+    {
+        Run("click RootUI/MainMenu/Start", "wait 4", "tap 5.37 -0.80", "wait 0.5", "tap 5.37 -0.80", "wait 0.5", "tap 5.37 -0.80");
+        return this;
+    }
+
+    /// <summary>A data folder as earlier play left it: a new game brought to the main menu, then changed.</summary>
+    public static string Prepared(Action<Session> change)
+    {
+        using (Session s = new Session().ToMenu())
+        {
+            change(s);
+            return s.Data;
+        }
+    }
+
+    /// <summary>Runs the statements on the game's database, as earlier play would have changed it.</summary>
+    public Session Sql(params string[] statements)
+    {
+        SqliteDatabase db = new SqliteDatabase(GameData.DATABASE_NAME);
+        foreach (string statement in statements)
+            db.ExecuteNonQuery(statement);
+        return this;
+    }
+
+    /// <summary>The first row's value of the column (or an expression of columns), as stored; null stays null.</summary>
+    public static string Value(string column, string from)
+    {
+        object value = new SqliteDatabase(GameData.DATABASE_NAME).ExecuteQuery("select " + column + " as v from " + from).Rows[0]["v"];
+        return value == null ? null : value.ToString();
+    }
+
+    /// <summary>The command that taps the world point.</summary>
+    public static string Tap(Vector3 p)
+    {
+        return string.Format(CultureInfo.InvariantCulture, "tap {0:0.00} {1:0.00}", p.x, p.y);
+    }
+
     public GameObject Find(string path) { return GamePlayer.FindByPath(path); }
 
     public T Get<T>(string path) { return Find(path).GetComponent<T>(); }
+
+    public string Text(string path) { return Get<Text>(path).text; }
 
     public string Log { get { return output.ToString(); } }
 

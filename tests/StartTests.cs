@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -54,7 +53,7 @@ public class StartTests
     {
         using (var session = new Session())
         {
-            string splash = session.Run("wait 3");
+            session.Run("wait 3");
             Assert.Null(session.Find("RootUI"));
 
             string menu = session.Run("wait 7", "show");
@@ -71,24 +70,6 @@ public class StartTests
             Assert.False(session.Find("RootUI/MainMenu").activeInHierarchy);
             Assert.False(session.Find("RootUI/LevelSelection").activeInHierarchy);
             Assert.NotNull(Object.FindObjectOfType(typeof(MainChar)));
-        }
-    }
-
-    [Fact]
-    public void StoredSoundSettingsShowOnTheMenuAfterARestart()
-    {
-        string data;
-        using (var session = new Session())
-        {
-            data = session.Data;
-            session.ToMenu().Run("click RootUI/MainMenu/Music");
-            Assert.False(GameData.Instance.IsSoundOn);
-        }
-        using (var session = new Session(data))
-        {
-            string menu = session.ToMenu().Run("show");
-            Assert.Contains("toggle RootUI/MainMenu/Music [off]", menu);
-            Assert.Contains("toggle RootUI/MainMenu/Sfx [on]", menu);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,38 +13,22 @@ public class WeaponsTests
 {
     const string Finished = "UPDATE Tutorial SET finished = 'True'";
 
-    /// <summary>A new game whose save the statements change first (as earlier play would have), at the main menu.</summary>
-    static Session Saved(params string[] statements)
-    {
-        var session = new Session();
-        foreach (string statement in statements)
-            Database.ExecuteNonQuery(statement);
-        return session.ToMenu();
-    }
-
     /// <summary>The statements that equip a secondary weapon with that many items.</summary>
     static string[] Equip(string weapon, int id, string slot, int count) => new[] {
         "INSERT INTO Unlocked_Weapon VALUES (" + id + ", '" + weapon + "')",
         "UPDATE Weapons SET counts = " + count + " WHERE name = '" + weapon + "'",
         "UPDATE Player SET " + slot + " = '" + weapon + "'" };
 
-    static SqliteDatabase Database => new SqliteDatabase(GameData.DATABASE_NAME);
+    static int Count(string weapon) => int.Parse(Session.Value("counts", "Weapons where name = '" + weapon + "'"));
 
-    static string Value(string column, string from) => Database.ExecuteQuery("select " + column + " from " + from).Rows[0][column].ToString();
-
-    static int Count(string weapon) => int.Parse(Value("counts", "Weapons where name = '" + weapon + "'"));
-
-    static string Text(Session s, string path) => s.Get<Text>(path).text;
-
-    static int Coins(Session s) => int.Parse(Text(s, "HudUI/Panel/CoinsText"));
+    static int Coins(Session s) => int.Parse(s.Text("HudUI/Panel/CoinsText"));
 
     /// <summary>The touchable objects with that tag a player sees on the field.</summary>
     static List<GameObject> Seen(string tag) => Host.AllObjects.Where(g => g.activeInHierarchy && g.tag == tag
         && g.GetComponent<Collider2D>() != null && g.GetComponent<Collider2D>().enabled
         && Math.Abs(g.transform.position.x) < 9.5f && Math.Abs(g.transform.position.y) < 5.3f).ToList();
 
-    static string Tap(GameObject g) =>
-        string.Format(CultureInfo.InvariantCulture, "tap {0:0.00} {1:0.00}", g.transform.position.x, g.transform.position.y);
+    static string Tap(GameObject g) => Session.Tap(g.transform.position);
 
     static string Gift(GameObject bubble) => bubble.GetComponentInChildren<GiveAwayWeapon>(true).name;
 
@@ -67,29 +50,29 @@ public class WeaponsTests
     /// </summary>
     static void LevelOneWave(Session s)
     {
-        s.Run("click RootUI/MainMenu/Start", "wait 4", "tap 5.37 -0.80", "wait 0.5", "tap 5.37 -0.80", "wait 0.5", "tap 5.37 -0.80", "wait 9.5");
+        s.PlayPastTheTutorial().Run("wait 9.5");
         Assert.Equal(3, Seen("enemy").Count);
     }
 
     [Fact]
     public void IconClickAndSlotPressSwitchTheWeaponAndSaveIt()
     {
-        using (var s = Saved(Finished, "INSERT INTO Unlocked_Weapon VALUES (7, 'Handgun')",
-            "UPDATE Weapons SET counts = 24 WHERE name = 'Handgun'", "UPDATE Player SET primary_weapon_2 = 'Handgun'"))
+        using (var s = new Session().Sql(Finished, "INSERT INTO Unlocked_Weapon VALUES (7, 'Handgun')",
+            "UPDATE Weapons SET counts = 24 WHERE name = 'Handgun'", "UPDATE Player SET primary_weapon_2 = 'Handgun'").ToMenu())
         {
             s.Run("click RootUI/MainMenu/Start", "wait 4");
-            Assert.Equal("5/5", Text(s, "HudUI/Panel/QuiverText"));
+            Assert.Equal("5/5", s.Text("HudUI/Panel/QuiverText"));
 
             s.Run("click Game/WeaponsUI/base_2/Handgun");
-            Assert.Equal("12/12", Text(s, "HudUI/Panel/QuiverText"));
-            Assert.Equal("Handgun", Value("current_weapon", "Player"));
+            Assert.Equal("12/12", s.Text("HudUI/Panel/QuiverText"));
+            Assert.Equal("Handgun", Session.Value("current_weapon", "Player"));
 
             // A press on one slot released over another switches nothing; a press and release on a slot does.
             s.Run("drag -8.6 -4.5 -7.4 -4.5");
-            Assert.Equal("Handgun", Value("current_weapon", "Player"));
+            Assert.Equal("Handgun", Session.Value("current_weapon", "Player"));
             s.Run("tap -8.6 -4.5");
-            Assert.Equal("5/5", Text(s, "HudUI/Panel/QuiverText"));
-            Assert.Equal("Shotgun", Value("current_weapon", "Player"));
+            Assert.Equal("5/5", s.Text("HudUI/Panel/QuiverText"));
+            Assert.Equal("Shotgun", Session.Value("current_weapon", "Player"));
         }
     }
 
@@ -106,7 +89,7 @@ public class WeaponsTests
             // The two beside the release point burn; the one 2 units away does not.
             Assert.All(burning, e => Assert.InRange(e.transform.position.x, 3.5f, 4.5f));
             Assert.Equal(2, Count("Moltov"));
-            Assert.Equal("2", Text(s, "Game/WeaponsUI/secondary_base_1/Moltov"));
+            Assert.Equal("2", s.Text("Game/WeaponsUI/secondary_base_1/Moltov"));
 
             // The fire hurts each of them 5 a half second: both die by its fourth step.
             s.Run("wait 2.5");
@@ -119,7 +102,7 @@ public class WeaponsTests
     [Fact]
     public void KamikazeBeeBlastsTheEnemiesWhereItIsReleased()
     {
-        using (var s = Saved(Equip("Kamikaze Bee", 5, "secondary_weapon_2", 2)))
+        using (var s = new Session().Sql(Equip("Kamikaze Bee", 5, "secondary_weapon_2", 2)).ToMenu())
         {
             LevelOneWave(s);
             int coins = Coins(s);
@@ -144,7 +127,7 @@ public class WeaponsTests
     [Fact]
     public void PenguinFreezesTheEnemiesUntilTheLastPenguinLeaves()
     {
-        using (var s = Saved(Equip("Penguin", 6, "secondary_weapon_2", 2)))
+        using (var s = new Session().Sql(Equip("Penguin", 6, "secondary_weapon_2", 2)).ToMenu())
         {
             LevelOneWave(s);
             Assert.InRange(Walked(s), 0.35f, 0.45f);
@@ -168,8 +151,8 @@ public class WeaponsTests
     [Fact]
     public void BubblesOfLevelTwoPayCoinsAndFindKamikazeBeeWhoseCardHoldsPlay()
     {
-        using (var s = Saved("UPDATE Tutorial SET finished = 'True' WHERE id = 1", "UPDATE GameSettings SET userLevel = 2",
-            "UPDATE Node SET cleared = 'True', playCount = 1, starRating = 3 WHERE id = 1", "UPDATE Node SET locked = 'False' WHERE id = 2"))
+        using (var s = new Session().Sql("UPDATE Tutorial SET finished = 'True' WHERE id = 1", "UPDATE GameSettings SET userLevel = 2",
+            "UPDATE Node SET cleared = 'True', playCount = 1, starRating = 3 WHERE id = 1", "UPDATE Node SET locked = 'False' WHERE id = 2").ToMenu())
         {
             s.Run("click RootUI/MainMenu/Start", "wait 3", "click RootUI/LevelSelection/Scroll View/Viewport/Content/World/Node_2/Text", "wait 4");
             FightUntil(s, () => Seen("giveaway").Count > 0);
@@ -185,9 +168,9 @@ public class WeaponsTests
             Assert.Equal(0, Count("Kamikaze Bee"));
             s.Run(Tap(bubble));
             Assert.Equal(2, Count("Kamikaze Bee"));
-            Assert.Equal("Kamikaze Bee", Value("name", "Unlocked_Weapon where id = 5"));
-            Assert.Equal("Kamikaze Bee", Value("secondary_weapon_2", "Player"));
-            Assert.Equal("2", Text(s, "Game/WeaponsUI/secondary_base_2/Kamikaze Bee"));
+            Assert.Equal("Kamikaze Bee", Session.Value("name", "Unlocked_Weapon where id = 5"));
+            Assert.Equal("Kamikaze Bee", Session.Value("secondary_weapon_2", "Player"));
+            Assert.Equal("2", s.Text("Game/WeaponsUI/secondary_base_2/Kamikaze Bee"));
 
             // The card plays its 1 s loop while play holds, then hides and play goes on.
             Assert.True(s.Find("CardFoundHandler").activeSelf);
@@ -202,7 +185,7 @@ public class WeaponsTests
     public void BubblesGiveTheirGiftWhenTappedAndCloseByThemselvesOtherwise()
     {
         // A level of bubbles after a 12 s wait: potions, health, the Beaver helper.
-        using (var s = Saved(Finished, "UPDATE LevelData SET data = '-3|12,-2|-3|2,-3|2,-2|-2|30,-3|2,-2|50|1,-3|2,1,-1' WHERE id = 1"))
+        using (var s = new Session().Sql(Finished, "UPDATE LevelData SET data = '-3|12,-2|-3|2,-3|2,-2|-2|30,-3|2,-2|50|1,-3|2,1,-1' WHERE id = 1").ToMenu())
         {
             s.Run("click RootUI/MainMenu/Start", "wait 3");
             // No shipped level gives a bubble a closing time (-2|G|N>T): one is made as such a token would.
@@ -210,7 +193,7 @@ public class WeaponsTests
             Assert.Equal("Potions", Gift(Seen("giveaway").Single()));
             s.Run("wait 5.5");
             Assert.Empty(Seen("giveaway"));
-            Assert.Equal("5", Value("potions", "GameSettings"));
+            Assert.Equal("5", Session.Value("potions", "GameSettings"));
 
             foreach (string gift in new[] { "Potions", "Health", "Beaver" })
             {
@@ -219,9 +202,9 @@ public class WeaponsTests
                 Assert.Equal(gift, Gift(bubble));
                 s.Run(Tap(bubble));
             }
-            Assert.Equal("7", Value("potions", "GameSettings"));
-            Assert.Equal("130/100", Text(s, "HudUI/Panel/HealthText"));
-            Assert.Equal("true", Value("unlocked", "Npc where name = 'Beaver'"));
+            Assert.Equal("7", Session.Value("potions", "GameSettings"));
+            Assert.Equal("130/100", s.Text("HudUI/Panel/HealthText"));
+            Assert.Equal("true", Session.Value("unlocked", "Npc where name = 'Beaver'"));
             Assert.True(s.Find("CardFoundHandler").activeSelf);
         }
     }
@@ -229,7 +212,7 @@ public class WeaponsTests
     [Fact]
     public void TappedCoinPouchPaysTheRoundAndItsCoinsAreSavedWithTheWin()
     {
-        using (var s = Saved("UPDATE Tutorial SET finished = 'True' WHERE id = 1", "UPDATE LevelData SET data = '-5,-3|4,1,-1' WHERE id = 1"))
+        using (var s = new Session().Sql("UPDATE Tutorial SET finished = 'True' WHERE id = 1", "UPDATE LevelData SET data = '-5,-3|4,1,-1' WHERE id = 1").ToMenu())
         {
             s.Run("click RootUI/MainMenu/Start", "wait 6");
             // The first pouch waits for the coin pouch tutorial, about x 5.
@@ -241,16 +224,16 @@ public class WeaponsTests
             FightUntil(s, () => s.Find("RootUI/GameWin").activeInHierarchy);
             s.Run("wait 3");
             // The win adds the pouch to the bonus (with the level's own bonus, 100 to 150 at full health).
-            Assert.Equal("10", Text(s, "RootUI/GameWin/earning/Image/Text"));
-            Assert.InRange(int.Parse(Text(s, "RootUI/GameWin/bonus/Image/Text")), paid + 100, paid + 150);
-            Assert.Equal(1000 + int.Parse(Text(s, "RootUI/GameWin/total/Image/Text")), int.Parse(Value("coins", "GameSettings")));
+            Assert.Equal("10", s.Text("RootUI/GameWin/earning/Image/Text"));
+            Assert.InRange(int.Parse(s.Text("RootUI/GameWin/bonus/Image/Text")), paid + 100, paid + 150);
+            Assert.Equal(1000 + int.Parse(s.Text("RootUI/GameWin/total/Image/Text")), int.Parse(Session.Value("coins", "GameSettings")));
         }
     }
 
     [Fact]
     public void MultikillPaysTwoKillsOfOneShotOfShotgunBeeOrMoltovButNotTheSameShotTwice()
     {
-        using (var s = Saved(Finished))
+        using (var s = new Session().Sql(Finished).ToMenu())
         {
             s.Run("click RootUI/MainMenu/Start", "wait 4");
             MainChar hero = UnityEngine.Object.FindObjectOfType<MainChar>();
@@ -288,7 +271,7 @@ public class WeaponsTests
             Assert.True(WeaponsManager.Instance.UnlockWeapons(penguin, true));
             Assert.False(WeaponsManager.Instance.UnlockWeapons(penguin));
             Assert.False(s.Find("CardFoundHandler").activeSelf);
-            Assert.Single(Database.ExecuteQuery("select name from Unlocked_Weapon where name = 'Penguin'").Rows);
+            Assert.Equal("1", Session.Value("count(*)", "Unlocked_Weapon where name = 'Penguin'"));
             Assert.Contains("Penguin", WeaponsManager.Instance.UnlockedWeapons);
         }
     }

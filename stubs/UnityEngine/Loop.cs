@@ -12,9 +12,9 @@ namespace UnityEngine
     public static class Host
     {
         /// <summary>Unscaled seconds per frame (fixed so that runs repeat).</summary>
-        public static float FrameStep = 1f / 30f;
+        internal const float FrameStep = 1f / 30f;
         /// <summary>Frames run so far.</summary>
-        public static int Frames { get; private set; }
+        internal static int Frames { get; private set; }
         /// <summary>Raised at the end of the frame in which SceneManager.LoadScene(name) was called,
         /// after the objects not kept by DontDestroyOnLoad were destroyed.</summary>
         public static event Action<string> SceneLoadRequested;
@@ -62,20 +62,17 @@ namespace UnityEngine
         public static void Frame()
         {
             Frames++;
-            Time.frameCount = Frames;
-            Time.unscaledDt = FrameStep;
             Time.dt = FrameStep * Time.timeScale;
             Time.t += Time.dt;
             Time.levelT += Time.dt;
-            Time.unscaledT += FrameStep;
 
             Input.down = Input.up = false;
             if (inputQueue.Count > 0)
             {
                 KeyValuePair<int, Vector3> e = inputQueue.Dequeue();
                 Input.pos = e.Value;
-                if (e.Key == 0) { Input.down = true; Input.held = true; }
-                else if (e.Key == 2) { Input.up = true; Input.held = false; }
+                if (e.Key == 0) Input.down = true;
+                else if (e.Key == 2) Input.up = true;
             }
 
             Engine.RunStarts();
@@ -113,13 +110,11 @@ namespace UnityEngine
             sceneRequest = null;
             clickFrame = -1;
             Time.timeScale = 1f;
-            Time.t = Time.levelT = Time.unscaledT = 0;
-            Time.frameCount = 0;
+            Time.t = Time.levelT = 0;
             Time.dt = FrameStep;
-            Time.unscaledDt = FrameStep;
             inputQueue.Clear();
             Input.pos = Vector3.zero;
-            Input.down = Input.up = Input.held = false;
+            Input.down = Input.up = false;
             Physics2D.ResetState();
             Exceptions.Clear();
         }
@@ -352,8 +347,6 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.owner == (object)mb && (name == null || i.name == name));
         }
 
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => invokes.Any(i => i.owner == (object)mb && i.name == name);
-
         internal static void RunInvokes()
         {
             List<InvokeEntry> due = invokes.Where(i => Time.t + 1e-5 >= i.due).OrderBy(i => i.due).ToList();
@@ -405,13 +398,11 @@ namespace UnityEngine
                 if (!more) { c.stack.Pop(); continue; }
                 object y = e.Current;
                 c.endOfFrame = false;
-                c.waitFor = null;
                 c.waitUntil = 0;
                 c.resumeFrame = Host.Frames + 1;
                 if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
                 if (y is WaitForSeconds w) c.waitUntil = Time.t + w.seconds;
                 else if (y is WaitForEndOfFrame) { c.endOfFrame = true; c.resumeFrame = Host.Frames; }
-                else if (y is Coroutine other) c.waitFor = other;
                 break;
             }
         }
@@ -421,7 +412,6 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToArray())
             {
                 if (c.done || c.endOfFrame != endOfFrame || Host.Frames < c.resumeFrame) continue;
-                if (c.waitFor != null && !c.waitFor.done) continue;
                 if (Time.t + 1e-5 < c.waitUntil) continue;
                 Step(c);
             }
@@ -429,10 +419,8 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction { }
-
-    /// <summary>Returned by StartCoroutine; can be yielded to wait for it.</summary>
-    public sealed class Coroutine : YieldInstruction
+    /// <summary>Returned by StartCoroutine.</summary>
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator root;
@@ -441,41 +429,34 @@ namespace UnityEngine
         internal double waitUntil;
         internal int resumeFrame;
         internal bool endOfFrame, done;
-        internal Coroutine waitFor;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
     public static class Time
     {
-        internal static double t, levelT, unscaledT;
-        internal static float dt = 1f / 30f, unscaledDt = 1f / 30f;
+        internal static double t, levelT;
+        internal static float dt = Host.FrameStep;
         static float scale = 1f;
         public static float deltaTime => dt;
-        public static float unscaledDeltaTime => unscaledDt;
-        public static float fixedDeltaTime => Host.FrameStep;
         public static float time => (float)t;
-        public static float unscaledTime => (float)unscaledT;
-        public static float realtimeSinceStartup => (float)unscaledT;
         public static float timeSinceLevelLoad => (float)levelT;
         public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
-        public static int frameCount { get; internal set; }
     }
 
     /// <summary>Set by the host from Host.MouseDown/MouseMove/MouseUp, one event a frame.</summary>
     public static class Input
     {
         internal static Vector3 pos;
-        internal static bool down, up, held;
+        internal static bool down, up;
         public static Vector3 mousePosition => pos;
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
-        public static bool GetMouseButton(int button) => button == 0 && held;
     }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
         public string name { get => GetName(); set => SetName(value); }
         internal virtual string GetName() => objName;
         internal virtual void SetName(string value) { objName = value; }
-        public int GetInstanceID() => id;
 
         static bool IsNull(Object o) => (object)o == null || o.destroyed;
         public static bool operator ==(Object x, Object y)
@@ -65,7 +64,6 @@ namespace UnityEngine
         }
         public static Object[] FindObjectsOfType(Type type) => Engine.FindAll(type).ToArray();
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindAll(typeof(T)).ConvertAll(o => (T)o).ToArray();
     }
 
     public sealed class GameObject : Object
@@ -79,12 +77,7 @@ namespace UnityEngine
         public int layer;
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Transform()) { }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
         internal GameObject(string name, Transform transform)
         {
             this.name = name;
@@ -145,12 +138,6 @@ namespace UnityEngine
             foreach (Component c in components) if (c is T t) return t;
             return default;
         }
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in components) if (c is T t) list.Add(t);
-            return list.ToArray();
-        }
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
         {
@@ -164,18 +151,18 @@ namespace UnityEngine
             }
             return default;
         }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        /// <summary>Active objects only.</summary>
+        public T[] GetComponentsInChildren<T>()
         {
             var list = new List<T>();
-            CollectInChildren(list, includeInactive);
+            CollectInChildren(list);
             return list.ToArray();
         }
-        void CollectInChildren<T>(List<T> list, bool includeInactive)
+        void CollectInChildren<T>(List<T> list)
         {
-            if (!includeInactive && !activeInHierarchy) return;
+            if (!activeInHierarchy) return;
             foreach (Component c in components) if (c is T t) list.Add(t);
-            foreach (Transform c in tr.children) c.go.CollectInChildren(list, includeInactive);
+            foreach (Transform c in tr.children) c.go.CollectInChildren(list);
         }
 
         /// <summary>Active objects only; "a/b" matches an object b whose parent is a.</summary>
@@ -196,13 +183,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.objects)
-                if (!go.destroyed && go.activeInHierarchy && go.tag == tag) return go;
-            return null;
-        }
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var list = new List<GameObject>();
@@ -217,17 +197,13 @@ namespace UnityEngine
         internal GameObject go;
         public GameObject gameObject => go;
         public Transform transform => go?.tr;
-        public string tag { get => go.tag; set => go.tag = value; }
+        public string tag => go.tag;
         internal override string GetName() => go != null ? go.name : base.GetName();
         internal override void SetName(string value) { if (go != null) go.name = value; else base.SetName(value); }
-        public bool CompareTag(string tag) => go.tag == tag;
-        public Component GetComponent(Type type) => go.GetComponent(type);
+        public bool CompareTag(string tag) => go.CompareTag(tag);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
         public T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parentT)
@@ -252,15 +228,12 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb) Engine.RefreshBehaviour(mb);
             }
         }
-        public bool isActiveAndEnabled => enabledFlag && go != null && go.activeInHierarchy;
     }
 
     /// <summary>Base of the game's scripts. Messages (Awake, Start, Update ...) are found by name.</summary>
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, live, started;
-
-        public MonoBehaviour() { }
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -273,13 +246,10 @@ namespace UnityEngine
         }
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
         public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.root == routine); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
         public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }
-        public void CancelInvoke() { Engine.CancelInvokes(this, null); }
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
 
         public static void print(object message) { Debug.Log(message); }
     }
@@ -294,8 +264,6 @@ namespace UnityEngine
 
         internal Transform() { }
 
-        public Vector3 localPosition { get => localPos; set => localPos = value; }
-        public Vector3 localEulerAngles { get => localEuler; set => localEuler = Wrap(value); }
         public Vector3 localScale { get => localScaleV; set => localScaleV = value; }
         public Vector3 lossyScale => parentT == null ? localScaleV : Vector3.Scale(parentT.lossyScale, localScaleV);
 
@@ -309,18 +277,7 @@ namespace UnityEngine
             get => parentT == null ? localEuler : Wrap(parentT.eulerAngles + localEuler);
             set => localEuler = Wrap(parentT == null ? value : value - parentT.eulerAngles);
         }
-        public Quaternion rotation
-        {
-            get => Quaternion.Euler(eulerAngles);
-            set => eulerAngles = value.eulerAngles;
-        }
-        public Quaternion localRotation
-        {
-            get => Quaternion.Euler(localEuler);
-            set => localEuler = value.eulerAngles;
-        }
         public Vector3 right => Rotate(Vector3.right, eulerAngles.z);
-        public Vector3 up => Rotate(Vector3.up, eulerAngles.z);
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -334,16 +291,11 @@ namespace UnityEngine
             return new Vector3(Div(d.x, s.x), Div(d.y, s.y), Div(d.z, s.z));
         }
         public void Translate(Vector3 translation) { position += Rotate(translation, eulerAngles.z); }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
-        public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
-        public void SetAsLastSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Add(this); } }
-        public void SetAsFirstSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Insert(0, this); } }
         public bool IsChildOf(Transform p)
         {
             for (Transform t = this; t != null; t = t.parentT) if (t == p) return true;
@@ -439,7 +391,7 @@ namespace UnityEngine
                     parent.children.Add(ct);
                     if (stays) { ct.position = st.position; ct.eulerAngles = st.eulerAngles; }
                 }
-                if (setPos) { ct.position = pos; ct.rotation = rot; }
+                if (setPos) { ct.position = pos; ct.eulerAngles = rot.eulerAngles; }
             }
             finally { Engine.suppress--; }
             Engine.Refresh(copy);

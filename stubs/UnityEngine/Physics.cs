@@ -5,28 +5,22 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode2D { Force, Impulse }
+    public enum ForceMode2D { Impulse }
 
+    /// <summary>Mass 1; gravity pulls it unless it is kinematic.</summary>
     public class Rigidbody2D : Component
     {
         Vector2 v;
-        internal Vector2 force;
         internal bool sleeping;
-        public float mass = 1f;
-        public float gravityScale { get; set; } = 1f;
         public bool isKinematic { get; set; }
-        public float angularVelocity { get; set; }
         public Vector2 velocity { get => v; set { v = value; sleeping = false; } }
-        public void Sleep() { sleeping = true; v = Vector2.zero; force = Vector2.zero; }
+        public void Sleep() { sleeping = true; v = Vector2.zero; }
         public void WakeUp() { sleeping = false; }
-        public bool IsSleeping() => sleeping;
-        public bool IsAwake() => !sleeping;
-        public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
+        /// <summary>An impulse: the velocity changes at once.</summary>
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
             sleeping = false;
-            if (mode == ForceMode2D.Impulse) v += force / mass;
-            else this.force += force;
+            v += force;
         }
     }
 
@@ -35,11 +29,10 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
         internal virtual Vector2 LocalSize => Vector2.one;
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
-        internal Vector2 Center => transform.TransformPoint(offset);
+        internal Vector2 Center => transform.position;
         internal Vector2 HalfExtents
         {
             get
@@ -51,11 +44,6 @@ namespace UnityEngine
                 return new Vector2(c * hx + n * hy, n * hx + c * hy);
             }
         }
-        public bool OverlapPoint(Vector2 point)
-        {
-            Vector2 d = point - Center, h = HalfExtents;
-            return Math.Abs(d.x) <= h.x && Math.Abs(d.y) <= h.y;
-        }
     }
 
     public class BoxCollider2D : Collider2D
@@ -64,28 +52,21 @@ namespace UnityEngine
         internal override Vector2 LocalSize => size;
     }
 
+    /// <summary>The other side of a collision.</summary>
     public class Collision2D
     {
-        public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody { get; internal set; }
-        public Vector2 relativeVelocity { get; internal set; }
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
+        internal Collider2D collider;
+        public GameObject gameObject => collider.gameObject;
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public static class Physics2D
     {
-        public static Vector2 gravity = new Vector2(0f, -9.81f);
+        static readonly Vector2 gravity = new Vector2(0f, -9.81f);
         static readonly bool[,] ignored = new bool[32, 32];
         static Dictionary<long, Contact> contacts = new Dictionary<long, Contact>();
 
@@ -97,13 +78,11 @@ namespace UnityEngine
             ignored[layer1, layer2] = ignore;
             ignored[layer2, layer1] = ignore;
         }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignored[layer1, layer2];
 
         internal static void ResetState()
         {
             Array.Clear(ignored, 0, ignored.Length);
             contacts.Clear();
-            gravity = new Vector2(0f, -9.81f);
         }
 
         static List<T> Live<T>() where T : Component
@@ -127,8 +106,7 @@ namespace UnityEngine
             {
                 if (rb.sleeping) continue;
                 Vector2 v = rb.velocity;
-                if (!rb.isKinematic) v += (gravity * rb.gravityScale + rb.force / rb.mass) * dt;
-                rb.force = Vector2.zero;
+                if (!rb.isKinematic) v += gravity * dt;
                 if (v != rb.velocity) rb.velocity = v;
                 Vector3 p = rb.transform.position;
                 Vector2 d = v * dt;
@@ -193,17 +171,16 @@ namespace UnityEngine
                 }
                 else
                 {
-                    Notify(c.a, "OnCollisionEnter2D", Hit(c.a, c.b));
-                    Notify(c.b, "OnCollisionEnter2D", Hit(c.b, c.a));
+                    Notify(c.a, "OnCollisionEnter2D", new Collision2D { collider = c.b });
+                    Notify(c.b, "OnCollisionEnter2D", new Collision2D { collider = c.a });
                 }
             }
             foreach (KeyValuePair<long, Contact> kv in old)
             {
-                if (now.ContainsKey(kv.Key)) continue;
                 Contact c = kv.Value;
-                string msg = c.trigger ? "OnTriggerExit2D" : "OnCollisionExit2D";
-                Notify(c.a, msg, c.trigger ? (object)c.b : Hit(c.a, c.b));
-                Notify(c.b, msg, c.trigger ? (object)c.a : Hit(c.b, c.a));
+                if (now.ContainsKey(kv.Key) || !c.trigger) continue;
+                Notify(c.a, "OnTriggerExit2D", c.b);
+                Notify(c.b, "OnTriggerExit2D", c.a);
             }
         }
 
@@ -238,13 +215,6 @@ namespace UnityEngine
             return t0 <= t1;
         }
 
-        static Collision2D Hit(Collider2D self, Collider2D other)
-        {
-            Rigidbody2D rs = self.attachedRigidbody, ro = other.attachedRigidbody;
-            Vector2 vs = rs != null ? rs.velocity : Vector2.zero, vo = ro != null ? ro.velocity : Vector2.zero;
-            return new Collision2D { collider = other, otherCollider = self, rigidbody = ro, relativeVelocity = vo - vs };
-        }
-
         /// <summary>To every MonoBehaviour of the collider's object, and of its body's object if
         /// that is another one.</summary>
         static void Notify(Collider2D self, string message, object arg)
@@ -267,36 +237,11 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public static Collider2D OverlapPoint(Vector2 point)
+        /// <summary>The game casts only with a zero direction: the collider under the point.</summary>
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
         {
-            foreach (Collider2D c in Live<Collider2D>()) if (c.OverlapPoint(point)) return c;
-            return null;
-        }
-
-        /// <summary>With a zero direction: the collider under the point. Otherwise the nearest box
-        /// along the ray.</summary>
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, float.PositiveInfinity);
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance)
-        {
-            if (direction == Vector2.zero)
-            {
-                Collider2D c = OverlapPoint(origin);
-                return new RaycastHit2D { collider = c, point = origin };
-            }
-            Vector2 dir = direction.normalized * Math.Min(distance, 1e5f);
-            RaycastHit2D best = default;
-            float bestT = float.MaxValue;
-            foreach (Collider2D c in Live<Collider2D>())
-            {
-                Vector2 h = c.HalfExtents, s = origin - c.Center;
-                float t0 = 0f, t1 = 1f;
-                if (Clip(s.x, dir.x, h.x, ref t0, ref t1) && Clip(s.y, dir.y, h.y, ref t0, ref t1) && t0 < bestT)
-                {
-                    bestT = t0;
-                    best = new RaycastHit2D { collider = c, point = origin + dir * t0, distance = dir.magnitude * t0 };
-                }
-            }
-            return best;
+            Collider2D[] under = OverlapCircleAll(origin, 0f);
+            return new RaycastHit2D { collider = under.Length > 0 ? under[0] : null };
         }
     }
 }

@@ -36,8 +36,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in calls.ToArray()) a(arg0); }
         internal override UnityEventBase CloneFor(Dictionary<Object, Object> map)
         {
@@ -62,7 +60,7 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+        public ButtonClickedEvent onClick => m_OnClick;
     }
 
     public class Toggle : Selectable
@@ -92,7 +90,6 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
     }
 
@@ -121,7 +118,6 @@ namespace UnityEngine.EventSystems
         }
         /// <summary>True only from a Host.Click until the end of the next frame.</summary>
         public bool IsPointerOverGameObject() => Host.Frames <= Host.clickFrame;
-        public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
     }
 }
 
