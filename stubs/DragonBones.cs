@@ -1,6 +1,7 @@
 // Plain stand-in for the DragonBones skeletal-animation renderer: no art and no drawing. Each animation
 // state is a fixed 1-second cycle (scaled by Animation.timeScale and Time.timeScale) that raises the
-// events the game listens to. "start" is raised at once, inside Play.
+// events the game listens to. "start" is raised at the next update after Play, so a listener added
+// right after Play hears it.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -14,6 +15,7 @@ namespace DragonBones
         internal int playTimes;
         internal int currentPlayTimes;
         internal float currentTime;
+        internal bool started;
     }
 
     public class EventObject
@@ -54,7 +56,6 @@ namespace DragonBones
             AnimationState state = new AnimationState { name = animationName, playTimes = playTimes };
             lastAnimationState = state;
             isPlaying = true;
-            owner.Dispatch(EventObject.START, state);
             return state;
         }
 
@@ -68,6 +69,12 @@ namespace DragonBones
         {
             AnimationState state = lastAnimationState;
             if (!isPlaying || state == null) return;
+            if (!state.started)
+            {
+                state.started = true;
+                owner.Dispatch(EventObject.START, state);
+                if (!isPlaying || lastAnimationState != state) return;
+            }
             state.currentTime += dt * timeScale;
             // A listener may play another state, stop, or deactivate the object: stop looping then.
             while (state.currentTime >= CycleSeconds - 1e-4f && isPlaying && lastAnimationState == state)

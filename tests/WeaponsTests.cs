@@ -134,8 +134,8 @@ public class WeaponsTests
             s.Run("drag -4.7 -4.5 0 0", "wait 1", "drag -4.7 -4.5 0 0");
             Assert.Equal(0, Count("Penguin"));
             Assert.InRange(Walked(s), 0f, 0.1f);
-            // The first penguin walks off at x 9 about 4.5 s after it was dropped; the second is still there.
-            s.Run("wait 3");
+            // The first penguin walks off at x 9 about 3.5 s after it was dropped; the second is still there.
+            s.Run("wait 2");
             Assert.Equal(1, Penguins());
             Assert.InRange(Walked(s), 0f, 0.1f);
             s.Run("wait 1");
