@@ -8,7 +8,6 @@ public interface IEnemyCharacter
     void ShowEffect(bool show = false);
     void HitEnemy(Weapon weapon);
 
-    string Name { get; }
     double Health { get; }
     bool CanFly { get; }
     double Damage { get; }

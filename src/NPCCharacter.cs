@@ -34,12 +34,6 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
     [SerializeField]
     protected Collider2D charCollider;
 
-    /// <summary>
-    /// A helper that walks past this x without meeting anything leaves the field and is removed.
-    /// </summary>
-    [SerializeField]
-    protected float exitX = 11f;
-
     [Header("Character Animation States")]
     [SerializeField]
     protected string appear = "Appear";
@@ -52,11 +46,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
 
     [Header("Sfx Settings")]
     [SerializeField]
-    protected AudioClip appearSound;
-    [SerializeField]
     protected AudioClip attackSound;
-    [SerializeField]
-    protected AudioClip deathSound;
 
     /// <summary>
     /// The enemies in contact; each one is hit at the end of every attack swing.
@@ -66,7 +56,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
     protected bool paused, cardFoundAnim;
 
     // dead: health ran out and Killed was raised; removed: RemoveObject ran.
-    private bool created, dead, removed;
+    private bool dead, removed;
 
     /// <summary>
     /// Static: every enemy hears every hit, and only the enemy named first reacts.
@@ -101,7 +91,6 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
     {
         gameObject.SetActive(true);
 
-        created = true;
         health = maxHealth;
         canMove = false;
         paused = cardFoundAnim = false;
@@ -137,11 +126,6 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
         }
 
         AddEvents();
-
-        if (appearSound != null && SFXManager.Instance != null)
-        {
-            SFXManager.Instance.PlaySound(appearSound, false);
-        }
 
         if (animator != null && !string.IsNullOrEmpty(appear))
         {
@@ -233,7 +217,6 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
         {
             return;
         }
-        PruneEnemies();
         if (enemyColliders == null || enemyColliders.Count == 0)
         {
             canMove = true;
@@ -259,7 +242,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
         List<IEnemyCharacter> targets = new List<IEnemyCharacter>(enemyColliders);
         foreach (IEnemyCharacter enemy in targets)
         {
-            if (Hit != null && IsAlive(enemy))
+            if (Hit != null)
             {
                 Hit(enemy, npcChar);
             }
@@ -286,17 +269,12 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
     /// </summary>
     protected virtual void Update()
     {
-        PruneEnemies();
         if (!canMove || paused || cardFoundAnim || dead)
         {
             return;
         }
         Vector3 position = transform.position;
         transform.position = new Vector3(position.x + speed * Time.deltaTime, position.y, position.z);
-        if (transform.position.x > exitX)
-        {
-            RemoveObject();
-        }
     }
 
     /// <summary>
@@ -380,10 +358,6 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
         }
         if (animator != null && !string.IsNullOrEmpty(death))
         {
-            if (deathSound != null && SFXManager.Instance != null)
-            {
-                SFXManager.Instance.PlaySound(deathSound, false);
-            }
             PlayState(death, 1);
         }
         else
@@ -447,25 +421,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
     }
 
     /// <summary>
-    /// Drops enemies that were destroyed without a kill event (for example by RemoveAllEnemy).
-    /// </summary>
-    private void PruneEnemies()
-    {
-        if (enemyColliders != null && enemyColliders.Count > 0)
-        {
-            enemyColliders.RemoveAll(enemy => !IsAlive(enemy));
-        }
-    }
-
-    private static bool IsAlive(IEnemyCharacter enemy)
-    {
-        // A destroyed engine object compares equal to null.
-        return (enemy as UnityEngine.Object) != null;
-    }
-
-    /// <summary>
-    /// Kills the tweens, unsubscribes and destroys the object. A helper removed before its health
-    /// ran out still raises Killed, so no enemy keeps swinging at it.
+    /// Kills the tweens, unsubscribes and destroys the object.
     /// </summary>
     protected void RemoveObject()
     {
@@ -476,14 +432,6 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
         removed = true;
         canMove = false;
         RemoveEvents();
-        if (!dead)
-        {
-            dead = true;
-            if (Killed != null)
-            {
-                Killed(this);
-            }
-        }
         transform.DOKill();
         DOTween.Kill(gameObject);
         Destroy(gameObject);
@@ -492,14 +440,6 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
     protected virtual void OnDestroy()
     {
         RemoveEvents();
-        if (created && !dead && !removed)
-        {
-            dead = true;
-            if (Killed != null)
-            {
-                Killed(this);
-            }
-        }
     }
 
     #region INPCCharacter Members
@@ -569,29 +509,8 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
         }
     }
 
-    public double Health
-    {
-        get
-        {
-            return this.health;
-        }
-    }
 
-    public float Speed
-    {
-        get
-        {
-            return this.speed;
-        }
-    }
 
-    public float Interval
-    {
-        get
-        {
-            return this.interval;
-        }
-    }
 
     public string SubTitle
     {

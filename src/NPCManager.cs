@@ -219,8 +219,7 @@ public class NPCManager : Singleton<NPCManager>
     }
 
     /// <summary>
-    /// Destroys every spawned helper (at the end of the frame); each one raises Killed as it goes,
-    /// so no enemy keeps swinging at it.
+    /// Destroys every spawned helper (at the end of the frame).
     /// </summary>
     public void RemoveAllNPC()
     {

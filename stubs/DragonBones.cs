@@ -45,14 +45,9 @@ namespace DragonBones
         AnimationState lastAnimationState;
         public string lastAnimationName { get { return lastAnimationState == null ? null : lastAnimationState.name; } }
 
-        /// <summary>Starts the named state (null replays the last one); playTimes 0 or -1 loops forever.</summary>
-        public AnimationState Play(string animationName = null, int playTimes = -1)
+        /// <summary>Starts the named state; playTimes 0 or -1 loops forever.</summary>
+        public AnimationState Play(string animationName, int playTimes = -1)
         {
-            if (animationName == null)
-            {
-                if (lastAnimationState == null) return null;
-                animationName = lastAnimationState.name;
-            }
             AnimationState state = new AnimationState { name = animationName, playTimes = playTimes };
             lastAnimationState = state;
             isPlaying = true;

@@ -69,7 +69,7 @@ namespace MiniJSON
             }
         }
 
-        /// <summary>Writes dictionaries, lists, strings, bools, numbers and null as JSON text.</summary>
+        /// <summary>Writes what Deserialize gives (dictionaries, lists, strings, bools, long, double, null) as JSON text.</summary>
         public static string Serialize(object obj)
         {
             StringBuilder builder = new StringBuilder();
@@ -83,9 +83,9 @@ namespace MiniJSON
             {
                 builder.Append("null");
             }
-            else if (value is string || value is char)
+            else if (value is string)
             {
-                WriteString(builder, value.ToString());
+                WriteString(builder, (string)value);
             }
             else if (value is bool)
             {
@@ -124,28 +124,14 @@ namespace MiniJSON
                 }
                 builder.Append(']');
             }
-            else if (value is float)
-            {
-                builder.Append(((float)value).ToString("R", CultureInfo.InvariantCulture));
-            }
             else if (value is double)
             {
                 builder.Append(((double)value).ToString("R", CultureInfo.InvariantCulture));
             }
-            else if (value is IConvertible && IsNumber(value))
-            {
-                builder.Append(((IConvertible)value).ToString(CultureInfo.InvariantCulture));
-            }
             else
             {
-                WriteString(builder, value.ToString());
+                builder.Append(((long)value).ToString(CultureInfo.InvariantCulture));
             }
-        }
-
-        private static bool IsNumber(object value)
-        {
-            return value is sbyte || value is byte || value is short || value is ushort || value is int ||
-                value is uint || value is long || value is ulong || value is decimal;
         }
 
         private static void WriteString(StringBuilder builder, string text)

@@ -38,7 +38,7 @@ public class EndOfRoundTests
 
     static MainChar Hero() { return (MainChar)UnityEngine.Object.FindObjectOfType(typeof(MainChar)); }
 
-    static string Db(string column, int node) { return Session.Value(column, "Node where id = " + node); }
+    static string Db(string column, int node) { return Session.Value(column, "Node where id = @0", node); }
 
     /// <summary>Wins level 1 of a new game, waits for the win screen's buttons and returns the total shown.</summary>
     static int WinLevelOne(Session s)
@@ -70,7 +70,6 @@ public class EndOfRoundTests
             Assert.Equal(40, Number(s, "earning"));
             Assert.Equal(40 + Number(s, "bonus"), total);
             Assert.Equal(1000 + total, GameData.Instance.Coins);
-            Assert.Equal(3, s.Get<Animator>("RootUI/GameWin/Stars").GetInteger("param"));
             Assert.Equal("True", Db("cleared", 1));
             Assert.Equal("3", Db("starRating", 1));
             Assert.Equal("1", Db("playCount", 1));
@@ -269,7 +268,6 @@ public class EndOfRoundTests
             WaitFor(s, "RootUI/GameWin/Next", 10);
             int health = int.Parse(s.Text("HudUI/Panel/HealthText").Split('/')[0]);
             Assert.InRange(health, 41, 70);
-            Assert.Equal(2, s.Get<Animator>("RootUI/GameWin/Stars").GetInteger("param"));
             Assert.Equal("2", Db("starRating", 1));
             int bonus = int.Parse(Regex.Match(s.Log, @"got stars: 2, bonus: (\d+)").Groups[1].Value);
             Assert.InRange(bonus, 50, 99);

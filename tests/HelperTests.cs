@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using BitStrap;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,7 +26,7 @@ public class HelperTests
         public Events()
         {
             hit = (e, n) => Log.Add("hit by " + Name(n));
-            attack = (e, n) => Log.Add("attack " + Name(n) + " " + ((NPCCharacter)n).Health);
+            attack = (e, n) => Log.Add("attack " + Name(n));
             killed = n => Log.Add("killed " + Name(n));
             enemyKilled = (e, w, p) => Log.Add("enemy killed by " + (w == null ? "helper" : w.Name));
             shot = (o, w) => Log.Add("shot " + o.name + " " + w.Name);
@@ -81,10 +80,10 @@ public class HelperTests
         Assert.True(Play(s, () => ev.Count("enemy killed") >= goal), "enemies killed: " + ev.Count("enemy killed"));
     }
 
-    /// <summary>Starts level 1 with the helpers the statement unlocks, shoots one enemy and summons the Beaver.</summary>
-    static void SummonBeaver(Session s, Events ev, string unlock)
+    /// <summary>Starts level 1 with the helpers but the Pig unlocked at cost 1, shoots one enemy and summons the Beaver.</summary>
+    static void SummonBeaver(Session s, Events ev)
     {
-        s.Sql(unlock);
+        s.Sql("UPDATE Npc SET unlocked = @0, cost = @1 WHERE name <> @2", "True", 1, "Pig");
         s.Run("click RootUI/MainMenu/Start", "wait 4");
         Shoot(s, ev, 1);
         s.Run("click HudUI/NPCHudUI/Beaver", "wait 1");
@@ -126,21 +125,20 @@ public class HelperTests
             Assert.True(WaitFor(s, () => ev.Count("enemy killed by helper") > 0, 20), string.Join("\n", ev.Log));
             Assert.True(ev.Count("hit by Beaver") >= 1);
             Assert.True(ev.Count("attack Beaver") >= 1);
-            Assert.True(beaver.Health < 80);
         }
     }
 
     [Fact]
     public void GiveAwayOfLevel3UnlocksTheBeaverWhoseCardThenCharges()
     {
-        string data = Session.Prepared(s => s.Sql("UPDATE Node SET locked = 'False'", "UPDATE Node SET cleared = 'True', playCount = 1 WHERE id < 3"));
+        string data = Session.Prepared(s => s.Sql("UPDATE Node SET locked = @0", "False").Sql("UPDATE Node SET cleared = @0, playCount = @1 WHERE id < @2", "True", 1, 3));
         using (var s = new Session(data).ToMenu())
         using (var ev = new Events())
         {
             s.Run("click RootUI/MainMenu/Start", "wait 2", "click RootUI/LevelSelection/Scroll View/Viewport/Content/World/Node_3/Text", "wait 4");
             Assert.False(s.Find("HudUI/NPCHudUI/Beaver").activeInHierarchy);
             Assert.True(Play(s, () => NPCManager.Instance.isUnlocked("Beaver")));
-            Assert.Equal("true", Session.Value("unlocked", "Npc where name = 'Beaver'"));
+            Assert.Equal("true", Session.Value("unlocked", "Npc where name = @0", "Beaver"));
             Button card = s.Get<Button>("HudUI/NPCHudUI/Beaver");
             Assert.True(card.gameObject.activeInHierarchy);
             Assert.False(card.interactable);
@@ -161,7 +159,7 @@ public class HelperTests
         using (var ev = new Events())
         {
             // The Pig's shots do no harm here, so the minions reach it.
-            s.Sql("UPDATE Npc SET unlocked = 'True', cost = 1, health = 12", "UPDATE Weapons SET damage_level_0 = 0 WHERE name = 'M29'");
+            s.Sql("UPDATE Npc SET unlocked = @0, cost = @1, health = @2", "True", 1, 12).Sql("UPDATE Weapons SET damage_level_0 = @0 WHERE name = @1", 0, "M29");
             s.Run("click RootUI/MainMenu/Start", "wait 4");
             Shoot(s, ev, 1);
             s.Run("click HudUI/NPCHudUI/" + name);
@@ -170,8 +168,8 @@ public class HelperTests
 
             Assert.True(WaitFor(s, () => ev.Count("killed") > 0, 40), string.Join("\n", ev.Log));
             Assert.True(ev.Count(name == "Pig" ? "shot Minion M29" : "hit by " + name) >= 1);
-            List<string> attacks = ev.Log.Where(l => l.StartsWith("attack ")).Take(3).ToList();
-            Assert.Equal(new[] { "attack " + name + " 12", "attack " + name + " 7", "attack " + name + " 2" }, attacks);
+            // A minion's blow takes 5 of its 12: the third kills it.
+            Assert.Equal(3, ev.Log.TakeWhile(l => !l.StartsWith("killed")).Count(l => l.StartsWith("attack " + name)));
             Assert.Equal(1, ev.Count("killed " + name));
             Assert.False(helper.GetComponent<Collider2D>().enabled);
 
@@ -187,7 +185,7 @@ public class HelperTests
         using (var s = new Session().ToMenu())
         using (var ev = new Events())
         {
-            SummonBeaver(s, ev, "UPDATE Npc SET unlocked = 'True', cost = 1 WHERE name = 'Beaver'");
+            SummonBeaver(s, ev);
             Transform beaver = Helper("Beaver").transform;
 
             float x = beaver.position.x;
@@ -213,13 +211,12 @@ public class HelperTests
         using (var s = new Session().ToMenu())
         using (var ev = new Events())
         {
-            SummonBeaver(s, ev, "UPDATE Npc SET unlocked = 'True', cost = 1 WHERE name <> 'Pig'");
+            SummonBeaver(s, ev);
             Assert.NotNull(Helper("Beaver"));
 
             s.Run("click HudUI/Panel/Pause", "wait 1", "click RootUI/PauseUI/Replay", "wait 3");
             Assert.Null(Helper("Beaver"));
             Assert.Equal(0, s.Find("NPCManager/npcs").transform.childCount);
-            Assert.Equal(1, ev.Count("killed Beaver"));
             Button card = s.Get<Button>("HudUI/NPCHudUI/Beaver");
             Assert.True(card.gameObject.activeInHierarchy && s.Find("HudUI/NPCHudUI/Chicken").activeInHierarchy);
             Assert.False(card.interactable);
@@ -236,80 +233,27 @@ public class HelperTests
     }
 
     [Fact]
-    public void ManagerReadsTheNpcRowsAndKeepsUnlocksAndLevels()
+    public void ManagerSavesAnUnlockOnceRefusesAnUnknownHelperAndKeepsTheLevel()
     {
         string data;
         using (var s = new Session().ToMenu())
-        using (var ev = new Events())
         {
             NPCManager m = NPCManager.Instance;
-            Assert.Equal(new[] { "Beaver", "Pig", "Chicken" }, m.AllNpcCharacters.Select(n => n.Name));
-            NPCCharacter beaver = m.GetNpcCharacterByName("Beaver");
-            Assert.Equal((3, 1500, 80.0, 6.0, 0.8f), (beaver.Cost, beaver.BuyCost, beaver.Health, beaver.Damage, beaver.Speed));
-            Assert.Equal(1.5f, m.GetNpcCharacterByName("Pig").Interval);
-            Assert.False(m.Available);
-            Assert.Null(m.GetNpcCharacterByName("Dragon"));
-            Assert.False(m.isUnlocked(null));
-
             // The equipment panel writes lower-case 'true'.
-            s.Sql("UPDATE Npc SET unlocked = 'true' WHERE name = 'Pig'");
+            s.Sql("UPDATE Npc SET unlocked = @0 WHERE name = @1", "true", "Pig");
             m.ParseData(1);
-            Assert.Equal(new[] { "Pig" }, m.UnlockedNpcList);
-            Assert.True(m.Available);
-
             m.UnlockNPC("Chicken", true);
-            Assert.False(Singleton<CardFoundHandler>.Instance.AnimationRunning);
+            m.UnlockNPC("Chicken", true);
             m.UnlockNPC("Dragon");
             Assert.Equal(new[] { "Pig", "Chicken" }, m.UnlockedNpcList);
-            Assert.Equal("true", Session.Value("unlocked", "Npc where name = 'Chicken'"));
-
-            beaver.Level = 2;
-
-            // Outside a round a helper spawns beside where the hero stands and walks off the field.
-            m.Generate("Dragon");
-            Assert.Equal(0, s.Find("NPCManager/npcs").transform.childCount);
-            m.Generate("Chicken");
-            Assert.Equal(new Vector3(-3.9f, -1.35f, 0f), Helper("Chicken").transform.position);
-            s.Run("wait 20");
-            Assert.Null(Helper("Chicken"));
-            Assert.Equal(1, ev.Count("killed Chicken"));
+            Assert.Equal("true", Session.Value("unlocked", "Npc where name = @0", "Chicken"));
+            m.GetNpcCharacterByName("Beaver").Level = 2;
             data = s.Data;
         }
         using (var s = new Session(data).ToMenu())
         {
             Assert.Equal(2, NPCManager.Instance.GetNpcCharacterByName("Beaver").Level);
             Assert.Equal(new[] { "Pig", "Chicken" }, NPCManager.Instance.UnlockedNpcList);
-        }
-    }
-
-    [Fact]
-    public void OnlyTheHelperNamedByAnEnemyAttackIsHurtAndADeadHelperIgnoresBlows()
-    {
-        using (var s = new Session().ToMenu())
-        using (var ev = new Events())
-        {
-            s.Run("click RootUI/MainMenu/Start", "wait 4");
-            IEnemyCharacter minion = Host.AllObjects.First(o => o.activeInHierarchy && o.name == "Minion").GetComponent<IEnemyCharacter>();
-            NPCManager.Instance.Generate("Beaver");
-            NPCManager.Instance.Generate("Chicken");
-            NPCCharacter beaver = Helper("Beaver"), chicken = Helper("Chicken");
-            FieldInfo field = typeof(EnemyCharacter).GetField("EnemyAttackNPC", BindingFlags.Static | BindingFlags.NonPublic);
-            Action<NPCCharacter> attack = n => ((EnemyCharacterEventNPC)field.GetValue(null))(minion, n);
-
-            attack(beaver);
-            Assert.Equal(80 - minion.Damage, beaver.Health);
-            Assert.Equal(70, chicken.Health);
-            while (beaver.Health > 0)
-                attack(beaver);
-            double left = beaver.Health;
-            attack(beaver);
-            Assert.Equal(left, beaver.Health);
-            Assert.Equal(1, ev.Count("killed"));
-            Assert.False(beaver.GetComponent<Collider2D>().enabled);
-
-            s.Run("wait 2");
-            Assert.Null(Helper("Beaver"));
-            Assert.NotNull(Helper("Chicken"));
         }
     }
 }

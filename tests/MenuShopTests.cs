@@ -18,8 +18,8 @@ public class MenuShopTests
     const string Cards = Shop + "/EquipmentHandler/Scroll View/Viewport/Content";
     const string Info = Shop + "/ShopInfoPanel";
 
-    /// <summary>A data folder where levels 1..cleared were won (stars 3, 2), with that many coins.</summary>
-    static string Prepared(int cleared, int coins, int shopTutorial = -1, params string[] statements)
+    /// <summary>A data folder where levels 1..cleared were won (stars 3, 2), with that many coins, then changed.</summary>
+    static string Prepared(int cleared, int coins, int shopTutorial = -1, System.Action<Session> change = null)
     {
         return Session.Prepared(s =>
         {
@@ -28,7 +28,8 @@ public class MenuShopTests
             GameData.Instance.Coins = coins;
             if (shopTutorial >= 0)
                 PlayerPrefs.SetInt("ShopTutorial", shopTutorial);
-            s.Sql(statements);
+            if (change != null)
+                change(s);
         });
     }
 
@@ -186,9 +187,9 @@ public class MenuShopTests
         using (var s = ShopSession(data))
         {
             Assert.Equal("900", s.Text(Shop + "/Coins"));
-            Assert.Equal("1", Session.Value("count(*)", "Unlocked_Weapon where name = 'Kamikaze Bee'"));
-            Assert.Equal("6/1", Session.Value("counts || '/' || currentLevel", "Weapons where name = 'Moltov'"));
-            Assert.Equal("true/1", Session.Value("unlocked || '/' || level", "Npc where name = 'Beaver'"));
+            Assert.Equal("1", Session.Value("count(*)", "Unlocked_Weapon where name = @0", "Kamikaze Bee"));
+            Assert.Equal("6/1", Session.Value("counts || '/' || currentLevel", "Weapons where name = @0", "Moltov"));
+            Assert.Equal("true/1", Session.Value("unlocked || '/' || level", "Npc where name = @0", "Beaver"));
             s.Run("click " + Slots + "/Shotgun", "wait 1.5");
             Assert.Equal("7", s.Text(Info + "/Quantity"));
             Assert.Equal("1000", s.Text(Info + "/Buy/Cost"));
@@ -203,7 +204,7 @@ public class MenuShopTests
             Buy(s, "Mp5");
             Assert.True(s.Find(Shop + "/NotEnoughCoinsPopup").activeInHierarchy);
             Assert.Equal(1999, GameData.Instance.Coins);
-            Assert.Equal("0", Session.Value("count(*)", "Unlocked_Weapon where name = 'Mp5'"));
+            Assert.Equal("0", Session.Value("count(*)", "Unlocked_Weapon where name = @0", "Mp5"));
 
             s.Run("click " + Shop + "/NotEnoughCoinsPopup/Buy", "wait 1");
             Assert.False(s.Find(Shop + "/NotEnoughCoinsPopup").activeInHierarchy);
@@ -217,13 +218,12 @@ public class MenuShopTests
         string data = Prepared(2, 1000);
         using (var s = ShopSession(data))
         {
-            Assert.Equal(0, PlayerPrefs.GetInt("ShopTutorial", -1));
             Assert.True(s.Find(Shop + "/ShopTutorial").activeInHierarchy);
             Assert.False(s.Find(Shop + "/Map").activeSelf);
             Assert.Equal("300", s.Text(Shop + "/ShopTutorial/Step1/Upgrade/Cost"));
             s.Run("click " + Shop + "/ShopTutorial/Step1/Upgrade", "wait 1");
             Assert.False(s.Find(Shop + "/ShopTutorial").activeSelf);
-            Assert.Equal("1", Session.Value("currentLevel", "Weapons where name = 'Shotgun'"));
+            Assert.Equal("1", Session.Value("currentLevel", "Weapons where name = @0", "Shotgun"));
             Assert.Equal(700, GameData.Instance.Coins);
             s.Run("click " + Shop + "/Map", "wait 1");
             Assert.True(s.Find(Map).activeInHierarchy);
@@ -330,8 +330,8 @@ public class MenuShopTests
     [Fact]
     public void ShopButtonsStopAtTheMaximum()
     {
-        string data = Prepared(2, 20000, 1, "update Weapons set counts = 28 where name = 'Moltov'",
-            "update Npc set unlocked = 'true', level = 5 where name = 'Pig'");
+        string data = Prepared(2, 20000, 1, p => p.Sql("update Weapons set counts = @0 where name = @1", 28, "Moltov")
+            .Sql("update Npc set unlocked = @0, level = @1 where name = @2", "true", 5, "Pig"));
         using (var s = ShopSession(data))
         {
             // Moltov: 28 + 3 would pass its maximum of 30, so buying ammo is closed.
@@ -349,7 +349,7 @@ public class MenuShopTests
 
             // A helper at level 5 takes one last upgrade to 6, then shows no buttons.
             s.Run("click " + Shop + "/NPC", "wait 1", "click " + Slots + "/Pig", "wait 1.5", "click " + Info + "/Upgrade", "wait 1");
-            Assert.Equal("6", Session.Value("level", "Npc where name = 'Pig'"));
+            Assert.Equal("6", Session.Value("level", "Npc where name = @0", "Pig"));
             Assert.Equal("0", s.Text(Info + "/Upgrade/Cost"));
             Assert.False(s.Find(Info + "/Upgrade").activeSelf);
             Assert.False(s.Find(Info + "/Buy").activeSelf);

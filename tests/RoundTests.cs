@@ -88,7 +88,7 @@ public class RoundTests
 
             // Tutorial 1 is done: saved, its hint gone, and the spawner goes on.
             Assert.False(s.Find("TutorialHandler/Hint").activeInHierarchy);
-            Assert.Equal("True", Session.Value("finished", "Tutorial where id = 1"));
+            Assert.Equal("True", Session.Value("finished", "Tutorial where id = @0", 1));
             Assert.Null(TutorialHandler.Instance.GetUnfinishedTutorialById(1));
 
             s.Run("wait 5");
@@ -160,7 +160,7 @@ public class RoundTests
     {
         using (Session s = new Session().ToMenu())
         {
-            s.Sql("update Weapons set counts = 40 where name = 'Mp5'", "insert into Unlocked_Weapon (id, name) values (2, 'Mp5')");
+            s.Sql("update Weapons set counts = @0 where name = @1", 40, "Mp5").Sql("insert into Unlocked_Weapon (id, name) values (@0, @1)", 2, "Mp5");
             s.Run("click RootUI/MainMenu/Start", "wait 4");
             HudUI hud = s.Get<HudUI>("HudUI");
             Weapon shotgun = WeaponsManager.Instance.GetWeaponByName("Shotgun");
@@ -265,7 +265,7 @@ public class RoundTests
                 Assert.Equal(new[] { "START True", "END False" }, events);
 
                 // Finished in the database; a finished tutorial shows nothing and drops the item.
-                Assert.Equal("True", Session.Value("finished", "Tutorial where id = 5"));
+                Assert.Equal("True", Session.Value("finished", "Tutorial where id = @0", 5));
                 GameObject item = new GameObject("item");
                 t.DisplayUI(5, Vector3.zero, item.transform);
                 s.Run("wait 0.1");
@@ -291,8 +291,8 @@ public class RoundTests
         var born = new List<string>();
         var killed = new List<string>();
         bool won = false;
-        EnemyCharacterEvent onBorn = e => born.Add(e.Name);
-        EnemyKilledEvent onKill = (e, w, p) => killed.Add(e.Name + (w == null ? "" : " by " + w.Name));
+        EnemyCharacterEvent onBorn = e => born.Add(((Component)e).name);
+        EnemyKilledEvent onKill = (e, w, p) => killed.Add(((Component)e).name + (w == null ? "" : " by " + w.Name));
         MainCharEvent onWin = m => won = true;
         EnemyCharacter.EnemyBorn += onBorn;
         EnemyCharacter.Enemykilled += onKill;
@@ -302,8 +302,8 @@ public class RoundTests
             using (Session s = new Session().ToMenu())
             {
                 // A fully upgraded Shotgun; level 1 sends one enemy of each type, each once the last is gone.
-                s.Sql("update Weapons set currentLevel = 6 where name = 'Shotgun'",
-                    "update LevelData set data = '1,-1,2,-1,3,-1,4,-1,5,-1,6,-1,7,-1,8,-1' where node_id = 1");
+                s.Sql("update Weapons set currentLevel = @0 where name = @1", 6, "Shotgun")
+                    .Sql("update LevelData set data = @0 where node_id = @1", "1,-1,2,-1,3,-1,4,-1,5,-1,6,-1,7,-1,8,-1", 1);
                 s.Run("click RootUI/MainMenu/Start", "wait 4");
                 float shieldX = 0f, carX = 0f;
                 for (int t = 0; t < 300 && !won; t++)

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using Microsoft.Data.Sqlite;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -62,20 +64,33 @@ public sealed class Session : IDisposable
         }
     }
 
-    /// <summary>Runs the statements on the game's database, as earlier play would have changed it.</summary>
-    public Session Sql(params string[] statements)
+    /// <summary>Runs the statement on the game's database, its values bound to @0, @1, ..., as earlier play would have changed it.</summary>
+    public Session Sql(string statement, params object[] values)
     {
-        SqliteDatabase db = new SqliteDatabase(GameData.DATABASE_NAME);
-        foreach (string statement in statements)
-            db.ExecuteNonQuery(statement);
+        var parameters = new Dictionary<string, object>();
+        for (int i = 0; i < values.Length; i++)
+            parameters["@" + i] = values[i];
+        new SqliteDatabase(GameData.DATABASE_NAME).ExecuteNonQuery(statement, parameters);
         return this;
     }
 
-    /// <summary>The first row's value of the column (or an expression of columns), as stored; null stays null.</summary>
-    public static string Value(string column, string from)
+    /// <summary>
+    /// The first row's value of the column (or an expression of columns), as stored, its values bound to
+    /// @0, @1, ...; null stays null.
+    /// </summary>
+    public static string Value(string column, string from, params object[] values)
     {
-        object value = new SqliteDatabase(GameData.DATABASE_NAME).ExecuteQuery("select " + column + " as v from " + from).Rows[0]["v"];
-        return value == null ? null : value.ToString();
+        string path = Path.Combine(Application.persistentDataPath, GameData.DATABASE_NAME);
+        using (var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Pooling = false }.ToString()))
+        using (SqliteCommand command = connection.CreateCommand())
+        {
+            connection.Open();
+            command.CommandText = "select " + column + " from " + from;
+            for (int i = 0; i < values.Length; i++)
+                command.Parameters.AddWithValue("@" + i, values[i]);
+            object value = command.ExecuteScalar();
+            return value is DBNull ? null : value.ToString();
+        }
     }
 
     /// <summary>The command that taps the world point.</summary>

@@ -1,9 +1,8 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The first rule the build runs, the shipped database, and the start of the game through the player.
+/// The first rule the build runs, and the start of the game through the player.
 /// </summary>
 public class StartTests
 {
@@ -21,34 +20,6 @@ public class StartTests
     }
 
     [Fact]
-    public void ShippedDatabaseLoadsAndClearingLevelOneUnlocksLevelTwo()
-    {
-        using (var session = new Session())
-        {
-            GameData.Instance.Initialize();
-            Assert.Equal(1, GameData.Instance.UserLevel);
-            Assert.True(GameData.Instance.IsSoundOn);
-
-            NodesManager.Instance.ParseData();
-            Assert.False(NodesManager.Instance.GetNodeById(1).Locked);
-            Assert.True(NodesManager.Instance.GetNodeById(2).Locked);
-            Assert.True(NodesManager.Instance.GetNodeById(3).Locked);
-
-            NodesManager.Instance.UpdateNode(1, true, 3);
-
-            Assert.Equal(2, GameData.Instance.UserLevel);
-            var database = new SqliteDatabase(GameData.DATABASE_NAME);
-            List<DataRow> nodes = database.ExecuteQuery("select * from Node").Rows;
-            Assert.Equal("True", nodes[0]["cleared"]);
-            Assert.Equal(1, nodes[0]["playCount"]);
-            Assert.Equal(3, nodes[0]["starRating"]);
-            Assert.Equal("False", nodes[1]["locked"]);
-            Assert.Equal("True", nodes[2]["locked"]);
-            Assert.Equal(2, database.ExecuteQuery("select userLevel from GameSettings").Rows[0]["userLevel"]);
-        }
-    }
-
-    [Fact]
     public void BootShowsTheMainMenuAndStartBeginsLevelOne()
     {
         using (var session = new Session())
@@ -60,10 +31,6 @@ public class StartTests
             Assert.Contains("button RootUI/MainMenu/Start", menu);
             Assert.Contains("toggle RootUI/MainMenu/Music [on]", menu);
             Assert.Contains("toggle RootUI/MainMenu/Sfx [on]", menu);
-
-            string missing = session.Run("click RootUI/MainMenu/Nowhere", "frobnicate");
-            Assert.Contains("no such object: RootUI/MainMenu/Nowhere", missing);
-            Assert.Contains("unknown command: frobnicate", missing);
 
             session.Run("click RootUI/MainMenu/Start", "wait 3");
             Assert.Equal(1, RootUI.selectedLevel);

@@ -11,15 +11,16 @@ using Xunit;
 /// </summary>
 public class WeaponsTests
 {
-    const string Finished = "UPDATE Tutorial SET finished = 'True'";
+    /// <summary>A new game whose tutorials are finished.</summary>
+    static Session Finished() => new Session().Sql("UPDATE Tutorial SET finished = @0", "True");
 
-    /// <summary>The statements that equip a secondary weapon with that many items.</summary>
-    static string[] Equip(string weapon, int id, string slot, int count) => new[] {
-        "INSERT INTO Unlocked_Weapon VALUES (" + id + ", '" + weapon + "')",
-        "UPDATE Weapons SET counts = " + count + " WHERE name = '" + weapon + "'",
-        "UPDATE Player SET " + slot + " = '" + weapon + "'" };
+    /// <summary>A new game whose second secondary slot holds that many of the weapon.</summary>
+    static Session Equipped(string weapon, int id, int count) => new Session()
+        .Sql("INSERT INTO Unlocked_Weapon VALUES (@0, @1)", id, weapon)
+        .Sql("UPDATE Weapons SET counts = @0 WHERE name = @1", count, weapon)
+        .Sql("UPDATE Player SET secondary_weapon_2 = @0", weapon);
 
-    static int Count(string weapon) => int.Parse(Session.Value("counts", "Weapons where name = '" + weapon + "'"));
+    static int Count(string weapon) => int.Parse(Session.Value("counts", "Weapons where name = @0", weapon));
 
     static int Coins(Session s) => int.Parse(s.Text("HudUI/Panel/CoinsText"));
 
@@ -57,8 +58,8 @@ public class WeaponsTests
     [Fact]
     public void IconClickAndSlotPressSwitchTheWeaponAndSaveIt()
     {
-        using (var s = new Session().Sql(Finished, "INSERT INTO Unlocked_Weapon VALUES (7, 'Handgun')",
-            "UPDATE Weapons SET counts = 24 WHERE name = 'Handgun'", "UPDATE Player SET primary_weapon_2 = 'Handgun'").ToMenu())
+        using (var s = Finished().Sql("INSERT INTO Unlocked_Weapon VALUES (@0, @1)", 7, "Handgun")
+            .Sql("UPDATE Weapons SET counts = @0 WHERE name = @1", 24, "Handgun").Sql("UPDATE Player SET primary_weapon_2 = @0", "Handgun").ToMenu())
         {
             s.Run("click RootUI/MainMenu/Start", "wait 4");
             Assert.Equal("5/5", s.Text("HudUI/Panel/QuiverText"));
@@ -102,7 +103,7 @@ public class WeaponsTests
     [Fact]
     public void KamikazeBeeBlastsTheEnemiesWhereItIsReleased()
     {
-        using (var s = new Session().Sql(Equip("Kamikaze Bee", 5, "secondary_weapon_2", 2)).ToMenu())
+        using (var s = Equipped("Kamikaze Bee", 5, 2).ToMenu())
         {
             LevelOneWave(s);
             int coins = Coins(s);
@@ -127,7 +128,7 @@ public class WeaponsTests
     [Fact]
     public void PenguinFreezesTheEnemiesUntilTheLastPenguinLeaves()
     {
-        using (var s = new Session().Sql(Equip("Penguin", 6, "secondary_weapon_2", 2)).ToMenu())
+        using (var s = Equipped("Penguin", 6, 2).ToMenu())
         {
             LevelOneWave(s);
             Assert.InRange(Walked(s), 0.35f, 0.45f);
@@ -151,8 +152,9 @@ public class WeaponsTests
     [Fact]
     public void BubblesOfLevelTwoPayCoinsAndFindKamikazeBeeWhoseCardHoldsPlay()
     {
-        using (var s = new Session().Sql("UPDATE Tutorial SET finished = 'True' WHERE id = 1", "UPDATE GameSettings SET userLevel = 2",
-            "UPDATE Node SET cleared = 'True', playCount = 1, starRating = 3 WHERE id = 1", "UPDATE Node SET locked = 'False' WHERE id = 2").ToMenu())
+        using (var s = new Session().Sql("UPDATE Tutorial SET finished = @0 WHERE id = @1", "True", 1).Sql("UPDATE GameSettings SET userLevel = @0", 2)
+            .Sql("UPDATE Node SET cleared = @0, playCount = @1, starRating = @2 WHERE id = @3", "True", 1, 3, 1)
+            .Sql("UPDATE Node SET locked = @0 WHERE id = @1", "False", 2).ToMenu())
         {
             s.Run("click RootUI/MainMenu/Start", "wait 3", "click RootUI/LevelSelection/Scroll View/Viewport/Content/World/Node_2/Text", "wait 4");
             FightUntil(s, () => Seen("giveaway").Count > 0);
@@ -168,7 +170,7 @@ public class WeaponsTests
             Assert.Equal(0, Count("Kamikaze Bee"));
             s.Run(Tap(bubble));
             Assert.Equal(2, Count("Kamikaze Bee"));
-            Assert.Equal("Kamikaze Bee", Session.Value("name", "Unlocked_Weapon where id = 5"));
+            Assert.Equal("Kamikaze Bee", Session.Value("name", "Unlocked_Weapon where id = @0", 5));
             Assert.Equal("Kamikaze Bee", Session.Value("secondary_weapon_2", "Player"));
             Assert.Equal("2", s.Text("Game/WeaponsUI/secondary_base_2/Kamikaze Bee"));
 
@@ -185,11 +187,11 @@ public class WeaponsTests
     public void BubblesGiveTheirGiftWhenTappedAndCloseByThemselvesOtherwise()
     {
         // A level of bubbles after a 12 s wait: potions, health, the Beaver helper.
-        using (var s = new Session().Sql(Finished, "UPDATE LevelData SET data = '-3|12,-2|-3|2,-3|2,-2|-2|30,-3|2,-2|50|1,-3|2,1,-1' WHERE id = 1").ToMenu())
+        using (var s = Finished().Sql("UPDATE LevelData SET data = @0 WHERE id = @1", "-3|12,-2|-3|2,-3|2,-2|-2|30,-3|2,-2|50|1,-3|2,1,-1", 1).ToMenu())
         {
             s.Run("click RootUI/MainMenu/Start", "wait 3");
             // No shipped level gives a bubble a closing time (-2|G|N>T): one is made as such a token would.
-            UnityEngine.Object.FindObjectOfType<WeaponsUI>().GenerateGiveAwayWeaponHolder("Potions", 2, 1);
+            ((WeaponsUI)UnityEngine.Object.FindObjectOfType(typeof(WeaponsUI))).GenerateGiveAwayWeaponHolder("Potions", 2, 1);
             Assert.Equal("Potions", Gift(Seen("giveaway").Single()));
             s.Run("wait 5.5");
             Assert.Empty(Seen("giveaway"));
@@ -204,7 +206,7 @@ public class WeaponsTests
             }
             Assert.Equal("7", Session.Value("potions", "GameSettings"));
             Assert.Equal("130/100", s.Text("HudUI/Panel/HealthText"));
-            Assert.Equal("true", Session.Value("unlocked", "Npc where name = 'Beaver'"));
+            Assert.Equal("true", Session.Value("unlocked", "Npc where name = @0", "Beaver"));
             Assert.True(s.Find("CardFoundHandler").activeSelf);
         }
     }
@@ -212,7 +214,7 @@ public class WeaponsTests
     [Fact]
     public void TappedCoinPouchPaysTheRoundAndItsCoinsAreSavedWithTheWin()
     {
-        using (var s = new Session().Sql("UPDATE Tutorial SET finished = 'True' WHERE id = 1", "UPDATE LevelData SET data = '-5,-3|4,1,-1' WHERE id = 1").ToMenu())
+        using (var s = new Session().Sql("UPDATE Tutorial SET finished = @0 WHERE id = @1", "True", 1).Sql("UPDATE LevelData SET data = @0 WHERE id = @1", "-5,-3|4,1,-1", 1).ToMenu())
         {
             s.Run("click RootUI/MainMenu/Start", "wait 6");
             // The first pouch waits for the coin pouch tutorial, about x 5.
@@ -233,10 +235,10 @@ public class WeaponsTests
     [Fact]
     public void MultikillPaysTwoKillsOfOneShotOfShotgunBeeOrMoltovButNotTheSameShotTwice()
     {
-        using (var s = new Session().Sql(Finished).ToMenu())
+        using (var s = Finished().ToMenu())
         {
             s.Run("click RootUI/MainMenu/Start", "wait 4");
-            MainChar hero = UnityEngine.Object.FindObjectOfType<MainChar>();
+            MainChar hero = (MainChar)UnityEngine.Object.FindObjectOfType(typeof(MainChar));
             var detect = typeof(MainChar).GetMethod("DetectMultiKill", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             Action<string, int> kill = (weapon, shot) =>
             {
@@ -271,7 +273,7 @@ public class WeaponsTests
             Assert.True(WeaponsManager.Instance.UnlockWeapons(penguin, true));
             Assert.False(WeaponsManager.Instance.UnlockWeapons(penguin));
             Assert.False(s.Find("CardFoundHandler").activeSelf);
-            Assert.Equal("1", Session.Value("count(*)", "Unlocked_Weapon where name = 'Penguin'"));
+            Assert.Equal("1", Session.Value("count(*)", "Unlocked_Weapon where name = @0", "Penguin"));
             Assert.Contains("Penguin", WeaponsManager.Instance.UnlockedWeapons);
         }
     }

@@ -47,15 +47,13 @@ namespace UnityEngine
         public string text { get; set; } = "";
     }
 
-    /// <summary>Records the state played and the parameters set.</summary>
+    /// <summary>Records the state played; parameters drive nothing.</summary>
     public class Animator : Behaviour
     {
-        [NonSerialized] readonly Dictionary<string, int> ints = new Dictionary<string, int>();
         /// <summary>The last state passed to Play (null before any).</summary>
         [field: NonSerialized] public string currentState { get; private set; }
         public void Play(string stateName) { currentState = stateName; }
-        public void SetInteger(string name, int value) { ints[name] = value; }
-        public int GetInteger(string name) => ints.TryGetValue(name, out int v) ? v : 0;
+        public void SetInteger(string name, int value) { }
     }
 
     /// <summary>Plays nothing: there is no audio device; only its fields.</summary>
@@ -157,9 +155,8 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static int GetInt(string key) => GetInt(key, 0);
-        public static int GetInt(string key, int defaultValue)
-            => Data.TryGetValue(key, out string s) && int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out int v) ? v : defaultValue;
+        public static int GetInt(string key)
+            => Data.TryGetValue(key, out string s) && int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out int v) ? v : 0;
         public static void SetInt(string key, int value)
         {
             Data[key] = value.ToString(CultureInfo.InvariantCulture);

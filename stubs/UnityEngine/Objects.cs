@@ -63,7 +63,6 @@ namespace UnityEngine
             return null;
         }
         public static Object[] FindObjectsOfType(Type type) => Engine.FindAll(type).ToArray();
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
     }
 
     public sealed class GameObject : Object
