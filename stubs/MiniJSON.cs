@@ -1,7 +1,6 @@
 // Small working replacement for the MiniJSON library, on System.Text.Json.
 // Objects become Dictionary<string, object> (source order), arrays List<object>, whole numbers long,
 // other numbers double; empty or invalid text gives null.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
