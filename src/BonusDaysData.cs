@@ -172,7 +172,7 @@ public class BonusDaysData
             foreach (object reward in rewards)
             {
                 Dictionary<string, object> rewardTypes = (Dictionary<string, object>) reward;
-                int randomIndex = UnityEngine.Random.Range(0, rewardTypes.Keys.Count - 1);
+                int randomIndex = UnityEngine.Random.Range(0, rewardTypes.Keys.Count);
 
                 int tempCounter = 0;
                 foreach (KeyValuePair<string, object> item in rewardTypes)
@@ -232,7 +232,7 @@ public class BonusDaysData
             {
                 Dictionary<string, object> rewardTypes = (Dictionary<string, object>)reward;
                 ConsoleApp.Log("---------------------------" + rewardTypes.Keys.Count);
-                int randomIndex = UnityEngine.Random.Range(0, rewardTypes.Keys.Count - 1);
+                int randomIndex = UnityEngine.Random.Range(0, rewardTypes.Keys.Count);
 
                 int tempCounter = 0;
                 foreach (KeyValuePair<string, object> item in rewardTypes)

@@ -160,10 +160,9 @@ public class RewardTests
             }
             if (rewards != null)
             {
-                // One draw per entry; the last key of an entry is never drawn.
+                // One draw per entry.
                 Assert.InRange(rewards["Coins"], 250, 299);
                 Assert.Equal(2, rewards.Count);
-                Assert.False(rewards.ContainsKey("Kamikaze Bee"));
             }
             raised = shown;
             return Session.Value("last_played || ' ' || successive_played_days", "BonusData");
@@ -186,6 +185,18 @@ public class RewardTests
         // The first run stores today with no streak and pays nothing.
         Assert.Equal(Day(0) + " 0", Streak(null, 4, out raised));
         Assert.Equal(0, raised);
+        // Every key of an entry can be drawn, the last one too.
+        var drawn = new HashSet<string>();
+        BonusDaysDataEvent seen = (days, r) => drawn.UnionWith(r.Keys);
+        BonusDaysData.BonusDay += seen;
+        for (int i = 0; i < 20; i++)
+            using (Player(1, Day(-1), Time(-1)))
+            {
+                UnityEngine.Random.InitState(i);
+                BonusDaysData.Instance.Initialize();
+            }
+        BonusDaysData.BonusDay -= seen;
+        Assert.Contains("Kamikaze Bee", drawn);
     }
 
     [Fact]
@@ -200,6 +211,12 @@ public class RewardTests
             Dictionary<string, int> rewards = BonusDaysData.Instance.GetNotificationRewards();
             Assert.InRange(rewards["Coins"], 250, 299);
             Assert.Equal(2, rewards.Count);
+
+            // Every key of an entry can be drawn, the last ones too.
+            var drawn = new HashSet<string>();
+            for (int i = 0; i < 20; i++)
+                drawn.UnionWith(BonusDaysData.Instance.GetNotificationRewards().Keys);
+            Assert.Contains("Penguin", drawn);
 
             BonusDaysData.Instance.UpdatNotificationeDates();
             DateTime stamped = DateTime.Parse(Session.Value("last_notification", "BonusData"), CultureInfo.InvariantCulture);
