@@ -105,7 +105,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
         }
         if (string.IsNullOrEmpty(deathState))
         {
-            deathState = version + deathState;
+            deathState = version + base.name + "_Death";
         }
         if (_armatureComponent != null)
         {
@@ -354,6 +354,11 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
     {
         // Tweens are killed before Destroy so none of them runs on a destroyed transform.
         healthTransform.DOKill();
+        healthBar.DOKill();
+        foreach (MeshRenderer filter in fileters)
+        {
+            DOTween.Kill(filter.material);
+        }
         DOTween.Kill(gameObject);
 
         GameObject.Destroy(this.gameObject);
@@ -404,7 +409,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
         _deadWeaponGiveAwayCount = DeadWeaponGivAwayCount;
         if (DeadWeaponGivAwayCount > 0)
         {
-            WeaponsManager.Instance.GetGiveAwayWeaponName(DeadWeaponGiveAwayName);
+            _deadWeaponGiveAwayName = WeaponsManager.Instance.GetGiveAwayWeaponName(DeadWeaponGiveAwayName);
             weaponUi = (WeaponsUI)FindObjectOfType(typeof(WeaponsUI));
         }
         this.version = version;

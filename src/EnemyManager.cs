@@ -227,7 +227,7 @@ public class EnemyManager : Singleton<EnemyManager>
                 {
                     // Only the part before '>' is the id; lane, version and the '|' extras are not
                     // used for stats.
-                    int id = int.Parse(i.Split('>')[0]);
+                    int id = int.Parse(i.Split('|')[0].Split('>')[0]);
                     stats.AddEnemy(GetEnemyByID(id));
                 }
                 this.totalEnemy += enemies_to_generate.Length;//for counter
@@ -249,7 +249,11 @@ public class EnemyManager : Singleton<EnemyManager>
                     amountDead = int.Parse(healthInfo[1]);
                     if (healthInfo.Length > 2)
                     {
-                        newHealth = int.Parse(healthInfo[2].Split('>')[0]);
+                        string[] important_numbers = healthInfo[2].Split('>');
+                        if (important_numbers.Length == 2)
+                        {
+                            newHealth = int.Parse(important_numbers[1]);
+                        }
                     }
                     string weaponName = WeaponsManager.Instance.GetGiveAwayWeaponName(amountDead);
                     this.stats.AddOtherStats(weaponName, newHealth);
@@ -422,10 +426,11 @@ public class EnemyManager : Singleton<EnemyManager>
 
                                     List<string> unlockedWeapon = WeaponsManager.Instance.UnlockedWeapons;
                                     // The upper bound of int Random.Range is exclusive, so the
-                                    // index falls between 1 and Count-1.
+                                    // index falls between 1 and Count-1; with one weapon unlocked
+                                    // nothing is given.
                                     int randomNumber = UnityEngine.Random.Range(1, unlockedWeapon.Count);
 
-                                    if (randomNumber != 0)
+                                    if (randomNumber != 0 && randomNumber < unlockedWeapon.Count)
                                     {
                                         Weapon requestedWeapon = WeaponsManager.Instance.GetWeaponByName(weaponName);
                                         Weapon givingAwayWeapon = WeaponsManager.Instance.GetWeaponByName(unlockedWeapon[randomNumber]);

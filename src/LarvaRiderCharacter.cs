@@ -44,7 +44,7 @@ public class LarvaRiderCharacter : EnemyCharacter {
                 this.attackState = version + this.name + "_Attack";
             }
             if (string.IsNullOrEmpty(this.deathState)) {
-                this.deathState = version + this.deathState;
+                this.deathState = version + this.name + "_Death";
             }
         }
         // Without an armature nothing can be animated, so the object destroys itself. The loop
@@ -181,7 +181,7 @@ public class LarvaRiderCharacter : EnemyCharacter {
                     if (BlastAnimation != null) {
                         ArmatureComponentRemoveScript blast = (ArmatureComponentRemoveScript)Instantiate(BlastAnimation, transform.position, Quaternion.identity);
                         if (blast != null) {
-                            blast.Initialize("Blast");
+                            blast.Initialize(this.blastState);
                         }
                     }
                 }

@@ -146,10 +146,15 @@ public class RoundTests
                 Assert.Equal(130, m.Stats.Coins);
                 m.ParseData(3);
                 Assert.Equal(6, m.TotalEnemy);
+                Assert.Contains(" : 4\n", m.Stats.ToString());
                 // Ground lanes cycle on from the first spawn's lane 0; flyers enter at (10, 0).
                 Assert.Equal(new[] { -1.35f, -2f, -0.75f, -1.35f }, Enumerable.Range(0, 4).Select(k => m.GetRandomPosition().y).ToArray());
                 Assert.InRange(m.GetRandomPosition().x, 7f, 8f);
                 Assert.Equal(new Vector3(10f, 0f, 0f), m.GetRandomPosition(true));
+                // A boost without a lane.
+                s.Sql("UPDATE LevelData SET data = @0 WHERE node_id = @1", "1|4,2|3|1", 1);
+                m.ParseData(1);
+                Assert.Equal(2, m.TotalEnemy);
             }
         }
         finally { EnemyCharacter.EnemyBorn -= onBorn; }

@@ -209,6 +209,13 @@ public class WeaponsTests
             Assert.Equal("true", Session.Value("unlocked", "Npc where name = @0", "Beaver"));
             Assert.True(s.Find("CardFoundHandler").activeSelf);
         }
+        // A replay draws the gift among the unlocked weapons: the Shotgun alone gives none.
+        using (var s = Finished().Sql("DELETE FROM Unlocked_Weapon WHERE name = @0", "Moltov").Sql("UPDATE Node SET playCount = @0 WHERE id = @1", 1, 1).Sql("UPDATE LevelData SET data = @0 WHERE id = @1", "-2|5|2,1,-1", 1).ToMenu())
+        {
+            s.Run("click RootUI/MainMenu/Start", "wait 3");
+            Assert.Empty(Seen("giveaway"));
+            Assert.Equal(new[] { "-1" }, EnemyManager.Instance.LevelData);
+        }
     }
 
     [Fact]

@@ -96,7 +96,7 @@ INSERT INTO Weapons VALUES
  (7,'Handgun','True','Handgun','Reliable pistol.',
   0,0, 8,9,10,11,12,13,14, 300,600,900,1300,1800,2400, 0,'{"0":4,"1":4,"2":5,"3":5,"4":6,"5":6,"6":7}',240,24,'True',12,800,'{}');
 
--- Unlocked_Weapon: at least 2 rows, Shotgun first (row order matters).
+-- Unlocked_Weapon: Shotgun first (row order matters).
 CREATE TABLE Unlocked_Weapon (
     id   INTEGER PRIMARY KEY,   -- weapon id
     name TEXT    NOT NULL       -- weapon name; the only column read
