@@ -63,7 +63,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 
 		RootUI.TIMER_TICK += OnTimerTickHandler;
 
-		if (briefcaseButton != null) {
+		if (briefcaseButton == null) {
 			briefcaseButton = transform.Find("BrifcaseHolder").GetComponent<Button>();
 		}
 
@@ -194,10 +194,14 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 		switch (categorie) {
 			case 0: //equip weapon
 				sqlCommand = "UPDATE Player Set ";
-				// Weapons keep at most 2 entries; when full, the last one is dropped to make room
-				// for the new item.
+				// Weapons keep at most 2 entries; when full, an equip drops the last one to make room
+				// for the new item and an unequip removes the named item.
 				if (equipedItems.Count >= 2) {
-					equipedItems.RemoveAt(equipedItems.Count - 1);
+					if (isEquip) {
+						equipedItems.RemoveAt(equipedItems.Count - 1);
+					} else {
+						equipedItems.Remove(itemName);
+					}
 				}
 
 				if (isEquip) {
@@ -216,7 +220,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 						sqlCommand += " ,primary_weapon_2 = '" + EscapeSql(equipedItems[1]) + "'";
 					}
 				} else {
-					// An unequip always clears the second weapon slot, whichever item was passed.
+					// After an unequip the weapon left moves to the first slot and the second is cleared.
 					sqlCommand += " ,primary_weapon_2 = (null)";
 				}
 

@@ -47,6 +47,7 @@ public class NPCCard : MonoBehaviour {
 	/// </summary>
 	void OnNPCCardClickdHandler (string objectName, int cost, NPCCard source) {
 		transform.DOKill ();
+		once = false;
 		if (fillImage != null) {
 			currentFill -= cost;
 			// Fill never goes below zero; the button disables only when it reaches zero.
@@ -70,7 +71,7 @@ public class NPCCard : MonoBehaviour {
 		if (currentFill >= GameData.Instance.ElixierFillTime) {
 			currentFill = GameData.Instance.ElixierFillTime;	
 		}
-		// The flag makes the ready effect play once per charge; DispatchEvent clears it.
+		// The flag makes the ready effect play once per charge; a click on any card clears it.
 		if (currentFill >= myChar.Cost && !once) {
 			button.interactable = true;
 			transform.DOPunchScale (new Vector3(1.25f, 1.25f, 1.25f), 0.25f).OnComplete (() => {
@@ -88,7 +89,7 @@ public class NPCCard : MonoBehaviour {
 		get {
 			return gameObject.activeSelf;
 		}
-		// Only an inactive card gets set up, and each pass adds another click subscription.
+		// Only an inactive card gets set up; it is subscribed to clicks once.
 		set {
 			if (!gameObject.activeSelf) {
 				if (fillImage == null) {
@@ -108,6 +109,7 @@ public class NPCCard : MonoBehaviour {
 				button.interactable = false;
 				// Assigning false leaves the card inactive but still subscribed.
 				gameObject.SetActive (value);
+				NPCCard_Clicked -= OnNPCCardClickdHandler;
 				NPCCard_Clicked += OnNPCCardClickdHandler;
 			}
 		}

@@ -14,8 +14,7 @@ public class NPCHudUI : MonoBehaviour
     private List<NPCCard> cards;
 
     /// <summary>
-    /// Cards that went through NPCCard.Activate once. Activate on an inactive card adds another
-    /// click subscription, so these are shown again with SetActive instead.
+    /// Cards that went through NPCCard.Activate once; these are shown again with SetActive.
     /// </summary>
     private List<NPCCard> activatedCards = new List<NPCCard>();
 

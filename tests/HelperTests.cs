@@ -229,6 +229,9 @@ public class HelperTests
             s.Run("click HudUI/NPCHudUI/Beaver");
             Assert.False(card.interactable);
             Assert.Equal(2, s.Find("NPCManager/npcs").transform.childCount);
+            // The Chicken's card paid for both clicks, and its next charge makes it ready again.
+            Shoot(s, ev, 1);
+            Assert.True(s.Get<Button>("HudUI/NPCHudUI/Chicken").interactable);
         }
     }
 

@@ -270,6 +270,12 @@ public class MenuShopTests
             Assert.Equal(new List<string> { "Moltov", "Penguin" }, Children(s, Cards));
             s.Run("click " + Shop + "/NPC", "wait 1");
             Assert.Equal(new List<string> { "Beaver" }, Children(s, Cards));
+
+            // Unequipping the first of two weapons keeps the second.
+            s.Sql("UPDATE Player SET primary_weapon_1 = @0, primary_weapon_2 = @1", "Mp5", "M29");
+            s.Run("click " + Shop + "/Primary", "wait 1", "click " + Cards + "/Mp5", "wait 1");
+            Assert.Equal("M29 M29", Session.Value("current_weapon || ' ' || primary_weapon_1", "Player"));
+            Assert.Null(Session.Value("primary_weapon_2", "Player"));
         }
     }
 
