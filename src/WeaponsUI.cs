@@ -242,10 +242,8 @@ public class WeaponsUI : MonoBehaviour
 	}
 
 	private void CleanUpPrimaryWeapons(){
-		// In base_1, only non-text children that have an "infinite" child are removed. Other
-		// non-text children in base_1 survive a redraw.
 		foreach(UnityEngine.Transform ww in base_1){
-			if(ww.GetComponent<Text>()==null && ww.Find("infinite")!=null){
+			if(ww.GetComponent<Text>()==null){
 			      Destroy(ww.gameObject);
 			} 
 		} 

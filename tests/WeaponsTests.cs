@@ -75,6 +75,12 @@ public class WeaponsTests
             Assert.Equal("5/5", s.Text("HudUI/Panel/QuiverText"));
             Assert.Equal("Shotgun", Session.Value("current_weapon", "Player"));
         }
+        // A redraw replaces the first slot's icon, whichever weapon it is.
+        using (var s = Finished().Sql("UPDATE Player SET primary_weapon_1 = @0, primary_weapon_2 = @1", "M29", "Shotgun").ToMenu())
+        {
+            s.Run("click RootUI/MainMenu/Start", "wait 4", "click HudUI/Panel/Pause", "wait 1", "click RootUI/PauseUI/Replay", "wait 3");
+            Assert.Equal(2, s.Find("Game/WeaponsUI/base_1").transform.childCount);
+        }
     }
 
     [Fact]
