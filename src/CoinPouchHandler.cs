@@ -62,7 +62,8 @@ public class CoinPouchHandler : MonoBehaviour
         else
         {
             tweener.Play();
-            coll.enabled = true;
+            // A pouch already shot stays out of reach.
+            coll.enabled = animator == null || animator.lastAnimationName != collectedState;
         }
     }
 

@@ -616,7 +616,7 @@ public class MainChar : MonoBehaviour
 				}
 			}
 			
-			isPressed = true;
+			isPressed = angle <= 90f && angle >= -90f;
 			
 		}
 		
@@ -775,6 +775,7 @@ public class MainChar : MonoBehaviour
 				} else {
 					Destroy(bullet.gameObject);
 					OnWeponSwitchHandler("Shotgun");
+					break;
 				}
 			}
 		}

@@ -3,6 +3,7 @@ using UnityEngine;
 public class Molotov : KamikazeBee {
     [SerializeField]
     private GameObject arm;
+    private bool fell;
     /// <summary>
     /// Once the bottle falls below y = -1 it spawns a pooled blast at its position and destroys
     /// itself. The burning effect is applied from OnDestroy.
@@ -38,6 +39,7 @@ public class Molotov : KamikazeBee {
 	}
 
 	private void KillMe() {
+        fell = true;
         Destroy(gameObject);
         if (audioClip != null)
         {
@@ -51,11 +53,12 @@ public class Molotov : KamikazeBee {
 
     /// <summary>
     /// The explosion runs after base.OnDestroy. Any enemy within radius 2 of the final position is
-    /// set burning.
+    /// set burning; a bottle destroyed before it fell (the scene unloading) sets nothing alight.
     /// </summary>
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        ExplosionDamage(transform.position,2f);
+        if (fell)
+            ExplosionDamage(transform.position,2f);
     }
 }

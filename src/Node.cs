@@ -143,6 +143,7 @@ public class GameEndBonusData {
 	/// </summary>
 	public Vector2 GetBonusCoins (double healthParam) {
 		int health = Convert.ToInt32 (healthParam);
+		bonus = Vector2.zero;
 
 		if (data != null && data.ContainsKey ("data") && data ["data"] != null) {
 			Dictionary<string,object> realData = (Dictionary<string,object>)data ["data"];
@@ -173,8 +174,7 @@ public class GameEndBonusData {
 			}
 		}
 
-		// When nothing matches, the value from the previous call comes back, since bonus is never
-		// cleared.
+		// When nothing matches, zero comes back.
 		return bonus;
 	}
 }

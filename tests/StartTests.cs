@@ -14,8 +14,8 @@ public class StartTests
         Assert.Equal(new Vector2(100, 3), data.GetBonusCoins(80));
         Assert.Equal(new Vector2(50, 2), data.GetBonusCoins(70));
         Assert.Equal(new Vector2(20, 1), data.GetBonusCoins(1));
-        // Below every threshold nothing matches, and the previous result comes back.
-        Assert.Equal(new Vector2(20, 1), data.GetBonusCoins(0));
+        // Below every threshold nothing matches: no coins and no rank.
+        Assert.Equal(Vector2.zero, data.GetBonusCoins(0));
         Assert.Equal(Vector2.zero, new GameEndBonusData("").GetBonusCoins(90));
     }
 
