@@ -200,9 +200,9 @@ public class ShopInfoPanel : MonoBehaviour {
             NPCCharacter npc = NPCManager.Instance.GetNpcCharacterByName(itemName);
             isUnlocked1 = NPCManager.Instance.isUnlocked(itemName);
             if (isUnlocked1) {
-                // NPC levels run from 0 to 5 and are shown as 1 to 6. Below 6 the BuyCost is
+                // NPC levels run from 0 to 5 and are shown as 1 to 6. Below 5 the BuyCost is
                 // charged again for each upgrade.
-                if (npc.Level < 6) {
+                if (npc.Level < 5) {
                     DisplayButton(ButtonState.OnlyUpgrade, 0, npc.BuyCost);
                     upgradeCostText.text = npc.BuyCost.ToString();
                 }
@@ -315,6 +315,7 @@ public class ShopInfoPanel : MonoBehaviour {
                 // the balance cannot go negative here.
                 GameData.Instance.Coins -= w.BuyCost;
                 WeaponsManager.Instance.UnlockWeapons(w, true);
+                buyTitleText.text = "Buy";
                 ShowInfo(_categorie, _itemName, w.SubTitle, w.Count.ToString(), w.CurrentLevel, w.Description);
                 PlayEffect();
                 buyCostText.text = w.RequiredCoinsForAmmoCountChange.ToString();
@@ -452,8 +453,9 @@ public class ShopInfoPanel : MonoBehaviour {
             upgradeCostText.text = w.RequiredCoinsForLevelupgrade.ToString();
             ShowInfo(_categorie, _itemName, w.SubTitle, count, w.CurrentLevel, w.Description);
             ButtonState bs = ButtonState.Both;
-            // buyCostText still holds the value from before the upgrade here. It may be blank when
-            // the ammo count is maxed, and in that case TryParse leaves buyCost at 0.
+            // buyCostText may be blank when the ammo count is maxed, so the ammo cost of the new
+            // level is put back before the test and blanked again at the end.
+            buyCostText.text = w.RequiredCoinsForAmmoCountChange.ToString();
             if (buyCostText.text == "0" && !w.CanUpgradeLevel) {
                 bs = ButtonState.None;
             }
@@ -465,16 +467,15 @@ public class ShopInfoPanel : MonoBehaviour {
             }
             int buyCost;
             int.TryParse(buyCostText.text, out buyCost);
-            DisplayButton(bs, buyCost, w.RequiredCoinsForLevelupgrade);
+            DisplayButton(bs, buyCost, w.RequiredCoinsForLevelupgrade, !w.CanUpgradeCount);
         }
         else {
             if (NotEnoghCoins != null) {
                 NotEnoghCoins("weapon_upgrade");
             }
         }
-        // This runs on both success and failure, so it overwrites any blanked "max" state with the
-        // raw ammo cost.
-        buyCostText.text = w.RequiredCoinsForAmmoCountChange.ToString();
+        // This runs on both success and failure; a maxed ammo count keeps the label blank.
+        buyCostText.text = w.CanUpgradeCount ? w.RequiredCoinsForAmmoCountChange.ToString() : string.Empty;
     }
 
     private void UpgradeNPC() {
@@ -484,8 +485,8 @@ public class ShopInfoPanel : MonoBehaviour {
             npc.Level++;
             PlayEffectUpgrade();
             NPCManager.Instance.ParseData(1);
-            ShowInfo(_categorie, _itemName, npc.SubTitle, "∞", npc.Level, npc.Description);
-            if (npc.Level < 6) {
+            ShowInfo(_categorie, _itemName, npc.SubTitle, "NPC", npc.Level, npc.Description);
+            if (npc.Level < 5) {
                 DisplayButton(ButtonState.OnlyUpgrade, 0, npc.BuyCost);
                 upgradeCostText.text = npc.BuyCost.ToString();
             }
@@ -528,13 +529,13 @@ public class ShopInfoPanel : MonoBehaviour {
             upgradeButton.GetComponent<RectTransform>().DOAnchorPos(new Vector2(147f, -207), 0.25f);
             buyButton.gameObject.SetActive(true);
             upgradeButton.gameObject.SetActive(false);
-            // Interactable is never set back to true unless the cost is affordable, so a disabled
-            // buy button stays disabled until it can be afforded.
+            // Buy is disabled only at the maximum; an unaffordable cost keeps it clickable so the
+            // not-enough-coins event can fire.
             if (disablePurchase) {
                 buyButton.interactable = false;
             } else {
+                buyButton.interactable = true;
                 if (buyCost > 0 && buyCost <= GameData.Instance.Coins && !disablePurchase) {
-                    buyButton.interactable = true;
                     buyShiningAnimation.gameObject.SetActive(true);
                 }
             }
@@ -556,8 +557,8 @@ public class ShopInfoPanel : MonoBehaviour {
             if (disablePurchase) {
                 buyButton.interactable = false;
             } else {
+                buyButton.interactable = true;
                 if (buyCost > 0 && buyCost <= GameData.Instance.Coins && !disablePurchase) {
-                    buyButton.interactable = true;
                     buyShiningAnimation.gameObject.SetActive(true);
                 }
             }

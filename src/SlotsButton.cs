@@ -47,7 +47,7 @@ public class SlotsButton : MonoBehaviour {
 		if(rect == null){
 			rect = GetComponent<RectTransform>();
 		}
-		// Static events are unhooked in Clear; a slot destroyed any other way stays subscribed.
+		// Static events are unhooked in Clear and again in OnDestroy.
 		Selected += OnSlotSelected;
 		CardEquipButton.UnEquip += CardEquipButton_UnEquip;
 	}
@@ -95,10 +95,10 @@ public class SlotsButton : MonoBehaviour {
 
 			_armatureComponent.gameObject.SetActive(isUnlocked);
 			// A locked but selected slot still goes through Select, which falls back to the Unity
-			// animator because the slot is locked.
+			// animator because the slot is locked. Only the selected slot raises Selected.
 			if(isUnlocked || selected)
 			{
-				Select();
+				Select(selected);
 			}else{
 				GetComponent<Image>().enabled = true;
 				_unityAnimator.Play(itemName);
@@ -147,7 +147,7 @@ public class SlotsButton : MonoBehaviour {
 		}
 	}
 
-	void Select()
+	void Select(bool raise = true)
 	{			
 		isClick = false;
 		equipButton.gameObject.SetActive(false);
@@ -170,7 +170,7 @@ public class SlotsButton : MonoBehaviour {
 			_unityAnimator.Play(itemName);
 		}
 
-		if (Selected != null) {
+		if (raise && Selected != null) {
 			Selected(itemName, categorie, index, this);
 		}
 	}
@@ -222,6 +222,12 @@ public class SlotsButton : MonoBehaviour {
 		// effect.
 		Destroy(gameObject);
 		SlotsButton.Selected -= OnSlotSelected;
+		CardEquipButton.UnEquip -= CardEquipButton_UnEquip;
+	}
+
+	void OnDestroy()
+	{
+		Selected -= OnSlotSelected;
 		CardEquipButton.UnEquip -= CardEquipButton_UnEquip;
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using DragonBones;
 using UnityEngine;
 using UnityEngine.UI;
@@ -186,6 +187,9 @@ public class MenuShopTests
         }
         using (var s = ShopSession(data))
         {
+            // The first run's slots went with its scene and no longer hear selections.
+            var selected = (System.Delegate)typeof(SlotsButton).GetField("Selected", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.DoesNotContain(selected.GetInvocationList(), h => (Object)h.Target == null);
             Assert.Equal("900", s.Text(Shop + "/Coins"));
             Assert.Equal("1", Session.Value("count(*)", "Unlocked_Weapon where name = @0", "Kamikaze Bee"));
             Assert.Equal("6/1", Session.Value("counts || '/' || currentLevel", "Weapons where name = @0", "Moltov"));
@@ -209,6 +213,13 @@ public class MenuShopTests
             s.Run("click " + Shop + "/NotEnoughCoinsPopup/Buy", "wait 1");
             Assert.False(s.Find(Shop + "/NotEnoughCoinsPopup").activeInHierarchy);
             Assert.Equal("Extras", s.Text(Shop + "/Title"));
+        }
+        // After a weapon at its maximum, the Buy of one the coins do not reach still opens the popup.
+        using (var s = ShopSession(Prepared(2, 999, 1, p => p.Sql("update Weapons set counts = @0 where name = @1", 28, "Moltov"))))
+        {
+            s.Run("click " + Shop + "/Secondary", "wait 1", "click " + Slots + "/Moltov", "wait 1.5");
+            Buy(s, "Kamikaze Bee");
+            Assert.True(s.Find(Shop + "/NotEnoughCoinsPopup").activeInHierarchy);
         }
     }
 
@@ -331,7 +342,7 @@ public class MenuShopTests
     public void ShopButtonsStopAtTheMaximum()
     {
         string data = Prepared(2, 20000, 1, p => p.Sql("update Weapons set counts = @0 where name = @1", 28, "Moltov")
-            .Sql("update Npc set unlocked = @0, level = @1 where name = @2", "true", 5, "Pig"));
+            .Sql("update Npc set unlocked = @0, level = @1 where name = @2", "true", 4, "Pig"));
         using (var s = ShopSession(data))
         {
             // Moltov: 28 + 3 would pass its maximum of 30, so buying ammo is closed.
@@ -346,13 +357,20 @@ public class MenuShopTests
             Assert.Equal(20000 - 3500, GameData.Instance.Coins);
             Assert.Equal("Maximum", s.Text(Info + "/Max"));
             Assert.False(s.Find(Info + "/Buy").activeSelf);
+            // A level upgrade keeps the clip at its maximum.
+            s.Run("click " + Info + "/Upgrade", "wait 1");
+            Assert.Equal("Maximum", s.Text(Info + "/Max"));
+            Assert.False(s.Find(Info + "/Buy").activeSelf);
+            Assert.Equal("", s.Text(Info + "/Buy/Cost"));
 
-            // A helper at level 5 takes one last upgrade to 6, then shows no buttons.
+            // A helper at level 4 takes one last upgrade to 5, its maximum, then shows no buttons, selected again too.
             s.Run("click " + Shop + "/NPC", "wait 1", "click " + Slots + "/Pig", "wait 1.5", "click " + Info + "/Upgrade", "wait 1");
-            Assert.Equal("6", Session.Value("level", "Npc where name = @0", "Pig"));
+            Assert.Equal("5", Session.Value("level", "Npc where name = @0", "Pig"));
             Assert.Equal("0", s.Text(Info + "/Upgrade/Cost"));
             Assert.False(s.Find(Info + "/Upgrade").activeSelf);
             Assert.False(s.Find(Info + "/Buy").activeSelf);
+            s.Run("click " + Slots + "/Beaver", "wait 1.5", "click " + Slots + "/Pig", "wait 1.5");
+            Assert.False(s.Find(Info + "/Upgrade").activeSelf);
         }
     }
 }
