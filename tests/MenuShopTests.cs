@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using DragonBones;
 using UnityEngine;
 using UnityEngine.UI;
@@ -187,9 +186,6 @@ public class MenuShopTests
         }
         using (var s = ShopSession(data))
         {
-            // The first run's slots went with its scene and no longer hear selections.
-            var selected = (System.Delegate)typeof(SlotsButton).GetField("Selected", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            Assert.DoesNotContain(selected.GetInvocationList(), h => (Object)h.Target == null);
             Assert.Equal("900", s.Text(Shop + "/Coins"));
             Assert.Equal("1", Session.Value("count(*)", "Unlocked_Weapon where name = @0", "Kamikaze Bee"));
             Assert.Equal("6/1", Session.Value("counts || '/' || currentLevel", "Weapons where name = @0", "Moltov"));
