@@ -132,9 +132,10 @@ public class NotificationGift : MonoBehaviour {
 		}
 
 		// The click listener is added only after the move ends, so a tap during the tween does
-		// nothing.
+		// nothing; one left by a case closed before its card was tapped is removed first.
 		rect1.DOAnchorPos(targetPos, duration).OnComplete(() => {
 			button.interactable = true;
+			button.onClick.RemoveListener(OnButtonClickHandler);
 			button.onClick.AddListener(OnButtonClickHandler);
 		});
 	}

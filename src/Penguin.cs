@@ -56,15 +56,14 @@ public class Penguin : Bullet {
     }
 
     /// <summary>
-    /// Either "start" or "loopComplete" advances the state, so each step can move on as soon as its
-    /// animation starts or loops.
+    /// "loopComplete" advances the state, so each step moves on once its animation has played;
+    /// "start" advances nothing.
     /// </summary>
     private void AnimationEventHandler(string type, EventObject eventObject)
     {
         switch (type)
         {
             case "loopComplete":
-            case "start":
                 if (eventObject.animationState.name.Equals(DefaultState))
                 {
                     // The freeze is raised when landing begins, before the walk starts.

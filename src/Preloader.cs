@@ -20,7 +20,7 @@ public class Preloader : MonoBehaviour
   {
     string eventName = "Preloader"; 
     Dictionary<string, object> eventParameters = new Dictionary<string, object>();
-    eventParameters.Add("coins", GameData.Instance.UserLevel);
+    eventParameters.Add("level", GameData.Instance.UserLevel);
     eventParameters.Add("version", Application.version);
     Analytics.CustomEvent(eventName, eventParameters);
 

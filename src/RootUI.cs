@@ -99,7 +99,7 @@ public class RootUI : MonoBehaviour
 
         Analytics.CustomEvent("GameScreen", new Dictionary<string, object>
         {
-            {"coins", GameData.Instance.UserLevel},
+            {"level", GameData.Instance.UserLevel},
             {"version", Application.version},
         });
 

@@ -110,6 +110,7 @@ public class SoundManager : MonoBehaviour
                 break;
         }
 
+        StopAllCoroutines();
         StartCoroutine(PlaySound(clips));
     }
 
@@ -125,8 +126,8 @@ public class SoundManager : MonoBehaviour
         {
             audioSource.clip = clips[0];
             audioSource.Play();
-            // Waits the full length of the first clip before starting the second.
-            yield return new WaitForSeconds(clips[0].length);
+            // Waits the full length of the first clip, at the current pitch, before starting the second.
+            yield return new WaitForSeconds(clips[0].length / audioSource.pitch);
             audioSource.Stop();
             audioSource.clip = clips[1];
         }

@@ -187,6 +187,8 @@ public class EndOfRoundTests
             Assert.False(Shown(s, "HudUI/Panel"));
 
             s.Run("click RootUI/GameLose/Replay", "wait 1");
+            // The lose music's second clip does not cut in on the replayed round's music.
+            Assert.Equal("normal", s.Get<AudioSource>("SoundManager").clip.name);
             Assert.False(Shown(s, "RootUI/GameLose"));
             Assert.True(Shown(s, "HudUI/Panel"));
             Assert.NotNull(Hero());

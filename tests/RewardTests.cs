@@ -98,6 +98,16 @@ public class RewardTests
             DateTime stamped = DateTime.Parse(Session.Value("last_notification", "BonusData"), CultureInfo.InvariantCulture);
             Assert.InRange((DateTime.Now - stamped).TotalSeconds, 0, 60);
         }
+        // Closed at the ad card and opened again when the next gift is due (at once here), one tap shows one ad.
+        using (Session s = Player(3, Day(0), Time(-4)).Sql("UPDATE BonusData SET notification_time_seconds = @0", 0).ToMenu())
+        {
+            string[] open = { "click " + Equipment + "BrifcaseHolder", "wait 1", "click " + Equipment + "NotificationGift/Card_1", "wait 2" };
+            s.Run("click RootUI/MainMenu/Start", "wait 1", "click RootUI/LevelSelection/Shop", "wait 1");
+            s.Run(open);
+            s.Run("click " + Equipment + "NotificationGift/Close", "wait 3");
+            s.Run(open);
+            Assert.Single(Regex.Matches(s.Run("click " + Equipment + "NotificationGift/Card_2", "wait 3"), "Show replay"));
+        }
     }
 
     [Fact]

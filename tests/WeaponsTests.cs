@@ -132,11 +132,14 @@ public class WeaponsTests
         {
             LevelOneWave(s);
             Assert.InRange(Walked(s), 0.35f, 0.45f);
-            s.Run("drag -4.7 -4.5 0 0", "wait 1", "drag -4.7 -4.5 0 0");
+            // A penguin appears, then lands, a second each: the enemies freeze only when it lands.
+            s.Run("drag -4.7 -4.5 0 0");
+            Assert.InRange(Walked(s), 0.35f, 0.45f);
+            s.Run("wait 1", "drag -4.7 -4.5 0 0");
             Assert.Equal(0, Count("Penguin"));
             Assert.InRange(Walked(s), 0f, 0.1f);
-            // The first penguin walks off at x 9 about 3.5 s after it was dropped; the second is still there.
-            s.Run("wait 2");
+            // The first penguin walks off at x 9 about 5.6 s after it was dropped; the second is still there.
+            s.Run("wait 4");
             Assert.Equal(1, Penguins());
             Assert.InRange(Walked(s), 0f, 0.1f);
             s.Run("wait 1");
