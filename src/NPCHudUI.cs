@@ -14,11 +14,6 @@ public class NPCHudUI : MonoBehaviour
     private List<NPCCard> cards;
 
     /// <summary>
-    /// Cards that went through NPCCard.Activate once; these are shown again with SetActive.
-    /// </summary>
-    private List<NPCCard> activatedCards = new List<NPCCard>();
-
-    /// <summary>
     /// Cards currently on the bar; none while the bar is hidden.
     /// </summary>
     private List<NPCCard> shownCards = new List<NPCCard>();
@@ -56,20 +51,12 @@ public class NPCHudUI : MonoBehaviour
             {
                 continue;
             }
-            if (!activatedCards.Contains(card))
+            // Activate only acts on an inactive card.
+            if (card.gameObject.activeSelf)
             {
-                // Activate only acts on an inactive card.
-                if (card.gameObject.activeSelf)
-                {
-                    card.gameObject.SetActive(false);
-                }
-                card.Activate = true;
-                activatedCards.Add(card);
+                card.gameObject.SetActive(false);
             }
-            else
-            {
-                card.gameObject.SetActive(true);
-            }
+            card.Activate = true;
             card.Reset();
             if (!shownCards.Contains(card))
             {
@@ -95,11 +82,8 @@ public class NPCHudUI : MonoBehaviour
 
     private void HideCard(NPCCard card)
     {
-        if (activatedCards.Contains(card))
-        {
-            // Stops the ready shake and makes the button non-interactable.
-            card.Reset();
-        }
+        // Stops the ready shake and makes the button non-interactable.
+        card.Reset();
         card.gameObject.SetActive(false);
         shownCards.Remove(card);
     }

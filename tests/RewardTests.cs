@@ -151,11 +151,12 @@ public class RewardTests
         }
     }
 
-    /// <summary>Loads the bonus data stored as given; returns the raised streak (0: none) and what is stored.</summary>
-    static string Streak(string lastPlayed, int streak, out int raised)
+    /// <summary>Loads the bonus data stored as given, drawing with the seed; returns the raised streak (0: none) and what is stored.</summary>
+    static string Streak(string lastPlayed, int streak, out int raised, int seed = 1)
     {
         using (Session s = Player(1, lastPlayed, Time(-1), streak))
         {
+            UnityEngine.Random.InitState(seed);
             int shown = 0;
             Dictionary<string, int> rewards = null;
             BonusDaysDataEvent handler = (days, r) => { shown = days; rewards = r; };
@@ -200,11 +201,7 @@ public class RewardTests
         BonusDaysDataEvent seen = (days, r) => drawn.UnionWith(r.Keys);
         BonusDaysData.BonusDay += seen;
         for (int i = 0; i < 20; i++)
-            using (Player(1, Day(-1), Time(-1)))
-            {
-                UnityEngine.Random.InitState(i);
-                BonusDaysData.Instance.Initialize();
-            }
+            Streak(Day(-1), 1, out raised, i);
         BonusDaysData.BonusDay -= seen;
         Assert.Contains("Kamikaze Bee", drawn);
     }
