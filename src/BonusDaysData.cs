@@ -95,13 +95,13 @@ public class BonusDaysData
                     lastNotification = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
                     lastNotificationDateTime = Convert.ToDateTime(lastNotification);
-                    // Overwritten by UpdatNotificationeDates just below, which moves it
+                    // Overwritten by UpdateNotificationDates just below, which moves it
                     // notificationSeconds ahead of now.
                     nextNotificationTime = lastNotificationDateTime;
                     ConsoleApp.Log("first day: " + lastPlayedDate);
                     // The first day pays no bonus: successivePlayedDays is still 0 when stored.
                     UpdateDates();
-                    UpdatNotificationeDates();
+                    UpdateNotificationDates();
 
                     isFirstTime = true;
                 }
@@ -129,7 +129,7 @@ public class BonusDaysData
     /// 10800 seconds gives a next time of 15:00:00. The update has no WHERE, so every row gets the
     /// stamp.
     /// </summary>
-    public void UpdatNotificationeDates()
+    public void UpdateNotificationDates()
     {
         if (database != null)
         {

@@ -136,7 +136,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 
 			animator.Play("3 Hourly_Static");
 			CancelInvoke("PlayReadyAnim");
-			BonusDaysData.Instance.UpdatNotificationeDates();
+			BonusDaysData.Instance.UpdateNotificationDates();
 		}
 	}
 

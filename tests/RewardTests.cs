@@ -225,7 +225,7 @@ public class RewardTests
                 drawn.UnionWith(BonusDaysData.Instance.GetNotificationRewards().Keys);
             Assert.Contains("Penguin", drawn);
 
-            BonusDaysData.Instance.UpdatNotificationeDates();
+            BonusDaysData.Instance.UpdateNotificationDates();
             DateTime stamped = DateTime.Parse(Session.Value("last_notification", "BonusData"), CultureInfo.InvariantCulture);
             Assert.Equal(stamped.AddSeconds(10800), BonusDaysData.Instance.NextNotificationTime);
 
