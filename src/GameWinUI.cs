@@ -145,9 +145,9 @@ public class GameWinUI : PopupBase {
 
 		//Calculate stars and bonus
 		Node node = NodesManager.Instance.GetNodeById(RootUI.selectedLevel);
-		Vector2 veloVeci = node.RoundEndData.GetBonusCoins(mainCharHealth);
-		stars = (int)veloVeci.y;
-		int bonusAmount = (int)veloVeci.x;
+		Vector2 bonusAndStars = node.RoundEndData.GetBonusCoins(mainCharHealth);
+		stars = (int)bonusAndStars.y;
+		int bonusAmount = (int)bonusAndStars.x;
 		bonusAmount = node.Cleared ? bonusAmount / GameData.Instance.ReplayCoinsDevider : bonusAmount;
 		if (starAnimation != null) {
 			starAnimation.SetInteger("param", stars);
@@ -363,15 +363,15 @@ public class GameWinUI : PopupBase {
         /// <summary>
         /// Initializes a new instance of the <see cref="T:GameWinUI+FancyText"/> class.
         /// </summary>
-        /// <param name="rect">Rect.</param>
-        public FancyText (Image rect)
+        /// <param name="textImage">Text image.</param>
+        public FancyText (Image textImage)
 		{
-            canvasGroup = rect.GetComponent<CanvasGroup>();
-			image = rect;
+            canvasGroup = textImage.GetComponent<CanvasGroup>();
+			image = textImage;
 			this.rect = image.rectTransform;
 			finalPos = this.rect.anchoredPosition;
-			int a = Random.Range(0,2);
-			if (a == 0) {
+			int side = Random.Range(0,2);
+			if (side == 0) {
 				initPos = new Vector2(finalPos.x - 300, finalPos.y);
 			} else {
 				initPos = new Vector2(finalPos.x + 300, finalPos.y);
