@@ -155,9 +155,9 @@ public class PopupBase : MonoBehaviour {
 
         // With an armature the panel snaps into place and the armature animates; without one it
         // slides over 0.25 s while the background fades fully in.
-        float f = 0.25f;
+        float slideDuration = 0.25f;
         if (_armatureComponent != null) {
-            f = 0f;
+            slideDuration = 0f;
             background.DOFade(0.75f, 0.25f);
             _armatureComponent.gameObject.SetActive(true);
             animator = _armatureComponent.armature.animation;            
@@ -174,7 +174,7 @@ public class PopupBase : MonoBehaviour {
         }
 
 
-        rectTrans.DOAnchorPosX(0, f);
+        rectTrans.DOAnchorPosX(0, slideDuration);
 	}
 
     protected virtual void StaticState() {
