@@ -97,8 +97,8 @@ public class NotificationGift : MonoBehaviour {
 	private void GenerateAndMoveCard() {
 		GameObject go = cardFlipObjects[sequence];
 		go.gameObject.SetActive(true);
-		RectTransform rect1 = go.GetComponent<RectTransform>();
-		rect1.position = _armatureComponent.gameObject.transform.position;
+		RectTransform cardRect = go.GetComponent<RectTransform>();
+		cardRect.position = _armatureComponent.gameObject.transform.position;
 
 		
 
@@ -111,16 +111,16 @@ public class NotificationGift : MonoBehaviour {
 		}
 		DragonBones.Animation animator = armatureComponent.animation;
 
-		currentTextField = rect1.GetComponentInChildren<Text>();
+		currentTextField = cardRect.GetComponentInChildren<Text>();
 		currentTextField.text = string.Empty;
 
 		// Scale is set to zero first so the card grows from nothing while it moves from the case
 		// to its spot.
-		rect1.DOScale(0, 0);
+		cardRect.DOScale(0, 0);
 
 		float duration = 0.75f;
 
-		rect1.DOScale(1, duration);
+		cardRect.DOScale(1, duration);
 
 		Vector2 targetPos = new Vector2(0, 150);
 
@@ -133,7 +133,7 @@ public class NotificationGift : MonoBehaviour {
 
 		// The click listener is added only after the move ends, so a tap during the tween does
 		// nothing; one left by a case closed before its card was tapped is removed first.
-		rect1.DOAnchorPos(targetPos, duration).OnComplete(() => {
+		cardRect.DOAnchorPos(targetPos, duration).OnComplete(() => {
 			button.interactable = true;
 			button.onClick.RemoveListener(OnButtonClickHandler);
 			button.onClick.AddListener(OnButtonClickHandler);
