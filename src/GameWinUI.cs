@@ -169,7 +169,6 @@ public class GameWinUI : PopupBase {
 		RootUI.cleared = cleared;
 		NodesManager.Instance.UpdateNode(RootUI.selectedLevel, cleared, stars);
 		string eventName = cleared ? "gameWin" : "gameLose";
-		string _value = eventName;
 		Dictionary<string, object> parameters = new Dictionary<string, object>();
 		parameters.Add("level", RootUI.selectedLevel);
 		parameters.Add("potions", GameData.Instance.Potions);
@@ -178,7 +177,7 @@ public class GameWinUI : PopupBase {
 		parameters.Add("cleared", cleared);
 		parameters.Add("isAdsAvailable", GameData.Instance.IsAdsAvailable);
 		parameters.Add("version", Application.version);
-		Analytics.CustomEvent(_value, parameters);
+		Analytics.CustomEvent(eventName, parameters);
 	}
 	/// <summary>
 	/// This method performs action for bonus text appear.
