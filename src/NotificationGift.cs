@@ -206,8 +206,7 @@ public class NotificationGift : MonoBehaviour {
 				animator.Play(rewardName, 1);
 			}
 
-			string dataValue = rewardData[rewardName].ToString();
-			currentTextField.text = dataValue;
+			currentTextField.text = rewardData[rewardName].ToString();
 			SaveRewards(rewardName, int.Parse(value));
 
 			string eventName = "AdWateched";
