@@ -21,8 +21,7 @@ public class PotionPurchaseConfirmPopup : PurchaseConfirmPopup {
 		}
 
 		if (description != null) {
-			string value = success ? ("Thank you for purahsing " + quantity + " " + itemName + "!") : "Something went wrong, please try again!";
-			description.text = value;
+			description.text = success ? ("Thank you for purahsing " + quantity + " " + itemName + "!") : "Something went wrong, please try again!";
 		}
 	}
 

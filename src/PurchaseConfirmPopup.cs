@@ -31,8 +31,7 @@ public class PurchaseConfirmPopup : PopupBase {
 		}
 
 		if (description != null) {
-			string value = success ? ("Thank you for purahsing " + quantity + " " + itemName + "!") : "Something went wrong, please try again!";
-			description.text = value;
+			description.text = success ? ("Thank you for purahsing " + quantity + " " + itemName + "!") : "Something went wrong, please try again!";
 		}
 	}
 
