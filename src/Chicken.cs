@@ -62,7 +62,7 @@ public class Chicken : NPCCharacter {
 				canMove = true;
 				animator.Play (walk, -1);
 			} else {
-				DisptachToEnemy (npcChar);
+				DispatchToEnemy (npcChar);
 
 				canMove = false;
 				if (lastPunch == attack) {

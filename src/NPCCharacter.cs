@@ -224,7 +224,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
         }
         else
         {
-            DisptachToEnemy(npcChar);
+            DispatchToEnemy(npcChar);
             StopAndAttack();
         }
     }
@@ -232,7 +232,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
     /// <summary>
     /// Raises Hit once for each enemy in contact, enemy first. Mirrors EnemyCharacter.DisptachToNPC.
     /// </summary>
-    protected void DisptachToEnemy(INPCCharacter npcChar)
+    protected void DispatchToEnemy(INPCCharacter npcChar)
     {
         if (enemyColliders == null)
         {
