@@ -95,7 +95,7 @@ public class HudUI : MonoBehaviour
     /// <summary>
     /// Takes the hero's full health; the bar shows later values as a share of it.
     /// </summary>
-    public void StartEnemyBar(double maxHealth)
+    public void StartHealthBar(double maxHealth)
     {
         this.maxHealth = maxHealth;
         ChangeHealthUI(maxHealth);

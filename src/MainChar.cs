@@ -169,7 +169,7 @@ public class MainChar : MonoBehaviour
 		
 		// starting enemy bar
 		if (hudUI != null) {
-			hudUI.StartEnemyBar(origionalHealth);
+			hudUI.StartHealthBar(origionalHealth);
 		}
 		
 		// add some events
