@@ -62,11 +62,11 @@ public class NPCCard : MonoBehaviour {
 		}
 	}
 
-	public void Fill (int exlixierPoints = 1) {
+	public void Fill (int elixierPoints = 1) {
 		if (!Activate) {
 			return;
 		}
-		currentFill += exlixierPoints;
+		currentFill += elixierPoints;
 		// Fill is capped at ElixierFillTime, not at the card's cost.
 		if (currentFill >= GameData.Instance.ElixierFillTime) {
 			currentFill = GameData.Instance.ElixierFillTime;	
