@@ -20,7 +20,7 @@ public class NPCCard : MonoBehaviour {
 	/// </summary>
 	public static event NPCCardEvent NPCCard_Clicked;
 	
-	private bool once;
+	private bool readyShown;
 	
 	void Start () {
 		gameObject.SetActive (false);
@@ -31,7 +31,7 @@ public class NPCCard : MonoBehaviour {
 	/// </summary>
 	public void DispatchEvent () {
 		if (currentFill >= myChar.Cost) {
-			once = false;
+			readyShown = false;
 			// Zero duration, so no visible punch is produced.
 			transform.DOPunchScale (new Vector3 (1, 1, 1), 0);	
 			string objectName = gameObject.name;
@@ -47,7 +47,7 @@ public class NPCCard : MonoBehaviour {
 	/// </summary>
 	void OnNPCCardClickdHandler (string objectName, int cost, NPCCard source) {
 		transform.DOKill ();
-		once = false;
+		readyShown = false;
 		if (fillImage != null) {
 			currentFill -= cost;
 			// Fill never goes below zero; the button disables only when it reaches zero.
@@ -72,13 +72,13 @@ public class NPCCard : MonoBehaviour {
 			currentFill = GameData.Instance.ElixierFillTime;	
 		}
 		// The flag makes the ready effect play once per charge; a click on any card clears it.
-		if (currentFill >= myChar.Cost && !once) {
+		if (currentFill >= myChar.Cost && !readyShown) {
 			button.interactable = true;
 			transform.DOPunchScale (new Vector3(1.25f, 1.25f, 1.25f), 0.25f).OnComplete (() => {
 				// The 999-second shake acts as a lasting ready signal until the tween is killed.
 				transform.DOShakePosition (999, 1, 10, 90, false, true);
 			});
-			once = true;
+			readyShown = true;
 		}
 		float newFill = 1 - (currentFill / myChar.Cost);
 		fillImage.DOKill ();
@@ -121,7 +121,7 @@ public class NPCCard : MonoBehaviour {
 	public void Reset () {
 		fillImage = transform.Find ("grayScale").GetComponent<Image> ();	
 		button = GetComponent<Button> ();
-		once = false;
+		readyShown = false;
 		transform.DOKill ();
 		currentFill = 0;
 		fillImage.DOKill ();
