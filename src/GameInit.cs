@@ -76,23 +76,23 @@ public class GameInit : MonoBehaviour {
     /// Hit enemies show the effect immediately and are cleared 0.4 seconds later by ShowEffect. An
     /// empty or null list does nothing, including no background animation.
     /// </summary>
-    void OnKamakazeBeeBlastHandler(List<GameObject> myChars) {
-        if (myChars == null || myChars.Count == 0) {
+    void OnKamakazeBeeBlastHandler(List<GameObject> enemies) {
+        if (enemies == null || enemies.Count == 0) {
             return;
         }
-        foreach (GameObject obj in myChars) {
+        foreach (GameObject obj in enemies) {
             obj.GetComponent<IEnemyCharacter>().ShowEffect(true);
         }
         _frontAnimator.Play(kamakazee);
         _backAnimator.Play(kamakazee);
-        StopCoroutine(ShowEffect(myChars));
-        StartCoroutine(ShowEffect(myChars));
+        StopCoroutine(ShowEffect(enemies));
+        StartCoroutine(ShowEffect(enemies));
     }
 
-    IEnumerator ShowEffect(List<GameObject> myChars) {
+    IEnumerator ShowEffect(List<GameObject> enemies) {
         yield return new WaitForSeconds(0.4f);
         // Enemies can be destroyed during the wait, so null entries are skipped.
-        foreach (GameObject obj in myChars) {
+        foreach (GameObject obj in enemies) {
             if (obj != null) obj.GetComponent<IEnemyCharacter>().ShowEffect(false);
         }
     }
