@@ -10,8 +10,8 @@ public class Beaver : NPCCharacter {
 	/// </summary>
 	protected override void OnTriggerEnter2D(Collider2D other) {
 		if (other.tag.Equals("enemy")) {
-			IEnemyCharacter en = other.GetComponent<IEnemyCharacter> ();
-			if (en != null && !en.CanFly) {
+			IEnemyCharacter enemy = other.GetComponent<IEnemyCharacter> ();
+			if (enemy != null && !enemy.CanFly) {
 				if (enemyColliders == null) {
 					enemyColliders = new List<IEnemyCharacter> ();	
 				}
