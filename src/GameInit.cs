@@ -136,7 +136,7 @@ public class GameInit : MonoBehaviour {
 	/// prefab, not this instance.
 	/// </summary>
 	private void InitializePlayerData() {
-		MainChar mainChar = (MainChar) Instantiate(this.mainChar);
+		MainChar mainChar = Instantiate(this.mainChar);
 		mainChar.gameInit = this;
 		mainChar.Initialize();
     }

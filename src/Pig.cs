@@ -143,7 +143,7 @@ public class Pig : NPCCharacter
 
     Bullet CreateArrow(float angle)
     {
-        Bullet bullet = Instantiate(BulletRef) as Bullet;
+        Bullet bullet = Instantiate(BulletRef);
         bullet.Initialize("M29");
         bullet.transform.SetParent(hand);
         bullet.transform.position = hand.transform.position;
