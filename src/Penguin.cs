@@ -151,7 +151,7 @@ public class Penguin : Bullet {
 
     public override string ToString()
     {
-        return string.Format("Penguin");
+        return "Penguin";
     }
 
     /// <summary>
