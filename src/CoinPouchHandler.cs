@@ -153,8 +153,7 @@ public class CoinPouchHandler : MonoBehaviour
             CoinChanged(coins);
         }
 
-        string message = coins.ToString();
-        scriptShown.Tween(message);
+        scriptShown.Tween(coins.ToString());
 
         // Stops the flight so the pouch stays in place while "Shot" plays.
         transform.DOKill();

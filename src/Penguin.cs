@@ -139,8 +139,7 @@ public class Penguin : Bullet {
             Vector3 pos = transform.position;
             // Walk speed comes from the weapon's Damage value. For example, Damage 3 moves 3 units
             // per second along x.
-            var _damage = new Vector3((float)weaponRef.Damage, 0, 0);
-            pos += _damage * Time.deltaTime;
+            pos += new Vector3((float)weaponRef.Damage, 0, 0) * Time.deltaTime;
             transform.position = pos;
             if (transform.position.x > finalX)
             {

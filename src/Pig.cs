@@ -137,8 +137,7 @@ public class Pig : NPCCharacter
     {
         // Velocity is the plain offset from hand to target, e.g. from (0,1) to (4,1) gives (4,0)
         // and an angle of 0 degrees.
-        Vector2 velocity = (new Vector2(toPos.x, toPos.y) - new Vector2(fromPos.x, fromPos.y)) * 1;
-        return velocity;
+        return (new Vector2(toPos.x, toPos.y) - new Vector2(fromPos.x, fromPos.y)) * 1;
     }
 
     Bullet CreateArrow(float angle)
