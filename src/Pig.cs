@@ -137,13 +137,12 @@ public class Pig : NPCCharacter
     {
         // Velocity is the plain offset from hand to target, e.g. from (0,1) to (4,1) gives (4,0)
         // and an angle of 0 degrees.
-        Vector2 velocity = (new Vector2(toPos.x, toPos.y) - new Vector2(fromPos.x, fromPos.y)) * 1;
-        return velocity;
+        return (new Vector2(toPos.x, toPos.y) - new Vector2(fromPos.x, fromPos.y)) * 1;
     }
 
     Bullet CreateArrow(float angle)
     {
-        Bullet bullet = Instantiate(BulletRef) as Bullet;
+        Bullet bullet = Instantiate(BulletRef);
         bullet.Initialize("M29");
         bullet.transform.SetParent(hand);
         bullet.transform.position = hand.transform.position;
