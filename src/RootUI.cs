@@ -308,8 +308,8 @@ public class RootUI : MonoBehaviour
         // Players at user level 1 or below get no scheduled notification.
         if (GameData.Instance.UserLevel > 1)
         {
-            CrossPlatformNotification m_11 = CreateNotification(BonusDaysData.Instance.NotificationSeconds, eNotificationRepeatInterval.NONE);
-            NPBinding.NotificationService.ScheduleLocalNotification(m_11);
+            CrossPlatformNotification notification = CreateNotification(BonusDaysData.Instance.NotificationSeconds, eNotificationRepeatInterval.NONE);
+            NPBinding.NotificationService.ScheduleLocalNotification(notification);
         }
     }
 
