@@ -15,8 +15,8 @@ public class MainMenuUI : MonoBehaviour {
 	/// </summary>
 	[SerializeField] private bool hack = true;
 
-	public void Initialize (RootUI levelSelection) {
-		rootUI = levelSelection;
+	public void Initialize (RootUI rootUI) {
+		this.rootUI = rootUI;
 		GameData.Instance.Initialize ();
 
 		TutorialHandler.Instance.Initialize ();
