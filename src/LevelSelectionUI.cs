@@ -22,8 +22,8 @@ public class LevelSelectionUI : MonoBehaviour {
 	public void Initialize(RootUI rootUI) {
         this.rootUI = rootUI;
         bonus.onClick.AddListener(OnBonusButtonHandler);
-        next.onClick.AddListener(OnNextNodeAddHandler);
-        previous.onClick.AddListener(OnPreviousNodeAddHandler);
+        next.onClick.AddListener(OnNextButtonHandler);
+        previous.onClick.AddListener(OnPreviousButtonHandler);
         GameData.CoinsChanged += OnCoinsChangedHandler;
         GameData.PotionsChanged += OnPotionsChangedHandler;
         if (_shareArmatureComponent == null) {
@@ -64,9 +64,9 @@ public class LevelSelectionUI : MonoBehaviour {
     }
 
     /// <summary>
-    /// This method gives results on Next node add handler
+    /// This method gives results on Next button handler
     /// </summary>
-    private void OnNextNodeAddHandler() {
+    private void OnNextButtonHandler() {
         SFXManager.Instance.PlaySoundTap();
         Content.DOAnchorPosX(Content.anchoredPosition.x - 3 * gap, time).OnComplete(()=> {
             previous.interactable = Content.anchoredPosition.x < 0.0f;
@@ -138,7 +138,7 @@ public class LevelSelectionUI : MonoBehaviour {
 	protected virtual void AnimationEventHandler(string type, EventObject eventObject) {
 
 	} 
-	private void OnPreviousNodeAddHandler() {
+	private void OnPreviousButtonHandler() {
 		SFXManager.Instance.PlaySoundTap();
 		Content.DOAnchorPosX(Content.anchoredPosition.x + 3 * gap, time).OnComplete(() => {
 			previous.interactable = Content.anchoredPosition.x < 0.0f;
