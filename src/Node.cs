@@ -146,19 +146,19 @@ public class GameEndBonusData {
 		bonus = Vector2.zero;
 
 		if (data != null && data.ContainsKey ("data") && data ["data"] != null) {
-			Dictionary<string,object> realData = (Dictionary<string,object>)data ["data"];
+			Dictionary<string,object> thresholds = (Dictionary<string,object>)data ["data"];
 			int i = 3;
 			// Entries are taken in dictionary order, so thresholds must be listed from highest to
 			// lowest.
-			foreach (KeyValuePair<string,object> pair in realData) {
+			foreach (KeyValuePair<string,object> pair in thresholds) {
 				if (health > int.Parse (pair.Key)) {
-					Dictionary<string,object> _data = (Dictionary<string,object>)pair.Value;
+					Dictionary<string,object> coinRange = (Dictionary<string,object>)pair.Value;
 					int min = 0;
 					int max = 0;
 
-					if (_data.ContainsKey ("min") && _data.ContainsKey ("max")) {
-						min = Convert.ToInt32 (_data ["min"]);
-						max = Convert.ToInt32 (_data ["max"]);
+					if (coinRange.ContainsKey ("min") && coinRange.ContainsKey ("max")) {
+						min = Convert.ToInt32 (coinRange ["min"]);
+						max = Convert.ToInt32 (coinRange ["max"]);
 
 						// The integer overload of Random.Range excludes max, so min 10, max 20
 						// yields 10 to 19.
