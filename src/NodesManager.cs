@@ -81,11 +81,11 @@ public class NodesManager {
 		database.ExecuteNonQuery (query);
 
 		if (cleared) {
-			Node secondNode = GetNodeById (id + 1);
-			if (cleared && secondNode != null && secondNode.Locked) {
+			Node nextNode = GetNodeById (id + 1);
+			if (cleared && nextNode != null && nextNode.Locked) {
 				// The value written is the text "False".
 				query = "UPDATE Node SET " + "locked='" + !cleared + "' where id = " + (id + 1);
-				node = new Node (id + 1, !cleared, 0, 0, false, secondNode.HealthOnReplay, secondNode.LevelText, secondNode.Bonus, secondNode.Icon);
+				node = new Node (id + 1, !cleared, 0, 0, false, nextNode.HealthOnReplay, nextNode.LevelText, nextNode.Bonus, nextNode.Icon);
 				// Index id is where id + 1 lives under the same numbering rule.
 				nodes [id] = node;
 				GameData.Instance.UserLevel = node.Id;
