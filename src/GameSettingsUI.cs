@@ -74,7 +74,7 @@ public class GameSettingsUI : PopupBase {
 			GameData.Instance.IsSfxOn = sfx.isOn;
 		}
 
-		SFXManager.Instance.PlayBackgroundMusic(GameData.Instance.IsSfxOn);
+		SFXManager.Instance.PlaySoundEffects(GameData.Instance.IsSfxOn);
 	}
 
 	/// <summary>

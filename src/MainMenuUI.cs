@@ -33,7 +33,7 @@ public class MainMenuUI : MonoBehaviour {
 		hack = false;
 
 		SoundManager.Instance.PlayBackgroundMusic (GameData.Instance.IsSoundOn);
-		SFXManager.Instance.PlayBackgroundMusic (GameData.Instance.IsSfxOn);
+		SFXManager.Instance.PlaySoundEffects (GameData.Instance.IsSfxOn);
 
 		RequestBillingProducts ();
 	}
@@ -74,7 +74,7 @@ public class MainMenuUI : MonoBehaviour {
 			}
 		}
 
-		SFXManager.Instance.PlayBackgroundMusic (GameData.Instance.IsSfxOn);
+		SFXManager.Instance.PlaySoundEffects (GameData.Instance.IsSfxOn);
 	}
 
 	public void OnMusicUpdate () {

@@ -43,7 +43,7 @@ public class SFXManager : MonoBehaviour
         audioSource = GetComponent<AudioSource>();
     }
 
-    public void PlayBackgroundMusic(bool on)
+    public void PlaySoundEffects(bool on)
     {
         // Mutes the shared source, which silences effects played through it as well.
         audioSource.mute = !on;
