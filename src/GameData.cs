@@ -90,9 +90,8 @@ public sealed class GameData
         database = new SqliteDatabase(GameData.DATABASE_NAME);
         string query = "select * from " + tableName;
         DataTable dt = database.ExecuteQuery(query);
-        List<DataRow> rows = dt.Rows;
 
-        foreach (DataRow dr in rows)
+        foreach (DataRow dr in dt.Rows)
         {
             userLevel = int.Parse(dr["userLevel"].ToString());
             isSoundOn = Convert.ToBoolean(dr["music"].ToString());
@@ -287,8 +286,7 @@ public sealed class GameData
 		string safeKey = (key ?? "").Replace("'", "''");
 		string query = "select killed from " + tableName + " where key = '" + safeKey + "'";
 		DataTable dt = database.ExecuteQuery(query);
-		List<DataRow> rows = dt.Rows;
-		foreach (DataRow dr in rows)
+		foreach (DataRow dr in dt.Rows)
 		{
 			return int.Parse(dr["killed"].ToString());
 		}

@@ -209,8 +209,7 @@ public class LevelSelectionUI : MonoBehaviour {
 			}
 		}
 		for (int i = 0; i < uiCount; i++) {
-			Node nodeData = NodesManager.Instance.Nodes[i];
-			nodeUI[i].Initialize(nodeData);
+			nodeUI[i].Initialize(NodesManager.Instance.Nodes[i]);
 		}
 	}
 

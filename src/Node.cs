@@ -162,8 +162,7 @@ public class GameEndBonusData {
 
 						// The integer overload of Random.Range excludes max, so min 10, max 20
 						// yields 10 to 19.
-						int randCoins = UnityEngine.Random.Range (min, max);
-						bonus.x = randCoins;
+						bonus.x = UnityEngine.Random.Range (min, max);
 						bonus.y = i;
 					}
 					// Stops at the first threshold the health exceeds, even one lacking min and

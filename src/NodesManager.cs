@@ -37,8 +37,7 @@ public class NodesManager {
 		string query = "select * from Node";
 		DataTable dt = database.ExecuteQuery (query);
 		nodes = new List<Node> ();
-		List<DataRow> rows = dt.Rows;
-		foreach (DataRow row in rows) {
+		foreach (DataRow row in dt.Rows) {
 			// The locked and cleared columns must hold "True"/"False" text for Convert.ToBoolean.
 			Node node = new Node (int.Parse (row ["id"].ToString ()), 
 				System.Convert.ToBoolean (row ["locked"].ToString ()),
@@ -69,9 +68,8 @@ public class NodesManager {
 		Node node = GetNodeById(id);
 		// A null reference follows if the id is not loaded; ParseData must run first.
 		int playedCount = node.PlayedCount + 1;
-		bool isCleared = cleared;
 		string query = "UPDATE Node SET " + "playCount=" + (playedCount) + ", " + 
-			                   "cleared='" + isCleared + "', " + 
+			                   "cleared='" + cleared + "', " + 
 			                   "starRating=" + stars + 
 			                   " where id = " + id;
 		node = new Node (id, false, playedCount, stars, cleared, node.HealthOnReplay, node.LevelText, node.Bonus, node.Icon);

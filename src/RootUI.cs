@@ -253,8 +253,7 @@ public class RootUI : MonoBehaviour
         // shop first.
         if (PlayerPrefs.HasKey("ShopTutorial"))
         {
-            int done = PlayerPrefs.GetInt("ShopTutorial");
-            if(done==0)
+            if(PlayerPrefs.GetInt("ShopTutorial")==0)
             {
                 isFirstTimeShop = true;
             }
@@ -262,8 +261,7 @@ public class RootUI : MonoBehaviour
 
         // Loaded before the shop can open: its gift timer reads the bonus-day data.
         // A notification is scheduled only when bonus-day data reports it just started.
-        bool started = BonusDaysData.Instance.Initialize();
-        if(started)
+        if(BonusDaysData.Instance.Initialize())
         {
             SendNotification();
         }
