@@ -37,8 +37,7 @@ public class NodesManager {
 		string query = "select * from Node";
 		DataTable dt = database.ExecuteQuery (query);
 		nodes = new List<Node> ();
-		List<DataRow> rows = dt.Rows;
-		foreach (DataRow row in rows) {
+		foreach (DataRow row in dt.Rows) {
 			// The locked and cleared columns must hold "True"/"False" text for Convert.ToBoolean.
 			Node node = new Node (int.Parse (row ["id"].ToString ()), 
 				System.Convert.ToBoolean (row ["locked"].ToString ()),
@@ -69,9 +68,8 @@ public class NodesManager {
 		Node node = GetNodeById(id);
 		// A null reference follows if the id is not loaded; ParseData must run first.
 		int playedCount = node.PlayedCount + 1;
-		bool isCleared = cleared;
 		string query = "UPDATE Node SET " + "playCount=" + (playedCount) + ", " + 
-			                   "cleared='" + isCleared + "', " + 
+			                   "cleared='" + cleared + "', " + 
 			                   "starRating=" + stars + 
 			                   " where id = " + id;
 		node = new Node (id, false, playedCount, stars, cleared, node.HealthOnReplay, node.LevelText, node.Bonus, node.Icon);
@@ -81,11 +79,11 @@ public class NodesManager {
 		database.ExecuteNonQuery (query);
 
 		if (cleared) {
-			Node secondNode = GetNodeById (id + 1);
-			if (cleared && secondNode != null && secondNode.Locked) {
+			Node nextNode = GetNodeById (id + 1);
+			if (cleared && nextNode != null && nextNode.Locked) {
 				// The value written is the text "False".
 				query = "UPDATE Node SET " + "locked='" + !cleared + "' where id = " + (id + 1);
-				node = new Node (id + 1, !cleared, 0, 0, false, secondNode.HealthOnReplay, secondNode.LevelText, secondNode.Bonus, secondNode.Icon);
+				node = new Node (id + 1, !cleared, 0, 0, false, nextNode.HealthOnReplay, nextNode.LevelText, nextNode.Bonus, nextNode.Icon);
 				// Index id is where id + 1 lives under the same numbering rule.
 				nodes [id] = node;
 				GameData.Instance.UserLevel = node.Id;
