@@ -127,7 +127,7 @@ public class WeaponsUI : MonoBehaviour
                          if(tutorial!=null)
                          {
                            Vector3 vv = new Vector3(convertedPos.x+0.5f,convertedPos.y-1.0f,-1.0f);
-                           GameObject ext = Instantiate(giveAway.gameObject) as GameObject;
+                           GameObject ext = Instantiate(giveAway.gameObject);
                            TutorialHandler.Instance.DisplayUI(2,vv,ext.transform);
                          }
                        }
@@ -284,13 +284,13 @@ public class WeaponsUI : MonoBehaviour
 
       public void GenerateCoinPouchHolder()
       {
-      CoinPouchHandler p = Instantiate(coinPouchHolder) as CoinPouchHandler;
+      CoinPouchHandler p = Instantiate(coinPouchHolder);
       p.Initialize();
       }
 
        public void GenerateGiveAwayWeaponHolder(string giveAwayWeaponName,int giveAwayWeaponCount = 1,int extraTime = 0)
        {
-		GiveAwayWeaponHolder gWeaponHolder = Instantiate (giveAwayWeaponHolder) as GiveAwayWeaponHolder;
+		GiveAwayWeaponHolder gWeaponHolder = Instantiate (giveAwayWeaponHolder);
 		Tutorial t = TutorialHandler.Instance.GetUnfinishedTutorialById(5);
 			if(t!=null){ 
                             gWeaponHolder.transform.position = new Vector3 (-1.0f,
@@ -304,7 +304,7 @@ public class WeaponsUI : MonoBehaviour
                 }
                 foreach (GiveAwayWeapon g in giveAwayWeapons) {
                         if (g.ToString ().Equals (giveAwayWeaponName)) {
-                                GiveAwayWeapon w = Instantiate (g, gWeaponHolder.transform, false) as GiveAwayWeapon;
+                                GiveAwayWeapon w = Instantiate (g, gWeaponHolder.transform, false);
                                 w.name = giveAwayWeaponName;
                                 w.Initialize (giveAwayWeaponName, giveAwayWeaponCount, gWeaponHolder, hudUI);
                                 gWeaponHolder.Initialize(w,extraTime);
@@ -369,7 +369,7 @@ public class WeaponsUI : MonoBehaviour
 		UnityEngine.Transform newTransform = null;
 		if (temp.Count > 0) {
 			base_1.gameObject.SetActive(true);
-                      	newTransform = (UnityEngine.Transform)Instantiate (temp [0], new Vector3 (base_1.position.x, base_1.position.y, base_1.position.z),
+                      	newTransform = Instantiate (temp [0], new Vector3 (base_1.position.x, base_1.position.y, base_1.position.z),
 				Quaternion.identity, base_1);
 			// The icon and its count label take the weapon's name, because the drag, count and
 			// selection code find slots by name.
@@ -382,7 +382,7 @@ public class WeaponsUI : MonoBehaviour
 		}
 		if (temp.Count > 1) {
                         base_2.gameObject.SetActive(true);
-			newTransform = (UnityEngine.Transform)Instantiate (temp [1], new Vector3 (base_2.position.x, base_2.position.y, base_2.position.z), 
+			newTransform = Instantiate (temp [1], new Vector3 (base_2.position.x, base_2.position.y, base_2.position.z), 
 				Quaternion.identity, base_2);
 			newTransform.name = primaryWeapons [1];
                         if(primary_base_2_text!=null){
@@ -422,7 +422,7 @@ public class WeaponsUI : MonoBehaviour
 		UnityEngine.Transform newTransform = null;
 		if (temp.Count > 0) {
                         secondary_base_1.gameObject.SetActive(true);
-			newTransform = (UnityEngine.Transform)Instantiate (temp [0], new Vector3 (secondary_base_1.position.x, 
+			newTransform = Instantiate (temp [0], new Vector3 (secondary_base_1.position.x, 
 				secondary_base_1.position.y, secondary_base_1.position.z),
 				Quaternion.identity, secondary_base_1);
 			newTransform.name = secondaryWeapons [0];
@@ -436,7 +436,7 @@ public class WeaponsUI : MonoBehaviour
                 }
 		if (temp.Count > 1) {
                       secondary_base_2.gameObject.SetActive(true);
-			newTransform = (UnityEngine.Transform)Instantiate (temp [1], 
+			newTransform = Instantiate (temp [1], 
 				new Vector3 (secondary_base_2.position.x, secondary_base_2.position.y, secondary_base_2.position.z), 
 				Quaternion.identity, secondary_base_2);
 			newTransform.name = secondaryWeapons [1];
@@ -450,7 +450,7 @@ public class WeaponsUI : MonoBehaviour
                 }
 		if (temp.Count > 2) {
                      secondary_base_3.gameObject.SetActive(true);
-			newTransform = (UnityEngine.Transform)Instantiate (temp [2], 
+			newTransform = Instantiate (temp [2], 
 				new Vector3 (secondary_base_3.position.x, secondary_base_3.position.y, secondary_base_3.position.z), 
 				Quaternion.identity, secondary_base_3);
 			newTransform.name = secondaryWeapons [2];
@@ -496,7 +496,7 @@ public class WeaponsUI : MonoBehaviour
 						&& WeaponsManager.Instance.GetWeaponByName (selectionStartWith).IsPrimary==false) {
                                         if (slot.GetChild(1).GetComponent<SpriteRenderer>().color.a >= 0.99f)
 						{
-							currentDrag = (UnityEngine.Transform)Instantiate (slot.GetChild (1), 
+							currentDrag = Instantiate (slot.GetChild (1), 
 								new Vector3 (slot.position.x, slot.position.y, slot.position.z), Quaternion.identity);
 							currentDrag.name = slot.GetChild (1).name;
 							currentDrag.DOPunchScale(new Vector3(2f,2f,2f),0.25f,10,1f);
@@ -552,14 +552,14 @@ public class WeaponsUI : MonoBehaviour
 	     GameObject wToBeFired = null;
 	        for(int i = 0; i<secondaryWeapons.Length; i++){
 			if(secondaryWeapons[i].name.Equals(weaponName)){
-			    wToBeFired = (GameObject)secondaryWeapons[i];
+			    wToBeFired = secondaryWeapons[i];
 			    break;
 			}
 		}
 
 		 if (wToBeFired != null) {
 			
-				GameObject spawnedWeapon = Instantiate (wToBeFired) as GameObject;
+				GameObject spawnedWeapon = Instantiate (wToBeFired);
 	                        float yPos = 0f;
 				float x = pos.x;
 					switch (wToBeFired.name) {
