@@ -88,37 +88,37 @@ public class WeaponsUI : MonoBehaviour
 
         /// <summary>
         /// Only the seven weapon names fly to a slot; other drops are ignored here. When no slot
-        /// has that name, pPos stays zero and the drop shrinks away in place instead of moving.
+        /// has that name, slotPosition stays zero and the drop shrinks away in place instead of moving.
         /// </summary>
-        private void OnGiveAwayWeaponCollect(string param, UnityEngine.Transform giveAway)
+        private void OnGiveAwayWeaponCollect(string dropName, UnityEngine.Transform giveAway)
         {    
-             if (param=="Shotgun" || param == "Handgun" || param == "Mp5" || param == "M29" || param == "Moltov" || param=="Kamikaze Bee" || param=="Penguin")
+             if (dropName=="Shotgun" || dropName == "Handgun" || dropName == "Mp5" || dropName == "M29" || dropName == "Moltov" || dropName=="Kamikaze Bee" || dropName=="Penguin")
                    {
 
-                       Vector2 pPos = Vector2.zero;
+                       Vector2 slotPosition = Vector2.zero;
 
 
-			   if (param=="Shotgun" || param == "Mp5" || param == "M29" || param== "Handgun") {
+			   if (dropName=="Shotgun" || dropName == "Mp5" || dropName == "M29" || dropName== "Handgun") {
                                 foreach (UnityEngine.Transform t in primaryBases) {
-					if (t.name.Equals (param)) {
-						pPos = t.position; 
+					if (t.name.Equals (dropName)) {
+						slotPosition = t.position; 
                                                 break;
 					}
 				  }
 			   } else {
 			         foreach (UnityEngine.Transform t in secondaryBases) {
-                                         if (t.name.Equals (param)) {
-						pPos = t.position; 
+                                         if (t.name.Equals (dropName)) {
+						slotPosition = t.position; 
                                                 break;
 					  }
 			   	   }
 			  }
 
-                       // pPos holds a slot transform's position but is treated as a screen point
+                       // slotPosition holds a slot transform's position but is treated as a screen point
                        // here, so the target depends on how the slot canvas maps to the screen.
-                       Vector2 convertedPos = UnityEngine.Camera.main.ScreenToWorldPoint(pPos);
+                       Vector2 convertedPos = UnityEngine.Camera.main.ScreenToWorldPoint(slotPosition);
                         
-                       if(param=="Moltov" || param=="Kamikaze Bee" || param =="Penguin")
+                       if(dropName=="Moltov" || dropName=="Kamikaze Bee" || dropName =="Penguin")
                        {
                          // While tutorial 2 is unfinished, a copy of the collected secondary drop
                          // is handed to the tutorial. It is placed 0.5 to the right of the slot
@@ -126,14 +126,14 @@ public class WeaponsUI : MonoBehaviour
                          tutorial = TutorialHandler.Instance.GetUnfinishedTutorialById(2);
                          if(tutorial!=null)
                          {
-                           Vector3 vv = new Vector3(convertedPos.x+0.5f,convertedPos.y-1.0f,-1.0f);
-                           GameObject ext = Instantiate(giveAway.gameObject);
-                           TutorialHandler.Instance.DisplayUI(2,vv,ext.transform);
+                           Vector3 tutorialPosition = new Vector3(convertedPos.x+0.5f,convertedPos.y-1.0f,-1.0f);
+                           GameObject dropCopy = Instantiate(giveAway.gameObject);
+                           TutorialHandler.Instance.DisplayUI(2,tutorialPosition,dropCopy.transform);
                          }
                        }
                        // Comparing against zero also sends a slot really placed at the origin down
                        // the shrink path.
-                       if(pPos.Equals(Vector2.zero))
+                       if(slotPosition.Equals(Vector2.zero))
                        {
 			       giveAway.DOScale(Vector2.zero, 0.5f).SetEase(Ease.OutBounce).OnComplete(()=>{
                                  Destroy(giveAway.gameObject);
