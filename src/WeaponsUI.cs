@@ -242,31 +242,31 @@ public class WeaponsUI : MonoBehaviour
 	}
 
 	private void CleanUpPrimaryWeapons(){
-		foreach(UnityEngine.Transform ww in base_1){
-			if(ww.GetComponent<Text>()==null){
-			      Destroy(ww.gameObject);
+		foreach(UnityEngine.Transform child in base_1){
+			if(child.GetComponent<Text>()==null){
+			      Destroy(child.gameObject);
 			} 
 		} 
-		foreach(UnityEngine.Transform ww in base_2){
-			if(ww.GetComponent<Text>()==null){
-			      Destroy(ww.gameObject);
+		foreach(UnityEngine.Transform child in base_2){
+			if(child.GetComponent<Text>()==null){
+			      Destroy(child.gameObject);
 			} 
 		} 
 	}
 	private void CleanUpSecondaryWeapons(){
-                foreach(UnityEngine.Transform ww in secondary_base_1){
-			if(ww.GetComponent<Text>()==null){
-			      Destroy(ww.gameObject);
+                foreach(UnityEngine.Transform child in secondary_base_1){
+			if(child.GetComponent<Text>()==null){
+			      Destroy(child.gameObject);
 			} 
 		} 
-               foreach(UnityEngine.Transform ww in secondary_base_2){
-			if(ww.GetComponent<Text>()==null){
-			      Destroy(ww.gameObject);
+               foreach(UnityEngine.Transform child in secondary_base_2){
+			if(child.GetComponent<Text>()==null){
+			      Destroy(child.gameObject);
 			} 
 		} 
-               foreach(UnityEngine.Transform ww in secondary_base_3){
-			if(ww.GetComponent<Text>()==null){
-			      Destroy(ww.gameObject);
+               foreach(UnityEngine.Transform child in secondary_base_3){
+			if(child.GetComponent<Text>()==null){
+			      Destroy(child.gameObject);
 			} 
 		} 
 	}
