@@ -362,14 +362,14 @@ public class WeaponsUI : MonoBehaviour
 	/// </summary>
 	private void DisplayPrimaryWeapons(List<string> primaryWeapons){
 		CleanUpPrimaryWeapons ();
-		List<UnityEngine.Transform> temp = new List<UnityEngine.Transform> ();
+		List<UnityEngine.Transform> iconPrefabs = new List<UnityEngine.Transform> ();
 		foreach(String s in primaryWeapons){
-			temp.Add (GetWeaponIconPrefabByName (s));
+			iconPrefabs.Add (GetWeaponIconPrefabByName (s));
 		}
 		UnityEngine.Transform newTransform = null;
-		if (temp.Count > 0) {
+		if (iconPrefabs.Count > 0) {
 			base_1.gameObject.SetActive(true);
-                      	newTransform = Instantiate (temp [0], new Vector3 (base_1.position.x, base_1.position.y, base_1.position.z),
+                      	newTransform = Instantiate (iconPrefabs [0], new Vector3 (base_1.position.x, base_1.position.y, base_1.position.z),
 				Quaternion.identity, base_1);
 			// The icon and its count label take the weapon's name, because the drag, count and
 			// selection code find slots by name.
@@ -380,9 +380,9 @@ public class WeaponsUI : MonoBehaviour
             }
 	    primaryBases.Add (newTransform);
 		}
-		if (temp.Count > 1) {
+		if (iconPrefabs.Count > 1) {
                         base_2.gameObject.SetActive(true);
-			newTransform = Instantiate (temp [1], new Vector3 (base_2.position.x, base_2.position.y, base_2.position.z), 
+			newTransform = Instantiate (iconPrefabs [1], new Vector3 (base_2.position.x, base_2.position.y, base_2.position.z), 
 				Quaternion.identity, base_2);
 			newTransform.name = primaryWeapons [1];
                         if(primary_base_2_text!=null){
@@ -415,14 +415,14 @@ public class WeaponsUI : MonoBehaviour
 	/// </summary>
 	private void DisplaySecondaryWeapons(List<string> secondaryWeapons){
 		CleanUpSecondaryWeapons ();
-		List<UnityEngine.Transform> temp = new List<UnityEngine.Transform> ();
+		List<UnityEngine.Transform> iconPrefabs = new List<UnityEngine.Transform> ();
 		foreach(String s in secondaryWeapons){
-			temp.Add (GetWeaponIconPrefabByName (s));
+			iconPrefabs.Add (GetWeaponIconPrefabByName (s));
 		}
 		UnityEngine.Transform newTransform = null;
-		if (temp.Count > 0) {
+		if (iconPrefabs.Count > 0) {
                         secondary_base_1.gameObject.SetActive(true);
-			newTransform = Instantiate (temp [0], new Vector3 (secondary_base_1.position.x, 
+			newTransform = Instantiate (iconPrefabs [0], new Vector3 (secondary_base_1.position.x, 
 				secondary_base_1.position.y, secondary_base_1.position.z),
 				Quaternion.identity, secondary_base_1);
 			newTransform.name = secondaryWeapons [0];
@@ -434,9 +434,9 @@ public class WeaponsUI : MonoBehaviour
 		}else{
                    secondary_base_1.gameObject.SetActive(false);
                 }
-		if (temp.Count > 1) {
+		if (iconPrefabs.Count > 1) {
                       secondary_base_2.gameObject.SetActive(true);
-			newTransform = Instantiate (temp [1], 
+			newTransform = Instantiate (iconPrefabs [1], 
 				new Vector3 (secondary_base_2.position.x, secondary_base_2.position.y, secondary_base_2.position.z), 
 				Quaternion.identity, secondary_base_2);
 			newTransform.name = secondaryWeapons [1];
@@ -448,9 +448,9 @@ public class WeaponsUI : MonoBehaviour
         }else{
                    secondary_base_2.gameObject.SetActive(false);
                 }
-		if (temp.Count > 2) {
+		if (iconPrefabs.Count > 2) {
                      secondary_base_3.gameObject.SetActive(true);
-			newTransform = Instantiate (temp [2], 
+			newTransform = Instantiate (iconPrefabs [2], 
 				new Vector3 (secondary_base_3.position.x, secondary_base_3.position.y, secondary_base_3.position.z), 
 				Quaternion.identity, secondary_base_3);
 			newTransform.name = secondaryWeapons [2];
@@ -465,9 +465,9 @@ public class WeaponsUI : MonoBehaviour
                  }
                 //Update count of secondary weapons
 		foreach(string w in secondaryWeapons){
-			Weapon wo = WeaponsManager.Instance.GetWeaponByName(w);
- 			if(wo!=null){
-				   UpdateCount(wo);
+			Weapon weapon = WeaponsManager.Instance.GetWeaponByName(w);
+ 			if(weapon!=null){
+				   UpdateCount(weapon);
 			   }
 		   }
 	}
