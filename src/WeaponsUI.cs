@@ -596,11 +596,11 @@ public class WeaponsUI : MonoBehaviour
 		/// Sets every count label whose name matches the weapon. Nothing happens before
 		/// UpdateWeapons has filled countList.
 		/// </summary>
-		private void UpdateCount(Weapon wParam){
-			if(wParam!=null && countList!=null && countList.Count>0){
-				foreach(Text w in countList){
-				   if(w != null && w.name.Equals(wParam.Name)){
-					   w.text = wParam.Count.ToString();
+		private void UpdateCount(Weapon weapon){
+			if(weapon!=null && countList!=null && countList.Count>0){
+				foreach(Text label in countList){
+				   if(label != null && label.name.Equals(weapon.Name)){
+					   label.text = weapon.Count.ToString();
 				   }
 				}
 			}
