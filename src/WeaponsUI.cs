@@ -322,10 +322,10 @@ public class WeaponsUI : MonoBehaviour
                 this.mainChar = mainChar;
                 countList=new List<Text>();
 		Init ();
-		string[] primarySelectedWeapons = mainChar.SelectedWeapons ();
+		string[] selectedWeapons = mainChar.SelectedWeapons ();
 		List<string> primaryWeapons = new List<string> ();
 		List<string> secondaryWeapons = new List<string> ();
-		foreach (string s in primarySelectedWeapons) {
+		foreach (string s in selectedWeapons) {
 			if (s != null) {
 				// Because of the OR, this test passes for any non-null string, including "null"
 				// and the empty string. Such names are dropped only when the name lookup returns
@@ -346,7 +346,7 @@ public class WeaponsUI : MonoBehaviour
 		DisplayPrimaryWeapons (primaryWeapons);
 		DisplaySecondaryWeapons (secondaryWeapons);
 		// Update Weapons count
-		foreach(string s in primarySelectedWeapons){
+		foreach(string s in selectedWeapons){
 			if (s != null) {
 			Weapon w = WeaponsManager.Instance.GetWeaponByName (s);
 			if(w!=null){
