@@ -226,16 +226,14 @@ public class WeaponsUI : MonoBehaviour
 		}
                 foreach (UnityEngine.Transform w in secondaryBases) {
                        if(w.name.Equals(weapon.Name)){
-			Button but = w.GetComponent<Button>();
 		        // An icon with zero count stays visible but cannot be tapped.
-		        but.interactable = (weapon.Count >= 1);
+		        w.GetComponent<Button>().interactable = (weapon.Count >= 1);
 		       }
 		 }
 
                foreach (UnityEngine.Transform w in primaryBases) {
                        if(w.name.Equals(weapon.Name)){
-			Button but = w.GetComponent<Button>();
-		        but.interactable = (weapon.Count >= 1);
+		        w.GetComponent<Button>().interactable = (weapon.Count >= 1);
 		       }
 		 }
 		UpdateCount (weapon);
@@ -284,15 +282,13 @@ public class WeaponsUI : MonoBehaviour
 
       public void GenerateCoinPouchHolder()
       {
-      CoinPouchHandler p = Instantiate(coinPouchHolder);
-      p.Initialize();
+      Instantiate(coinPouchHolder).Initialize();
       }
 
        public void GenerateGiveAwayWeaponHolder(string giveAwayWeaponName,int giveAwayWeaponCount = 1,int extraTime = 0)
        {
 		GiveAwayWeaponHolder gWeaponHolder = Instantiate (giveAwayWeaponHolder);
-		Tutorial t = TutorialHandler.Instance.GetUnfinishedTutorialById(5);
-			if(t!=null){ 
+			if(TutorialHandler.Instance.GetUnfinishedTutorialById(5)!=null){ 
                             gWeaponHolder.transform.position = new Vector3 (-1.0f,
                             UnityEngine.Random.Range (-0.5f, -1f), transform.position.z);
                         }else{
