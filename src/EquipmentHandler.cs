@@ -37,7 +37,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 	/// True once the countdown has reached zero and the ready animation has been started, so it is
 	/// started only once per opening.
 	/// </summary>
-	private bool claimed;
+	private bool readyToClaim;
 
 	[SerializeField]
 	protected DragonBones.Animation animator;
@@ -67,7 +67,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 			briefcaseButton = transform.Find("BrifcaseHolder").GetComponent<Button>();
 		}
 
-		claimed = false;
+		readyToClaim = false;
 		// The briefcase stays locked until the first timer tick finds the countdown has run out.
 		briefcaseButton.interactable = false;
 
@@ -103,13 +103,13 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 		// EnableBriefcase resets it.
 		if (diff.TotalSeconds <= 0) {
 			timerText.text = "Open";
-			if (!claimed) {
+			if (!readyToClaim) {
 				// Invoke with zero delay runs on the next frame, and PlayReadyAnim then keeps
 				// rescheduling itself every 3 seconds.
 				Invoke("PlayReadyAnim", 0);
 			}
 			briefcaseButton.interactable = true;
-			claimed = true;
+			readyToClaim = true;
 		} else {
 			briefcaseButton.interactable = false;
 			// Only Hours, Minutes and Seconds are shown, so a wait of a day or more loses its
@@ -141,12 +141,12 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 	}
 
 	/// <summary>
-	/// Only works after the countdown is done; clearing claimed first keeps a second tap from
+	/// Only works after the countdown is done; clearing readyToClaim first keeps a second tap from
 	/// opening the gift twice.
 	/// </summary>
 	public void Claim() {
-		if (claimed) {
-			claimed = false;
+		if (readyToClaim) {
+			readyToClaim = false;
 			CancelInvoke("PlayReadyAnim");
 			if (notificationGift != null) {
 				notificationGift.Activate(this, true);
