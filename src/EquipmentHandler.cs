@@ -260,21 +260,21 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 						List<DataRow> rows = dt.Rows;
 						foreach (var row in rows) {
 							if (row != null) {
-								object obj1 = row["secondary_weapon_1"];
-								object obj2 = row["secondary_weapon_2"];
-								object obj3 = row["secondary_weapon_3"];
+								object secondaryWeapon1Value = row["secondary_weapon_1"];
+								object secondaryWeapon2Value = row["secondary_weapon_2"];
+								object secondaryWeapon3Value = row["secondary_weapon_3"];
 
-								string str1 = obj1 == null ? null : obj1.ToString();
-								string str2 = obj2 == null ? null : obj2.ToString();
-								string str3 = obj3 == null ? null : obj3.ToString();
+								string secondaryWeapon1 = secondaryWeapon1Value == null ? null : secondaryWeapon1Value.ToString();
+								string secondaryWeapon2 = secondaryWeapon2Value == null ? null : secondaryWeapon2Value.ToString();
+								string secondaryWeapon3 = secondaryWeapon3Value == null ? null : secondaryWeapon3Value.ToString();
 
-								if (itemName == str1) {
+								if (itemName == secondaryWeapon1) {
 									columnName = "secondary_weapon_1";
 									break;
-								} else if (itemName == str2) {
+								} else if (itemName == secondaryWeapon2) {
 									columnName = "secondary_weapon_2";
 									break;
-								}else if (itemName == str3) {
+								}else if (itemName == secondaryWeapon3) {
 									columnName = "secondary_weapon_3";
 								break;
 								}
