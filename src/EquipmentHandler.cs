@@ -114,9 +114,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 			briefcaseButton.interactable = false;
 			// Only Hours, Minutes and Seconds are shown, so a wait of a day or more loses its
 			// days; 1 day 2:03:04 shows as 02:03:04.
-			string hourMinuteSeconds = string.Format("{0:00}:{1:00}:{2:00}", diff.Hours, diff.Minutes, diff.Seconds);
-
-			timerText.text = hourMinuteSeconds;
+			timerText.text = string.Format("{0:00}:{1:00}:{2:00}", diff.Hours, diff.Minutes, diff.Seconds);
 		}
 
 
@@ -257,8 +255,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 					// is cleared.
 					DataTable dt = database.ExecuteQuery("Select secondary_weapon_1,secondary_weapon_2,secondary_weapon_3 from Player");
 					if (dt != null) {
-						List<DataRow> rows = dt.Rows;
-						foreach (var row in rows) {
+						foreach (var row in dt.Rows) {
 							if (row != null) {
 								object secondaryWeapon1Value = row["secondary_weapon_1"];
 								object secondaryWeapon2Value = row["secondary_weapon_2"];
@@ -378,8 +375,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 			switch (categorie) {
 				case 0:
 				WeaponsManager.Instance.ParseMainCharWeapons();
-					string[] weps = WeaponsManager.Instance.MainCharWeapons;
-					foreach (var wep in weps) {
+					foreach (var wep in WeaponsManager.Instance.MainCharWeapons) {
 						if (wep != null) {
 							Weapon weapon = WeaponsManager.Instance.GetWeaponByName(wep);
 							if (weapon != null && weapon.IsPrimary) {
@@ -391,8 +387,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 					break;
 				case 1:
 				WeaponsManager.Instance.ParseMainCharWeapons();
-					string[] gadgets = WeaponsManager.Instance.MainCharWeapons;
-					foreach (var gadget in gadgets) {
+					foreach (var gadget in WeaponsManager.Instance.MainCharWeapons) {
 						if (gadget != null) {
 							Weapon weapon = WeaponsManager.Instance.GetWeaponByName(gadget);
 							if (weapon != null && !weapon.IsPrimary) {
@@ -434,8 +429,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 	}
 
 	private void RemoveContent() {
-		Transform trans = content.transform;
-		foreach (Transform child in trans) {
+		foreach (Transform child in content.transform) {
 			Destroy(child.gameObject);
 		}
 	}
