@@ -312,7 +312,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 				}
 				if (equipedItems.Count >= 3) {
 					npc = NPCManager.Instance.GetNpcCharacterByName(equipedItems[2]);
-					sqlCommand += ",'" + npc.Id + "'"; ;
+					sqlCommand += ",'" + npc.Id + "'";
 				}
 				
 				if (equipedItems.Count >= 4) {
