@@ -322,7 +322,7 @@ public class ShopInfoPanel : MonoBehaviour {
                 upgradeCostText.text = w.RequiredCoinsForLevelupgrade.ToString();
 
                 if(slot != null) {
-                    slot.OnWeaponUnlocked();
+                    slot.OnItemUnlocked();
                 }
 
                 ButtonState bs = ButtonState.Both;
@@ -401,7 +401,7 @@ public class ShopInfoPanel : MonoBehaviour {
             // Reparsing is needed so the NPC data read by later upgrades reflects the new unlock.
             NPCManager.Instance.ParseData(1);
             if(slot != null) {
-                slot.OnWeaponUnlocked();
+                slot.OnItemUnlocked();
             }
             PlayEffect();
             // After an unlock the next upgrade costs the same BuyCost, so the panel moves straight

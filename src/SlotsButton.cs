@@ -61,7 +61,7 @@ public class SlotsButton : MonoBehaviour {
 	/// Called when the item becomes unlocked: it shows the armature and behaves as if the player
 	/// had clicked the slot.
 	/// </summary>
-	public void OnWeaponUnlocked()
+	public void OnItemUnlocked()
 	{		
 		unlocked = true;
 		_armatureComponent.gameObject.SetActive(unlocked);
