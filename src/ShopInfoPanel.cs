@@ -196,10 +196,10 @@ public class ShopInfoPanel : MonoBehaviour {
             ShowInfo(categorie, itemName, w.SubTitle, quantityText, w.CurrentLevel, w.Description);
             break;
             case 2: //Shop NPCs
-            bool isUnlocked1 = false;
+            bool isNpcUnlocked = false;
             NPCCharacter npc = NPCManager.Instance.GetNpcCharacterByName(itemName);
-            isUnlocked1 = NPCManager.Instance.isUnlocked(itemName);
-            if (isUnlocked1) {
+            isNpcUnlocked = NPCManager.Instance.isUnlocked(itemName);
+            if (isNpcUnlocked) {
                 // NPC levels run from 0 to 5 and are shown as 1 to 6. Below 5 the BuyCost is
                 // charged again for each upgrade.
                 if (npc.Level < 5) {
