@@ -230,8 +230,7 @@ public class ShopUI : PopupBase
 						buyShopPanel.Activate = false;
 					}
 
-					List<Weapon> weapons =WeaponsManager.Instance.Weapons;
-					foreach (Weapon w in weapons) {
+					foreach (Weapon w in WeaponsManager.Instance.Weapons) {
 						if (w.IsPrimary && _lastOpenShopTabIndex == 0) {
 							SlotsButton slot = Instantiate (slotButtonRef);
 							slot.transform.SetParent (content, false);
@@ -264,8 +263,7 @@ public class ShopUI : PopupBase
 					// tab is shown.
 					NPCManager.Instance.ParseData(RootUI.selectedLevel);
 
-					List<NPCCharacter> _npcList = NPCManager.Instance.AllNpcCharacters;
-					foreach (NPCCharacter npc in _npcList)
+					foreach (NPCCharacter npc in NPCManager.Instance.AllNpcCharacters)
 					{
 						SlotsButton slot = Instantiate (slotButtonRef);
 						slot.transform.SetParent (content, false);
@@ -302,8 +300,7 @@ public class ShopUI : PopupBase
 	void ClearContent()
 	{
 		foreach (Transform child in content) {
-			SlotsButton slot = child.GetComponent<SlotsButton>();
-			slot.Clear();
+			child.GetComponent<SlotsButton>().Clear();
 		}
 	}
 	#endregion
