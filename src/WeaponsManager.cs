@@ -144,11 +144,11 @@ public sealed class WeaponsManager
         /// </summary>
         public Weapon GetWeaponByName(string name)
         {
-            foreach (Weapon u in weapons)
+            foreach (Weapon weapon in weapons)
             {
-                if (u.Name.Equals(name))
+                if (weapon.Name.Equals(name))
                 {
-                    return u;
+                    return weapon;
                 }
             }
             return null;
@@ -158,11 +158,11 @@ public sealed class WeaponsManager
         /// </summary>
         public Weapon GetWeaponsById(int id=4)
         {
-            foreach (Weapon u in weapons)
+            foreach (Weapon weapon in weapons)
             {
-                if (u.Id.Equals(id))
+                if (weapon.Id.Equals(id))
                 {
-                    return u;
+                    return weapon;
                 }
             }
             return null;
