@@ -198,52 +198,52 @@ public sealed class WeaponsManager
 	/// </summary>
 	public string GetGiveAwayWeaponName (int id)
 	{
-		string paramName = null;
+		string dropName = null;
 			switch (id) {
 			case -3:
-				paramName = "Potions";
+				dropName = "Potions";
 				break;
 			case -2:
-			   paramName = "Health";
+			   dropName = "Health";
 			   break;
 			case -1:
-			   paramName = "Coin";
+			   dropName = "Coin";
 			   break;
 			case 1:
-                           paramName = "Shotgun";
+                           dropName = "Shotgun";
 			   break;
 			case 2:
-                           paramName = "Mp5";
+                           dropName = "Mp5";
 			   break;
 			case 3:
-			   paramName = "M29";
+			   dropName = "M29";
 			   break;
 			case 4:
-			   paramName = "Moltov";
+			   dropName = "Moltov";
 			   break;
                         case 5:
-			   paramName = "Kamikaze Bee";
+			   dropName = "Kamikaze Bee";
 			   break;
 			case 6:
-			   paramName = "Penguin";
+			   dropName = "Penguin";
 			   break;
 			case 7:
-			   paramName = "Handgun";
+			   dropName = "Handgun";
 			   break;
 			case 50:
-			   paramName = "Beaver";
+			   dropName = "Beaver";
 			   break;
 			case 51:
-			   paramName = "Pig";
+			   dropName = "Pig";
 			   break;
 			case 52:
-			   paramName = "Chicken";
+			   dropName = "Chicken";
 			   break;
 			default:
-			   paramName = null;
+			   dropName = null;
 			   break;
 			}
-			return paramName;
+			return dropName;
 		}
 		/// <summary>
 		/// Exact, case-sensitive match against the names loaded by ParseUnlockedData.
