@@ -37,7 +37,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 	/// True once the countdown has reached zero and the ready animation has been started, so it is
 	/// started only once per opening.
 	/// </summary>
-	private bool claimed;
+	private bool readyToClaim;
 
 	[SerializeField]
 	protected DragonBones.Animation animator;
@@ -67,7 +67,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 			briefcaseButton = transform.Find("BrifcaseHolder").GetComponent<Button>();
 		}
 
-		claimed = false;
+		readyToClaim = false;
 		// The briefcase stays locked until the first timer tick finds the countdown has run out.
 		briefcaseButton.interactable = false;
 
@@ -103,20 +103,18 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 		// EnableBriefcase resets it.
 		if (diff.TotalSeconds <= 0) {
 			timerText.text = "Open";
-			if (!claimed) {
+			if (!readyToClaim) {
 				// Invoke with zero delay runs on the next frame, and PlayReadyAnim then keeps
 				// rescheduling itself every 3 seconds.
 				Invoke("PlayReadyAnim", 0);
 			}
 			briefcaseButton.interactable = true;
-			claimed = true;
+			readyToClaim = true;
 		} else {
 			briefcaseButton.interactable = false;
 			// Only Hours, Minutes and Seconds are shown, so a wait of a day or more loses its
 			// days; 1 day 2:03:04 shows as 02:03:04.
-			string hourMinuteSeconds = string.Format("{0:00}:{1:00}:{2:00}", diff.Hours, diff.Minutes, diff.Seconds);
-
-			timerText.text = hourMinuteSeconds;
+			timerText.text = string.Format("{0:00}:{1:00}:{2:00}", diff.Hours, diff.Minutes, diff.Seconds);
 		}
 
 
@@ -141,12 +139,12 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 	}
 
 	/// <summary>
-	/// Only works after the countdown is done; clearing claimed first keeps a second tap from
+	/// Only works after the countdown is done; clearing readyToClaim first keeps a second tap from
 	/// opening the gift twice.
 	/// </summary>
 	public void Claim() {
-		if (claimed) {
-			claimed = false;
+		if (readyToClaim) {
+			readyToClaim = false;
 			CancelInvoke("PlayReadyAnim");
 			if (notificationGift != null) {
 				notificationGift.Activate(this, true);
@@ -257,24 +255,23 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 					// is cleared.
 					DataTable dt = database.ExecuteQuery("Select secondary_weapon_1,secondary_weapon_2,secondary_weapon_3 from Player");
 					if (dt != null) {
-						List<DataRow> rows = dt.Rows;
-						foreach (var row in rows) {
+						foreach (var row in dt.Rows) {
 							if (row != null) {
-								object obj1 = row["secondary_weapon_1"];
-								object obj2 = row["secondary_weapon_2"];
-								object obj3 = row["secondary_weapon_3"];
+								object secondaryWeapon1Value = row["secondary_weapon_1"];
+								object secondaryWeapon2Value = row["secondary_weapon_2"];
+								object secondaryWeapon3Value = row["secondary_weapon_3"];
 
-								string str1 = obj1 == null ? null : obj1.ToString();
-								string str2 = obj2 == null ? null : obj2.ToString();
-								string str3 = obj3 == null ? null : obj3.ToString();
+								string secondaryWeapon1 = secondaryWeapon1Value == null ? null : secondaryWeapon1Value.ToString();
+								string secondaryWeapon2 = secondaryWeapon2Value == null ? null : secondaryWeapon2Value.ToString();
+								string secondaryWeapon3 = secondaryWeapon3Value == null ? null : secondaryWeapon3Value.ToString();
 
-								if (itemName == str1) {
+								if (itemName == secondaryWeapon1) {
 									columnName = "secondary_weapon_1";
 									break;
-								} else if (itemName == str2) {
+								} else if (itemName == secondaryWeapon2) {
 									columnName = "secondary_weapon_2";
 									break;
-								}else if (itemName == str3) {
+								}else if (itemName == secondaryWeapon3) {
 									columnName = "secondary_weapon_3";
 								break;
 								}
@@ -315,7 +312,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 				}
 				if (equipedItems.Count >= 3) {
 					npc = NPCManager.Instance.GetNpcCharacterByName(equipedItems[2]);
-					sqlCommand += ",'" + npc.Id + "'"; ;
+					sqlCommand += ",'" + npc.Id + "'";
 				}
 				
 				if (equipedItems.Count >= 4) {
@@ -378,8 +375,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 			switch (categorie) {
 				case 0:
 				WeaponsManager.Instance.ParseMainCharWeapons();
-					string[] weps = WeaponsManager.Instance.MainCharWeapons;
-					foreach (var wep in weps) {
+					foreach (var wep in WeaponsManager.Instance.MainCharWeapons) {
 						if (wep != null) {
 							Weapon weapon = WeaponsManager.Instance.GetWeaponByName(wep);
 							if (weapon != null && weapon.IsPrimary) {
@@ -391,8 +387,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 					break;
 				case 1:
 				WeaponsManager.Instance.ParseMainCharWeapons();
-					string[] gadgets = WeaponsManager.Instance.MainCharWeapons;
-					foreach (var gadget in gadgets) {
+					foreach (var gadget in WeaponsManager.Instance.MainCharWeapons) {
 						if (gadget != null) {
 							Weapon weapon = WeaponsManager.Instance.GetWeaponByName(gadget);
 							if (weapon != null && !weapon.IsPrimary) {
@@ -434,8 +429,7 @@ public class EquipmentHandler : Singleton<EquipmentHandler> {
 	}
 
 	private void RemoveContent() {
-		Transform trans = content.transform;
-		foreach (Transform child in trans) {
+		foreach (Transform child in content.transform) {
 			Destroy(child.gameObject);
 		}
 	}

@@ -196,10 +196,10 @@ public class ShopInfoPanel : MonoBehaviour {
             ShowInfo(categorie, itemName, w.SubTitle, quantityText, w.CurrentLevel, w.Description);
             break;
             case 2: //Shop NPCs
-            bool isUnlocked1 = false;
+            bool isNpcUnlocked = false;
             NPCCharacter npc = NPCManager.Instance.GetNpcCharacterByName(itemName);
-            isUnlocked1 = NPCManager.Instance.isUnlocked(itemName);
-            if (isUnlocked1) {
+            isNpcUnlocked = NPCManager.Instance.isUnlocked(itemName);
+            if (isNpcUnlocked) {
                 // NPC levels run from 0 to 5 and are shown as 1 to 6. Below 5 the BuyCost is
                 // charged again for each upgrade.
                 if (npc.Level < 5) {
@@ -322,7 +322,7 @@ public class ShopInfoPanel : MonoBehaviour {
                 upgradeCostText.text = w.RequiredCoinsForLevelupgrade.ToString();
 
                 if(slot != null) {
-                    slot.OnWeaponUnlocked();
+                    slot.OnItemUnlocked();
                 }
 
                 ButtonState bs = ButtonState.Both;
@@ -401,7 +401,7 @@ public class ShopInfoPanel : MonoBehaviour {
             // Reparsing is needed so the NPC data read by later upgrades reflects the new unlock.
             NPCManager.Instance.ParseData(1);
             if(slot != null) {
-                slot.OnWeaponUnlocked();
+                slot.OnItemUnlocked();
             }
             PlayEffect();
             // After an unlock the next upgrade costs the same BuyCost, so the panel moves straight

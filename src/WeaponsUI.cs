@@ -88,37 +88,37 @@ public class WeaponsUI : MonoBehaviour
 
         /// <summary>
         /// Only the seven weapon names fly to a slot; other drops are ignored here. When no slot
-        /// has that name, pPos stays zero and the drop shrinks away in place instead of moving.
+        /// has that name, slotPosition stays zero and the drop shrinks away in place instead of moving.
         /// </summary>
-        private void OnGiveAwayWeaponCollect(string param, UnityEngine.Transform giveAway)
+        private void OnGiveAwayWeaponCollect(string dropName, UnityEngine.Transform giveAway)
         {    
-             if (param=="Shotgun" || param == "Handgun" || param == "Mp5" || param == "M29" || param == "Moltov" || param=="Kamikaze Bee" || param=="Penguin")
+             if (dropName=="Shotgun" || dropName == "Handgun" || dropName == "Mp5" || dropName == "M29" || dropName == "Moltov" || dropName=="Kamikaze Bee" || dropName=="Penguin")
                    {
 
-                       Vector2 pPos = Vector2.zero;
+                       Vector2 slotPosition = Vector2.zero;
 
 
-			   if (param=="Shotgun" || param == "Mp5" || param == "M29" || param== "Handgun") {
+			   if (dropName=="Shotgun" || dropName == "Mp5" || dropName == "M29" || dropName== "Handgun") {
                                 foreach (UnityEngine.Transform t in primaryBases) {
-					if (t.name.Equals (param)) {
-						pPos = t.position; 
+					if (t.name.Equals (dropName)) {
+						slotPosition = t.position; 
                                                 break;
 					}
 				  }
 			   } else {
 			         foreach (UnityEngine.Transform t in secondaryBases) {
-                                         if (t.name.Equals (param)) {
-						pPos = t.position; 
+                                         if (t.name.Equals (dropName)) {
+						slotPosition = t.position; 
                                                 break;
 					  }
 			   	   }
 			  }
 
-                       // pPos holds a slot transform's position but is treated as a screen point
+                       // slotPosition holds a slot transform's position but is treated as a screen point
                        // here, so the target depends on how the slot canvas maps to the screen.
-                       Vector2 convertedPos = UnityEngine.Camera.main.ScreenToWorldPoint(pPos);
+                       Vector2 convertedPos = UnityEngine.Camera.main.ScreenToWorldPoint(slotPosition);
                         
-                       if(param=="Moltov" || param=="Kamikaze Bee" || param =="Penguin")
+                       if(dropName=="Moltov" || dropName=="Kamikaze Bee" || dropName =="Penguin")
                        {
                          // While tutorial 2 is unfinished, a copy of the collected secondary drop
                          // is handed to the tutorial. It is placed 0.5 to the right of the slot
@@ -126,14 +126,14 @@ public class WeaponsUI : MonoBehaviour
                          tutorial = TutorialHandler.Instance.GetUnfinishedTutorialById(2);
                          if(tutorial!=null)
                          {
-                           Vector3 vv = new Vector3(convertedPos.x+0.5f,convertedPos.y-1.0f,-1.0f);
-                           GameObject ext = Instantiate(giveAway.gameObject) as GameObject;
-                           TutorialHandler.Instance.DisplayUI(2,vv,ext.transform);
+                           Vector3 tutorialPosition = new Vector3(convertedPos.x+0.5f,convertedPos.y-1.0f,-1.0f);
+                           GameObject dropCopy = Instantiate(giveAway.gameObject);
+                           TutorialHandler.Instance.DisplayUI(2,tutorialPosition,dropCopy.transform);
                          }
                        }
                        // Comparing against zero also sends a slot really placed at the origin down
                        // the shrink path.
-                       if(pPos.Equals(Vector2.zero))
+                       if(slotPosition.Equals(Vector2.zero))
                        {
 			       giveAway.DOScale(Vector2.zero, 0.5f).SetEase(Ease.OutBounce).OnComplete(()=>{
                                  Destroy(giveAway.gameObject);
@@ -226,47 +226,45 @@ public class WeaponsUI : MonoBehaviour
 		}
                 foreach (UnityEngine.Transform w in secondaryBases) {
                        if(w.name.Equals(weapon.Name)){
-			Button but = w.GetComponent<Button>();
 		        // An icon with zero count stays visible but cannot be tapped.
-		        but.interactable = (weapon.Count >= 1);
+		        w.GetComponent<Button>().interactable = (weapon.Count >= 1);
 		       }
 		 }
 
                foreach (UnityEngine.Transform w in primaryBases) {
                        if(w.name.Equals(weapon.Name)){
-			Button but = w.GetComponent<Button>();
-		        but.interactable = (weapon.Count >= 1);
+		        w.GetComponent<Button>().interactable = (weapon.Count >= 1);
 		       }
 		 }
 		UpdateCount (weapon);
 	}
 
 	private void CleanUpPrimaryWeapons(){
-		foreach(UnityEngine.Transform ww in base_1){
-			if(ww.GetComponent<Text>()==null){
-			      Destroy(ww.gameObject);
+		foreach(UnityEngine.Transform child in base_1){
+			if(child.GetComponent<Text>()==null){
+			      Destroy(child.gameObject);
 			} 
 		} 
-		foreach(UnityEngine.Transform ww in base_2){
-			if(ww.GetComponent<Text>()==null){
-			      Destroy(ww.gameObject);
+		foreach(UnityEngine.Transform child in base_2){
+			if(child.GetComponent<Text>()==null){
+			      Destroy(child.gameObject);
 			} 
 		} 
 	}
 	private void CleanUpSecondaryWeapons(){
-                foreach(UnityEngine.Transform ww in secondary_base_1){
-			if(ww.GetComponent<Text>()==null){
-			      Destroy(ww.gameObject);
+                foreach(UnityEngine.Transform child in secondary_base_1){
+			if(child.GetComponent<Text>()==null){
+			      Destroy(child.gameObject);
 			} 
 		} 
-               foreach(UnityEngine.Transform ww in secondary_base_2){
-			if(ww.GetComponent<Text>()==null){
-			      Destroy(ww.gameObject);
+               foreach(UnityEngine.Transform child in secondary_base_2){
+			if(child.GetComponent<Text>()==null){
+			      Destroy(child.gameObject);
 			} 
 		} 
-               foreach(UnityEngine.Transform ww in secondary_base_3){
-			if(ww.GetComponent<Text>()==null){
-			      Destroy(ww.gameObject);
+               foreach(UnityEngine.Transform child in secondary_base_3){
+			if(child.GetComponent<Text>()==null){
+			      Destroy(child.gameObject);
 			} 
 		} 
 	}
@@ -284,15 +282,13 @@ public class WeaponsUI : MonoBehaviour
 
       public void GenerateCoinPouchHolder()
       {
-      CoinPouchHandler p = Instantiate(coinPouchHolder) as CoinPouchHandler;
-      p.Initialize();
+      Instantiate(coinPouchHolder).Initialize();
       }
 
        public void GenerateGiveAwayWeaponHolder(string giveAwayWeaponName,int giveAwayWeaponCount = 1,int extraTime = 0)
        {
-		GiveAwayWeaponHolder gWeaponHolder = Instantiate (giveAwayWeaponHolder) as GiveAwayWeaponHolder;
-		Tutorial t = TutorialHandler.Instance.GetUnfinishedTutorialById(5);
-			if(t!=null){ 
+		GiveAwayWeaponHolder gWeaponHolder = Instantiate (giveAwayWeaponHolder);
+			if(TutorialHandler.Instance.GetUnfinishedTutorialById(5)!=null){ 
                             gWeaponHolder.transform.position = new Vector3 (-1.0f,
                             UnityEngine.Random.Range (-0.5f, -1f), transform.position.z);
                         }else{
@@ -304,7 +300,7 @@ public class WeaponsUI : MonoBehaviour
                 }
                 foreach (GiveAwayWeapon g in giveAwayWeapons) {
                         if (g.ToString ().Equals (giveAwayWeaponName)) {
-                                GiveAwayWeapon w = Instantiate (g, gWeaponHolder.transform, false) as GiveAwayWeapon;
+                                GiveAwayWeapon w = Instantiate (g, gWeaponHolder.transform, false);
                                 w.name = giveAwayWeaponName;
                                 w.Initialize (giveAwayWeaponName, giveAwayWeaponCount, gWeaponHolder, hudUI);
                                 gWeaponHolder.Initialize(w,extraTime);
@@ -322,10 +318,10 @@ public class WeaponsUI : MonoBehaviour
                 this.mainChar = mainChar;
                 countList=new List<Text>();
 		Init ();
-		string[] primarySelectedWeapons = mainChar.SelectedWeapons ();
+		string[] selectedWeapons = mainChar.SelectedWeapons ();
 		List<string> primaryWeapons = new List<string> ();
 		List<string> secondaryWeapons = new List<string> ();
-		foreach (string s in primarySelectedWeapons) {
+		foreach (string s in selectedWeapons) {
 			if (s != null) {
 				// Because of the OR, this test passes for any non-null string, including "null"
 				// and the empty string. Such names are dropped only when the name lookup returns
@@ -346,7 +342,7 @@ public class WeaponsUI : MonoBehaviour
 		DisplayPrimaryWeapons (primaryWeapons);
 		DisplaySecondaryWeapons (secondaryWeapons);
 		// Update Weapons count
-		foreach(string s in primarySelectedWeapons){
+		foreach(string s in selectedWeapons){
 			if (s != null) {
 			Weapon w = WeaponsManager.Instance.GetWeaponByName (s);
 			if(w!=null){
@@ -362,14 +358,14 @@ public class WeaponsUI : MonoBehaviour
 	/// </summary>
 	private void DisplayPrimaryWeapons(List<string> primaryWeapons){
 		CleanUpPrimaryWeapons ();
-		List<UnityEngine.Transform> temp = new List<UnityEngine.Transform> ();
+		List<UnityEngine.Transform> iconPrefabs = new List<UnityEngine.Transform> ();
 		foreach(String s in primaryWeapons){
-			temp.Add (GetWeaponIconPrefabByName (s));
+			iconPrefabs.Add (GetWeaponIconPrefabByName (s));
 		}
 		UnityEngine.Transform newTransform = null;
-		if (temp.Count > 0) {
+		if (iconPrefabs.Count > 0) {
 			base_1.gameObject.SetActive(true);
-                      	newTransform = (UnityEngine.Transform)Instantiate (temp [0], new Vector3 (base_1.position.x, base_1.position.y, base_1.position.z),
+                      	newTransform = Instantiate (iconPrefabs [0], new Vector3 (base_1.position.x, base_1.position.y, base_1.position.z),
 				Quaternion.identity, base_1);
 			// The icon and its count label take the weapon's name, because the drag, count and
 			// selection code find slots by name.
@@ -380,9 +376,9 @@ public class WeaponsUI : MonoBehaviour
             }
 	    primaryBases.Add (newTransform);
 		}
-		if (temp.Count > 1) {
+		if (iconPrefabs.Count > 1) {
                         base_2.gameObject.SetActive(true);
-			newTransform = (UnityEngine.Transform)Instantiate (temp [1], new Vector3 (base_2.position.x, base_2.position.y, base_2.position.z), 
+			newTransform = Instantiate (iconPrefabs [1], new Vector3 (base_2.position.x, base_2.position.y, base_2.position.z), 
 				Quaternion.identity, base_2);
 			newTransform.name = primaryWeapons [1];
                         if(primary_base_2_text!=null){
@@ -415,14 +411,14 @@ public class WeaponsUI : MonoBehaviour
 	/// </summary>
 	private void DisplaySecondaryWeapons(List<string> secondaryWeapons){
 		CleanUpSecondaryWeapons ();
-		List<UnityEngine.Transform> temp = new List<UnityEngine.Transform> ();
+		List<UnityEngine.Transform> iconPrefabs = new List<UnityEngine.Transform> ();
 		foreach(String s in secondaryWeapons){
-			temp.Add (GetWeaponIconPrefabByName (s));
+			iconPrefabs.Add (GetWeaponIconPrefabByName (s));
 		}
 		UnityEngine.Transform newTransform = null;
-		if (temp.Count > 0) {
+		if (iconPrefabs.Count > 0) {
                         secondary_base_1.gameObject.SetActive(true);
-			newTransform = (UnityEngine.Transform)Instantiate (temp [0], new Vector3 (secondary_base_1.position.x, 
+			newTransform = Instantiate (iconPrefabs [0], new Vector3 (secondary_base_1.position.x, 
 				secondary_base_1.position.y, secondary_base_1.position.z),
 				Quaternion.identity, secondary_base_1);
 			newTransform.name = secondaryWeapons [0];
@@ -434,9 +430,9 @@ public class WeaponsUI : MonoBehaviour
 		}else{
                    secondary_base_1.gameObject.SetActive(false);
                 }
-		if (temp.Count > 1) {
+		if (iconPrefabs.Count > 1) {
                       secondary_base_2.gameObject.SetActive(true);
-			newTransform = (UnityEngine.Transform)Instantiate (temp [1], 
+			newTransform = Instantiate (iconPrefabs [1], 
 				new Vector3 (secondary_base_2.position.x, secondary_base_2.position.y, secondary_base_2.position.z), 
 				Quaternion.identity, secondary_base_2);
 			newTransform.name = secondaryWeapons [1];
@@ -448,9 +444,9 @@ public class WeaponsUI : MonoBehaviour
         }else{
                    secondary_base_2.gameObject.SetActive(false);
                 }
-		if (temp.Count > 2) {
+		if (iconPrefabs.Count > 2) {
                      secondary_base_3.gameObject.SetActive(true);
-			newTransform = (UnityEngine.Transform)Instantiate (temp [2], 
+			newTransform = Instantiate (iconPrefabs [2], 
 				new Vector3 (secondary_base_3.position.x, secondary_base_3.position.y, secondary_base_3.position.z), 
 				Quaternion.identity, secondary_base_3);
 			newTransform.name = secondaryWeapons [2];
@@ -465,9 +461,9 @@ public class WeaponsUI : MonoBehaviour
                  }
                 //Update count of secondary weapons
 		foreach(string w in secondaryWeapons){
-			Weapon wo = WeaponsManager.Instance.GetWeaponByName(w);
- 			if(wo!=null){
-				   UpdateCount(wo);
+			Weapon weapon = WeaponsManager.Instance.GetWeaponByName(w);
+ 			if(weapon!=null){
+				   UpdateCount(weapon);
 			   }
 		   }
 	}
@@ -496,7 +492,7 @@ public class WeaponsUI : MonoBehaviour
 						&& WeaponsManager.Instance.GetWeaponByName (selectionStartWith).IsPrimary==false) {
                                         if (slot.GetChild(1).GetComponent<SpriteRenderer>().color.a >= 0.99f)
 						{
-							currentDrag = (UnityEngine.Transform)Instantiate (slot.GetChild (1), 
+							currentDrag = Instantiate (slot.GetChild (1), 
 								new Vector3 (slot.position.x, slot.position.y, slot.position.z), Quaternion.identity);
 							currentDrag.name = slot.GetChild (1).name;
 							currentDrag.DOPunchScale(new Vector3(2f,2f,2f),0.25f,10,1f);
@@ -552,14 +548,14 @@ public class WeaponsUI : MonoBehaviour
 	     GameObject wToBeFired = null;
 	        for(int i = 0; i<secondaryWeapons.Length; i++){
 			if(secondaryWeapons[i].name.Equals(weaponName)){
-			    wToBeFired = (GameObject)secondaryWeapons[i];
+			    wToBeFired = secondaryWeapons[i];
 			    break;
 			}
 		}
 
 		 if (wToBeFired != null) {
 			
-				GameObject spawnedWeapon = Instantiate (wToBeFired) as GameObject;
+				GameObject spawnedWeapon = Instantiate (wToBeFired);
 	                        float yPos = 0f;
 				float x = pos.x;
 					switch (wToBeFired.name) {
@@ -596,11 +592,11 @@ public class WeaponsUI : MonoBehaviour
 		/// Sets every count label whose name matches the weapon. Nothing happens before
 		/// UpdateWeapons has filled countList.
 		/// </summary>
-		private void UpdateCount(Weapon wParam){
-			if(wParam!=null && countList!=null && countList.Count>0){
-				foreach(Text w in countList){
-				   if(w != null && w.name.Equals(wParam.Name)){
-					   w.text = wParam.Count.ToString();
+		private void UpdateCount(Weapon weapon){
+			if(weapon!=null && countList!=null && countList.Count>0){
+				foreach(Text label in countList){
+				   if(label != null && label.name.Equals(weapon.Name)){
+					   label.text = weapon.Count.ToString();
 				   }
 				}
 			}
