@@ -414,7 +414,7 @@ public class Weapon {
 	/// Writes this weapon's current level to the row given by weaponId, not to this weapon's own
 	/// id.
 	/// </summary>
-	public void Unlcok (int weaponId) {
+	public void Unlock (int weaponId) {
 		if(database == null)
 		{
 			database =  new SqliteDatabase(GameData.DATABASE_NAME);
