@@ -7,12 +7,12 @@ public delegate void MultikillEvent(MultikillData data);
 public class MultikillData {
 	private Dictionary<int,int> data;
 	private Vector3 _Position;
-	private int lastRewardIndex;
+	private int lastRewardedSignature;
 	public static event MultikillEvent Multikill;
 
 	public MultikillData() {
 		data = new Dictionary<int, int>();
-		lastRewardIndex = 0;
+		lastRewardedSignature = 0;
 	}
 	
 	/// <summary>
@@ -33,11 +33,11 @@ public class MultikillData {
 			if (pair.Value >= 2) {
 				// The same signature cannot reward twice in a row; another signature must trigger
 				// in between.
-				if (pair.Key != lastRewardIndex) {
+				if (pair.Key != lastRewardedSignature) {
 					if (Multikill != null) {
 						Multikill(this);
 						isSet = true;
-						lastRewardIndex = pair.Key;
+						lastRewardedSignature = pair.Key;
 						break;
 					}
 				}
