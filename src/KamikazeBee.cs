@@ -74,7 +74,7 @@ public class KamikazeBee : Bullet
             Vector2 pos = transform.position;
             // The blast is spawned three units above the impact point.
             pos.y += 3;
-            GameObject obj = Instantiate(blast, pos, Quaternion.identity) as GameObject;
+            GameObject obj = Instantiate(blast, pos, Quaternion.identity);
             if (obj != null)
             {
                 Camera.main.DOShakePosition(0.25f, 1f, 50, 200f);

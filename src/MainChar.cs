@@ -323,7 +323,7 @@ public class MainChar : MonoBehaviour
 		int change = GameData.Instance.Multikill;
 
 		// create the reqward slot
-		GameObject slot = (GameObject)Instantiate(TapObjectPool.Instance.multikillObject, data.Position, Quaternion.identity);
+		GameObject slot = Instantiate(TapObjectPool.Instance.multikillObject, data.Position, Quaternion.identity);
 		MultikillReleaseScript slotScript = slot.GetComponent<MultikillReleaseScript>();
 		slotScript.Initialize("Multikill_Text");
 
@@ -784,7 +784,7 @@ public class MainChar : MonoBehaviour
 
 	
 	private Bullet CreateArrow(float angle){
-		Bullet bullet = Instantiate(BulletRef) as Bullet;
+		Bullet bullet = Instantiate(BulletRef);
 		bullet.Initialize(current_weapon);
 		bullet.transform.SetParent(hand);
 		bullet.transform.position = hand.transform.position;

@@ -59,7 +59,7 @@ public class Weapon {
 			{
 				multiplier = (float)Convert.ToDouble(priceData[currentLevel.ToString()]);
 			}
-			return (int)((float)multiplier * buy_multiplier);
+			return (int)(multiplier * buy_multiplier);
 		}
 		
 	}
