@@ -68,6 +68,6 @@ public class Blast : Bullet
 
     public override string ToString()
     {
-        return string.Format("Kamikaze Bee");
+        return "Kamikaze Bee";
     }
 }

@@ -189,7 +189,7 @@ public class Bullet : MonoBehaviour
 
     public override string ToString ()
 	{
-		return string.Format ("Bullet");
+		return "Bullet";
 	}
 
     public Weapon Weapon

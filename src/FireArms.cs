@@ -96,7 +96,7 @@ public class FireArms : MonoBehaviour {
 
     public override string ToString()
     {
-        return string.Format("FireArms");
+        return "FireArms";
     }
 
     void OnDestroy()

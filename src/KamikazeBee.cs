@@ -97,7 +97,7 @@ public class KamikazeBee : Bullet
 
     public override string ToString()
     {
-        return string.Format("Kamikaze Bee");
+        return "Kamikaze Bee";
     }
 
 }
