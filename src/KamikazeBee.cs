@@ -74,13 +74,13 @@ public class KamikazeBee : Bullet
             Vector2 pos = transform.position;
             // The blast is spawned three units above the impact point.
             pos.y += 3;
-            GameObject obj = Instantiate(blast, pos, Quaternion.identity);
-            if (obj != null)
+            GameObject blastObject = Instantiate(blast, pos, Quaternion.identity);
+            if (blastObject != null)
             {
                 Camera.main.DOShakePosition(0.25f, 1f, 50, 200f);
 
-                obj.GetComponent<Blast>().Initialize(ToString());
-                obj.GetComponent<Blast>().SendEnemies(enemiesAttacked);
+                blastObject.GetComponent<Blast>().Initialize(ToString());
+                blastObject.GetComponent<Blast>().SendEnemies(enemiesAttacked);
                 // The event fires only if at least one enemy was caught.
                 if (enemiesAttacked.Count > 0)
                 {
