@@ -324,8 +324,7 @@ public class MainChar : MonoBehaviour
 
 		// create the reqward slot
 		GameObject slot = Instantiate(TapObjectPool.Instance.multikillObject, data.Position, Quaternion.identity);
-		MultikillReleaseScript slotScript = slot.GetComponent<MultikillReleaseScript>();
-		slotScript.Initialize("Multikill_Text");
+		slot.GetComponent<MultikillReleaseScript>().Initialize("Multikill_Text");
 
 		change = RootUI.cleared ? change/GameData.Instance.ReplayCoinsDevider : change;
 
@@ -334,8 +333,7 @@ public class MainChar : MonoBehaviour
 
 		CallBackScript callback = MessagePool.Instance.GetPooledObject();
 		callback.transform.position = data.Position;
-		string text = change.ToString ();
-		callback.Tween(text);
+		callback.Tween(change.ToString ());
 
 		// update multikill in bonus
 		bonusEarned += change;
@@ -448,8 +446,7 @@ public class MainChar : MonoBehaviour
 		CallBackScript callback = MessagePool.Instance.GetPooledObject();
 		// parking at the enemy position
 		callback.transform.position = Position;
-		string text = killedCoins.ToString();
-		callback.Tween(text);
+		callback.Tween(killedCoins.ToString());
 		
 		// update ingdicator if all the enemies are killed
 		// show retry ui

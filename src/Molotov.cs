@@ -31,8 +31,7 @@ public class Molotov : KamikazeBee {
                 // worldPositionStays is false, so the arm sits at the enemy's local origin and not
                 // at the world origin.
                 gbArm.transform.SetParent(hitColliders[i].transform, false);
-                FireArms fireGun = gbArm.GetComponent<FireArms>();
-                fireGun.Initialize(weaponRef, hitColliders[i].GetComponent<IEnemyCharacter>());
+                gbArm.GetComponent<FireArms>().Initialize(weaponRef, hitColliders[i].GetComponent<IEnemyCharacter>());
             }
             i++;
         }
