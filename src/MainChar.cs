@@ -323,9 +323,8 @@ public class MainChar : MonoBehaviour
 		int change = GameData.Instance.Multikill;
 
 		// create the reqward slot
-		GameObject slot = (GameObject)Instantiate(TapObjectPool.Instance.multikillObject, data.Position, Quaternion.identity);
-		MultikillReleaseScript slotScript = slot.GetComponent<MultikillReleaseScript>();
-		slotScript.Initialize("Multikill_Text");
+		GameObject slot = Instantiate(TapObjectPool.Instance.multikillObject, data.Position, Quaternion.identity);
+		slot.GetComponent<MultikillReleaseScript>().Initialize("Multikill_Text");
 
 		change = RootUI.cleared ? change/GameData.Instance.ReplayCoinsDevider : change;
 
@@ -334,8 +333,7 @@ public class MainChar : MonoBehaviour
 
 		CallBackScript callback = MessagePool.Instance.GetPooledObject();
 		callback.transform.position = data.Position;
-		string text = change.ToString ();
-		callback.Tween(text);
+		callback.Tween(change.ToString ());
 
 		// update multikill in bonus
 		bonusEarned += change;
@@ -448,8 +446,7 @@ public class MainChar : MonoBehaviour
 		CallBackScript callback = MessagePool.Instance.GetPooledObject();
 		// parking at the enemy position
 		callback.transform.position = Position;
-		string text = killedCoins.ToString();
-		callback.Tween(text);
+		callback.Tween(killedCoins.ToString());
 		
 		// update ingdicator if all the enemies are killed
 		// show retry ui
@@ -784,7 +781,7 @@ public class MainChar : MonoBehaviour
 
 	
 	private Bullet CreateArrow(float angle){
-		Bullet bullet = Instantiate(BulletRef) as Bullet;
+		Bullet bullet = Instantiate(BulletRef);
 		bullet.Initialize(current_weapon);
 		bullet.transform.SetParent(hand);
 		bullet.transform.position = hand.transform.position;

@@ -59,7 +59,7 @@ public class Weapon {
 			{
 				multiplier = (float)Convert.ToDouble(priceData[currentLevel.ToString()]);
 			}
-			return (int)((float)multiplier * buy_multiplier);
+			return (int)(multiplier * buy_multiplier);
 		}
 		
 	}
@@ -414,7 +414,7 @@ public class Weapon {
 	/// Writes this weapon's current level to the row given by weaponId, not to this weapon's own
 	/// id.
 	/// </summary>
-	public void Unlcok (int weaponId) {
+	public void Unlock (int weaponId) {
 		if(database == null)
 		{
 			database =  new SqliteDatabase(GameData.DATABASE_NAME);
