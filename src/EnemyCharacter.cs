@@ -699,7 +699,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
         {
             if (collidingWithMainChar)
             {
-                DisptachToMain(enemy);
+                DispatchToMain(enemy);
                 StopAndAttack();
             }
             else
@@ -714,12 +714,12 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
         }
         else
         {
-            DisptachToNPC(enemy);
+            DispatchToNPC(enemy);
             StopAndAttack();
         }
     }
 
-    protected void DisptachToMain(IEnemyCharacter enemy)
+    protected void DispatchToMain(IEnemyCharacter enemy)
     {
         if (EnemyAttack != null)
         {
@@ -727,7 +727,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
         }
     }
 
-    protected void DisptachToNPC(IEnemyCharacter enemy)
+    protected void DispatchToNPC(IEnemyCharacter enemy)
     {
         if (this.npcColliders != null)
         {

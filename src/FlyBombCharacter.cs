@@ -42,7 +42,7 @@ public class FlyBombCharacter : EnemyCharacter
         if (this.npcColliders == null || this.npcColliders.Count == 0)
         {
             if (collidingWithMainChar)
-                DisptachToMain(this);
+                DispatchToMain(this);
             else
             {
                 canMove = true;
@@ -50,6 +50,6 @@ public class FlyBombCharacter : EnemyCharacter
             }
         }
         else
-            DisptachToNPC(this);
+            DispatchToNPC(this);
     }
 }

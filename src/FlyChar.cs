@@ -176,9 +176,9 @@ public class FlyChar : EnemyCharacter
     protected override void publishEvent(IEnemyCharacter enemy)
     {
         if (collidingWithMainChar)//depening on its movement and all..
-            DisptachToMain(enemy);
+            DispatchToMain(enemy);
         else
-            DisptachToNPC(enemy);
+            DispatchToNPC(enemy);
     }
 
     public override string ToString()

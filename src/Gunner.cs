@@ -41,9 +41,9 @@ public class Gunner : EnemyCharacter
     protected override void publishEvent(IEnemyCharacter enemy)
     {
         if (collidingWithMainChar)//depening on its movement and all..
-            DisptachToMain(enemy);
+            DispatchToMain(enemy);
         else
-            DisptachToNPC(enemy);
+            DispatchToNPC(enemy);
     }
 
     protected void WalkRandom()

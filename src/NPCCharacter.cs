@@ -230,7 +230,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
     }
 
     /// <summary>
-    /// Raises Hit once for each enemy in contact, enemy first. Mirrors EnemyCharacter.DisptachToNPC.
+    /// Raises Hit once for each enemy in contact, enemy first. Mirrors EnemyCharacter.DispatchToNPC.
     /// </summary>
     protected void DisptachToEnemy(INPCCharacter npcChar)
     {
