@@ -395,7 +395,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
     /// and sorting, the health bar and all static event handlers are set up here. RemoveEvents
     /// undoes the handler setup.
     /// </summary>
-    public virtual void Create(int DeadWeaponGiveAwayName = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "",bool positionOverride = false)
+    public virtual void Create(int DeadWeaponGiveAwayId = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "",bool positionOverride = false)
     {
         if (EnemyBorn != null)
         {
@@ -409,7 +409,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
         _deadWeaponGiveAwayCount = DeadWeaponGivAwayCount;
         if (DeadWeaponGivAwayCount > 0)
         {
-            _deadWeaponGiveAwayName = WeaponsManager.Instance.GetGiveAwayWeaponName(DeadWeaponGiveAwayName);
+            _deadWeaponGiveAwayName = WeaponsManager.Instance.GetGiveAwayWeaponName(DeadWeaponGiveAwayId);
             weaponUi = (WeaponsUI)FindObjectOfType(typeof(WeaponsUI));
         }
         this.version = version;

@@ -38,10 +38,10 @@ public class FloatingBoss : EnemyCharacter
         appearing = true;
     }
 
-    public override void Create(int DeadWeaponGiveAwayName = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "", bool positionOverride = false)
+    public override void Create(int DeadWeaponGiveAwayId = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "", bool positionOverride = false)
     {
         // Always passes true for positionOverride, whatever the caller gave, then forces y to 0.
-        base.Create(DeadWeaponGiveAwayName, DeadWeaponGivAwayCount, moreHealth, version, true);
+        base.Create(DeadWeaponGiveAwayId, DeadWeaponGivAwayCount, moreHealth, version, true);
 
         gameObject.transform.position = new Vector3(gameObject.transform.position.x, 0, gameObject.transform.position.z);
         // Draws 100 above the manager's current enemy sorting order.

@@ -20,9 +20,9 @@ public class FlyChar : EnemyCharacter
     /// Movement is held until the entry tween, to x 5..7 and y -2..1, completes. Only then are
     /// movement and, if allowed, shooting enabled.
     /// </summary>
-    public override void Create(int DeadWeaponGiveAwayName = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "", bool positionOverride = false)
+    public override void Create(int DeadWeaponGiveAwayId = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "", bool positionOverride = false)
     {
-        base.Create(DeadWeaponGiveAwayName, DeadWeaponGivAwayCount, moreHealth, version, positionOverride);
+        base.Create(DeadWeaponGiveAwayId, DeadWeaponGivAwayCount, moreHealth, version, positionOverride);
         canMove = false;
 
         if (walkSound != null)

@@ -77,8 +77,8 @@ public class LarvaRiderCharacter : EnemyCharacter {
     /// "V2_" spawns already on foot: the prefix is removed from the state names, walking switches
     /// to the naked run, and speed is tripled when makeSpeedDouble is set.
     /// </summary>
-    public override void Create(int DeadWeaponGiveAwayName = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "", bool positionOverride = false) {
-        base.Create(DeadWeaponGiveAwayName, DeadWeaponGivAwayCount, moreHealth, version, positionOverride);
+    public override void Create(int DeadWeaponGiveAwayId = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "", bool positionOverride = false) {
+        base.Create(DeadWeaponGiveAwayId, DeadWeaponGivAwayCount, moreHealth, version, positionOverride);
         if (version == "V2_") {
             this.walkState = this.walkState.Replace(version, string.Empty);
             this.attackState = this.attackState.Replace(version, string.Empty);
