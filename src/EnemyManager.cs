@@ -141,12 +141,12 @@ public class EnemyManager : Singleton<EnemyManager>
         {
             string name = row["Name"].ToString();
             // Database rows whose Name matches no child prefab are skipped.
-            IEnemyCharacter enemyCharacterNotUsedForNow = GetEnemyByName(name);
-            if (enemyCharacterNotUsedForNow != null)
+            IEnemyCharacter enemyCharacter = GetEnemyByName(name);
+            if (enemyCharacter != null)
             {
                 // Cells are parsed with int.Parse and Convert, so a malformed cell throws and the
                 // remaining rows are not bound.
-                enemyCharacterNotUsedForNow.Initialize(int.Parse(row["id"].ToString()),
+                enemyCharacter.Initialize(int.Parse(row["id"].ToString()),
                     name,
                     Convert.ToDouble(row["Health"].ToString()),
                     Convert.ToBoolean(row["CanFly"].ToString()),
