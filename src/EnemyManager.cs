@@ -204,7 +204,8 @@ public class EnemyManager : Singleton<EnemyManager>
 
     /// <summary>
     /// Token grammar: "0" is an empty tick, a leading '-' marks a control token, and anything else
-    /// is one or more enemies joined by '_', each written "id&gt;loc&gt;version|boost|move".
+    /// is one or more enemies joined by '_', each written
+    /// "id&gt;moreHealth&gt;version|dropId|dropCount".
     /// Example: "3&gt;1_5" adds enemies 3 and 5 and raises totalEnemy by 2.
     /// </summary>
     private void ParseIndividualElement(string s)
@@ -225,8 +226,8 @@ public class EnemyManager : Singleton<EnemyManager>
             {
                 foreach (string i in enemies_to_generate)
                 {
-                    // Only the part before '>' is the id; lane, version and the '|' extras are not
-                    // used for stats.
+                    // Only the part before '>' is the id; extra health, version and the '|' extras
+                    // are not used for stats.
                     int id = int.Parse(i.Split('|')[0].Split('>')[0]);
                     stats.AddEnemy(GetEnemyByID(id));
                 }
@@ -363,20 +364,20 @@ public class EnemyManager : Singleton<EnemyManager>
                     //points for weapons
                     int pointToGenerateWeapon = 0;
                     int weaponNameToGiveway = 0;
-                    //get variables for position and version name ..
+                    //get variables for extra health and version name ..
                     string[] RightHand_Split = i.Split('|');
                     string[] info_split = RightHand_Split[0].Split('>');
                     int enemyId = int.Parse(info_split[0]);
-                    int loc = 0;
-                    string V = String.Empty;
+                    int moreHealth = 0;
+                    string version = String.Empty;
                     if (info_split.Length == 2)
                     {
-                        loc = int.Parse(info_split[1]);
+                        moreHealth = int.Parse(info_split[1]);
                     }
                     if (info_split.Length == 3)
                     {
-                        loc = int.Parse(info_split[1]);
-                        V = "V" + info_split[2] + "_";
+                        moreHealth = int.Parse(info_split[1]);
+                        version = "V" + info_split[2] + "_";
                     }
 
                     // enemyLeft is spawned minus killed. A -1 token is re-read each tick until
@@ -491,21 +492,21 @@ public class EnemyManager : Singleton<EnemyManager>
                     }
                     else
                     {
-                        int healthBoostOrDropItem = 0;
-                        int bonusMove = 0;
+                        int dropId = 0;
+                        int dropCount = 0;
 
 
-                        // While RootUI.cleared is set, health boost and bonus move stay 0.
+                        // While RootUI.cleared is set, drop id and drop count stay 0.
                         if (!RootUI.cleared)
                         {
                             if (RightHand_Split.Length > 1)
                             {
-                                healthBoostOrDropItem = int.Parse(RightHand_Split[1]);
+                                dropId = int.Parse(RightHand_Split[1]);
                             }
 
                             if (RightHand_Split.Length > 2)
                             {
-                                bonusMove = int.Parse(RightHand_Split[2]);
+                                dropCount = int.Parse(RightHand_Split[2]);
                             }
                         }
 
@@ -514,7 +515,7 @@ public class EnemyManager : Singleton<EnemyManager>
                         {
                             EnemyCharacter dummy = Instantiate(enemy_aka_prefab);
                             dummy.gameObject.name = enemy_aka_prefab.name; //add a good indentification..
-                            dummy.Create(healthBoostOrDropItem, bonusMove, loc, V);
+                            dummy.Create(dropId, dropCount, moreHealth, version);
                             dummy.transform.parent = this.enemies;
 
                             enemyGenerated++;
