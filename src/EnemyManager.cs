@@ -240,24 +240,24 @@ public class EnemyManager : Singleton<EnemyManager>
             string[] enemies_to_generate = s.Split('_');
             foreach (string individualInfo in enemies_to_generate)
             {
-                int amountDead = 0;
-                int newHealth = 0;
-                string[] healthInfo = individualInfo.Split('|');
-                int enemyId = int.Parse(healthInfo[0].Split('>')[0]);
+                int giveAwayId = 0;
+                int extraTime = 0;
+                string[] tokenParts = individualInfo.Split('|');
+                int enemyId = int.Parse(tokenParts[0].Split('>')[0]);
 
-                if (enemyId == -2 && healthInfo.Length > 1)
+                if (enemyId == -2 && tokenParts.Length > 1)
                 {
-                    amountDead = int.Parse(healthInfo[1]);
-                    if (healthInfo.Length > 2)
+                    giveAwayId = int.Parse(tokenParts[1]);
+                    if (tokenParts.Length > 2)
                     {
-                        string[] important_numbers = healthInfo[2].Split('>');
-                        if (important_numbers.Length == 2)
+                        string[] countAndTime = tokenParts[2].Split('>');
+                        if (countAndTime.Length == 2)
                         {
-                            newHealth = int.Parse(important_numbers[1]);
+                            extraTime = int.Parse(countAndTime[1]);
                         }
                     }
-                    string weaponName = WeaponsManager.Instance.GetGiveAwayWeaponName(amountDead);
-                    this.stats.AddOtherStats(weaponName, newHealth);
+                    string weaponName = WeaponsManager.Instance.GetGiveAwayWeaponName(giveAwayId);
+                    this.stats.AddOtherStats(weaponName, extraTime);
                 }
             }
         }
@@ -361,9 +361,9 @@ public class EnemyManager : Singleton<EnemyManager>
 
                 foreach (string i in enemies_to_generate)
                 {
-                    //points for weapons
-                    int pointToGenerateWeapon = 0;
-                    int weaponNameToGiveway = 0;
+                    //give-away id and count
+                    int giveAwayId = 0;
+                    int giveAwayCount = 0;
                     //get variables for extra health and version name ..
                     string[] RightHand_Split = i.Split('|');
                     string[] info_split = RightHand_Split[0].Split('>');
@@ -387,39 +387,39 @@ public class EnemyManager : Singleton<EnemyManager>
                         continueOnSameIndex = true;
                     else if (enemyId == -2)
                     {//get weapon whick can be given away while playing..
-                        //number of enemies killed
+                        //give-away id
                         if (RightHand_Split.Length > 1)
                         {
-                            pointToGenerateWeapon = int.Parse(RightHand_Split[1]);
-                            int health = 0;
+                            giveAwayId = int.Parse(RightHand_Split[1]);
+                            int extraTime = 0;
                             if (RightHand_Split.Length > 2)
                             {
-                                string[] important_numbers = RightHand_Split[2].Split('>');
-                                weaponNameToGiveway = int.Parse(important_numbers[0]);
+                                string[] countAndTime = RightHand_Split[2].Split('>');
+                                giveAwayCount = int.Parse(countAndTime[0]);
 
-                                if (important_numbers.Length == 2)
+                                if (countAndTime.Length == 2)
                                 {
-                                    health = int.Parse(important_numbers[1]);
+                                    extraTime = int.Parse(countAndTime[1]);
                                 }
                             }
 
                             WeaponsUI weaponsUI = FindObjectOfType(typeof(WeaponsUI)) as WeaponsUI;
-                            string weaponName = WeaponsManager.Instance.GetGiveAwayWeaponName(pointToGenerateWeapon);
+                            string weaponName = WeaponsManager.Instance.GetGiveAwayWeaponName(giveAwayId);
                             // PlayedCount of the selected level node. A value above 0 means a
                             // replay, which takes the randomised branch.
                             int level_id = NodesManager.Instance.GetNodeById(RootUI.selectedLevel).PlayedCount;
-                            // Give-aways with a threshold of 50 or more are skipped once
+                            // Give-away ids of 50 or more are skipped once
                             // NPCManager reports the weapon unlocked.
-                            if (pointToGenerateWeapon >= 50 && NPCManager.Instance.isUnlocked(weaponName))
+                            if (giveAwayId >= 50 && NPCManager.Instance.isUnlocked(weaponName))
                             {
                                 //already unlocked, nothing to give away..
                             }
                             else if (level_id > 0)
                             {//unlck without any condition..
 
-                                // Thresholds -1 and -2 hand out the named weapon directly.
-                                if (pointToGenerateWeapon == -1 || pointToGenerateWeapon == -2)//Give whatever..
-                                    weaponsUI.GenerateGiveAwayWeaponHolder(weaponName, weaponNameToGiveway, health);
+                                // Ids -1 and -2 hand out the named weapon directly.
+                                if (giveAwayId == -1 || giveAwayId == -2)//Give whatever..
+                                    weaponsUI.GenerateGiveAwayWeaponHolder(weaponName, giveAwayCount, extraTime);
                                 else
                                 {
 
@@ -442,30 +442,30 @@ public class EnemyManager : Singleton<EnemyManager>
                                             // The amount is reduced randomly. A primary weapon
                                             // given in place of a secondary one is multiplied by
                                             // 20, and a secondary weapon gives 1.
-                                            weaponNameToGiveway = UnityEngine.Random.Range(1, weaponNameToGiveway);
-                                            if (weaponNameToGiveway != 0)
+                                            giveAwayCount = UnityEngine.Random.Range(1, giveAwayCount);
+                                            if (giveAwayCount != 0)
                                             {
                                                 if (givingAwayWeapon.IsPrimary)
                                                 {
                                                     if (requestedWeapon.IsPrimary)
                                                     {
-                                                        weaponNameToGiveway = UnityEngine.Random.Range(1, weaponNameToGiveway);
+                                                        giveAwayCount = UnityEngine.Random.Range(1, giveAwayCount);
                                                     }
                                                     else
-                                                        weaponNameToGiveway = weaponNameToGiveway * 20;
+                                                        giveAwayCount = giveAwayCount * 20;
                                                 }
                                                 else
-                                                    weaponNameToGiveway = 1;
+                                                    giveAwayCount = 1;
 
                                                 weaponName = givingAwayWeapon.Name;
-                                                weaponsUI.GenerateGiveAwayWeaponHolder(weaponName, weaponNameToGiveway, health);
+                                                weaponsUI.GenerateGiveAwayWeaponHolder(weaponName, giveAwayCount, extraTime);
                                             }
                                         }
                                     }
                                 }
                             }
                             else
-                                weaponsUI.GenerateGiveAwayWeaponHolder(weaponName, weaponNameToGiveway, health);
+                                weaponsUI.GenerateGiveAwayWeaponHolder(weaponName, giveAwayCount, extraTime);
                         }
                     }
                     else if (enemyId == -3)//wait time..
