@@ -407,14 +407,14 @@ public class EnemyManager : Singleton<EnemyManager>
                             string weaponName = WeaponsManager.Instance.GetGiveAwayWeaponName(giveAwayId);
                             // PlayedCount of the selected level node. A value above 0 means a
                             // replay, which takes the randomised branch.
-                            int level_id = NodesManager.Instance.GetNodeById(RootUI.selectedLevel).PlayedCount;
+                            int playedCount = NodesManager.Instance.GetNodeById(RootUI.selectedLevel).PlayedCount;
                             // Give-away ids of 50 or more are skipped once
                             // NPCManager reports the weapon unlocked.
                             if (giveAwayId >= 50 && NPCManager.Instance.isUnlocked(weaponName))
                             {
                                 //already unlocked, nothing to give away..
                             }
-                            else if (level_id > 0)
+                            else if (playedCount > 0)
                             {//unlck without any condition..
 
                                 // Ids -1 and -2 hand out the named weapon directly.
