@@ -485,10 +485,10 @@ public class EnemyManager : Singleton<EnemyManager>
                     }
                     else if (enemyId == -5)//coinPouch..
                     {
-                        WeaponsUI gun = FindObjectOfType(typeof(WeaponsUI)) as WeaponsUI;
+                        WeaponsUI weaponsUI = FindObjectOfType(typeof(WeaponsUI)) as WeaponsUI;
 
-                        if (gun != null)
-                            gun.GenerateCoinPouchHolder();
+                        if (weaponsUI != null)
+                            weaponsUI.GenerateCoinPouchHolder();
                     }
                     else
                     {
@@ -513,10 +513,10 @@ public class EnemyManager : Singleton<EnemyManager>
                         EnemyCharacter enemy_aka_prefab = GetEnemyByID(enemyId);
                         if (enemy_aka_prefab != null)
                         {
-                            EnemyCharacter dummy = Instantiate(enemy_aka_prefab);
-                            dummy.gameObject.name = enemy_aka_prefab.name; //add a good indentification..
-                            dummy.Create(dropId, dropCount, moreHealth, version);
-                            dummy.transform.parent = this.enemies;
+                            EnemyCharacter spawnedEnemy = Instantiate(enemy_aka_prefab);
+                            spawnedEnemy.gameObject.name = enemy_aka_prefab.name; //add a good indentification..
+                            spawnedEnemy.Create(dropId, dropCount, moreHealth, version);
+                            spawnedEnemy.transform.parent = this.enemies;
 
                             enemyGenerated++;
                             enemyLeft++;
