@@ -134,9 +134,9 @@ public class FlyChar : EnemyCharacter
     void ShootToMainChar()
     {
         GameObject closestObject = GetClosestObject();
-        Vector2 tagetThingy = mainCharPos;
-        tagetThingy.y += UnityEngine.Random.Range(0.5f, 1.5f);
-        tagetThingy.x += 1;
+        Vector2 targetPosition = mainCharPos;
+        targetPosition.y += UnityEngine.Random.Range(0.5f, 1.5f);
+        targetPosition.x += 1;
         if (closestObject != null)
         {
             float distance = this.transform.position.x - closestObject.transform.position.x;
@@ -150,7 +150,7 @@ public class FlyChar : EnemyCharacter
                 }
                 this.npcColliders.Add(closestObject.GetComponent<INPCCharacter>());
                 collidingWithMainChar = false;
-                tagetThingy = closestObject.transform.position;
+                targetPosition = closestObject.transform.position;
             }
             else
             {
@@ -164,7 +164,7 @@ public class FlyChar : EnemyCharacter
         var bullet = Instantiate(Bullet, transform.position, Quaternion.identity);
         bullet.name = "FlyCharBullet";
         // Damage is dispatched when the tween lands, not when the bullet is fired.
-        bullet.transform.DOMove(tagetThingy, 0.3f).OnComplete(
+        bullet.transform.DOMove(targetPosition, 0.3f).OnComplete(
             delegate () // the Delegate
             {
                 publishEvent(this);
