@@ -17,10 +17,10 @@ public class FlyBombCharacter : EnemyCharacter
         if (attackSound != null)
             SFXManager.Instance.PlaySound(attackSound);
 
-        ArmatureComponentRemoveScript laser_shot = Instantiate(blast, new Vector2(this.transform.position.x, this.transform.position.y + 4), Quaternion.identity);
-        if (laser_shot != null)
+        ArmatureComponentRemoveScript blastEffect = Instantiate(blast, new Vector2(this.transform.position.x, this.transform.position.y + 4), Quaternion.identity);
+        if (blastEffect != null)
         {
-            laser_shot.Initialize(DefaultState);
+            blastEffect.Initialize(DefaultState);
         }
 
         this.publishEvent(this);//only once..
