@@ -49,11 +49,11 @@ public class GiveAwayWeapon : MonoBehaviour {
 		if (paramName == "Coin") {
             CallBackScript call = MessagePool.Instance.GetPooledObject();
             call.transform.position = this.transform.position;
-            int count1 = count;
+            int shownCount = count;
             // On a cleared level, the displayed amount is divided by ReplayCoinsDevider using
             // integer division. For example, 25 with a divider of 2 shows 12.
-            count1 = RootUI.cleared ? count1/GameData.Instance.ReplayCoinsDevider : count1;
-            string text = count1.ToString();
+            shownCount = RootUI.cleared ? shownCount/GameData.Instance.ReplayCoinsDevider : shownCount;
+            string text = shownCount.ToString();
             call.Tween(text);
             if (CoinsRecieved != null) CoinsRecieved(count);
 			return;
