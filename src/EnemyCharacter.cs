@@ -645,10 +645,10 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
     {
         if (other.CompareTag("NPC"))
         {
-            INPCCharacter temp = other.GetComponent<INPCCharacter>();
-            if (this.npcColliders != null && this.npcColliders.Contains(temp))
+            INPCCharacter npcChar = other.GetComponent<INPCCharacter>();
+            if (this.npcColliders != null && this.npcColliders.Contains(npcChar))
             {
-                this.npcColliders.Remove(temp);
+                this.npcColliders.Remove(npcChar);
             }
         }
     }
