@@ -536,8 +536,7 @@ public class EnemyManager : Singleton<EnemyManager>
                     {
                         // Listeners get true only for ids 0 to 9. Control tokens and higher ids
                         // report false.
-                        bool enemy = enemyId >= 0 && enemyId < 10;
-                        Generated(enemy);
+                        Generated(enemyId >= 0 && enemyId < 10);
                     }
                 }
 

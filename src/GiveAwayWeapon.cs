@@ -53,8 +53,7 @@ public class GiveAwayWeapon : MonoBehaviour {
             // On a cleared level, the displayed amount is divided by ReplayCoinsDevider using
             // integer division. For example, 25 with a divider of 2 shows 12.
             shownCount = RootUI.cleared ? shownCount/GameData.Instance.ReplayCoinsDevider : shownCount;
-            string text = shownCount.ToString();
-            call.Tween(text);
+            call.Tween(shownCount.ToString());
             if (CoinsRecieved != null) CoinsRecieved(count);
 			return;
 		}

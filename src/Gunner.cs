@@ -70,8 +70,7 @@ public class Gunner : EnemyCharacter
         }
         else
         {
-            int rndm = UnityEngine.Random.Range(0, 5);
-            if (rndm == 0)
+            if (UnityEngine.Random.Range(0, 5) == 0)
             {
                 this.speed = backSpeed;
                 Invoke("Attack", time); //after a random interval gunner will shoot..
