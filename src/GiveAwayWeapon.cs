@@ -27,7 +27,7 @@ public class GiveAwayWeapon : MonoBehaviour {
 	public GiveAwayWeaponHolder parentRef;
 
 	public override string ToString() {
-		return string.Format(gameObject.name.ToString());
+		return string.Format(gameObject.name);
 	}
 
 	public void Initialize(string paramName, int count, GiveAwayWeaponHolder parentRef, HudUI hudUI) {

@@ -118,7 +118,7 @@ public class LarvaRiderCharacter : EnemyCharacter {
                             currentState = jumpState;
                             this._armatureComponent.armature.animation.Play(jumpState, 1);
                             if (BlastAnimation != null) {
-                                ArmatureComponentRemoveScript blast = (ArmatureComponentRemoveScript)Instantiate(BlastAnimation, transform.position, Quaternion.identity);
+                                ArmatureComponentRemoveScript blast = Instantiate(BlastAnimation, transform.position, Quaternion.identity);
                                 if (blast != null) {
                                     blast.Initialize(this.blastState);
                                 }
@@ -179,7 +179,7 @@ public class LarvaRiderCharacter : EnemyCharacter {
                     currentState = this.jumpState;
                     this._armatureComponent.armature.animation.Play(this.jumpState, 1);
                     if (BlastAnimation != null) {
-                        ArmatureComponentRemoveScript blast = (ArmatureComponentRemoveScript)Instantiate(BlastAnimation, transform.position, Quaternion.identity);
+                        ArmatureComponentRemoveScript blast = Instantiate(BlastAnimation, transform.position, Quaternion.identity);
                         if (blast != null) {
                             blast.Initialize(this.blastState);
                         }
