@@ -124,6 +124,6 @@ public class FloatingBoss : EnemyCharacter
 
     public override string ToString()
     {
-        return string.Format("FloatingBoss");
+        return "FloatingBoss";
     }
 }

@@ -183,7 +183,7 @@ public class FlyChar : EnemyCharacter
 
     public override string ToString()
     {
-        return string.Format("FlyChar");
+        return "FlyChar";
     }
 
     protected override void OnDestroy()
