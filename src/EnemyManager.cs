@@ -365,8 +365,8 @@ public class EnemyManager : Singleton<EnemyManager>
                     int giveAwayId = 0;
                     int giveAwayCount = 0;
                     //get variables for extra health and version name ..
-                    string[] RightHand_Split = i.Split('|');
-                    string[] info_split = RightHand_Split[0].Split('>');
+                    string[] tokenParts = i.Split('|');
+                    string[] info_split = tokenParts[0].Split('>');
                     int enemyId = int.Parse(info_split[0]);
                     int moreHealth = 0;
                     string version = String.Empty;
@@ -388,13 +388,13 @@ public class EnemyManager : Singleton<EnemyManager>
                     else if (enemyId == -2)
                     {//get weapon whick can be given away while playing..
                         //give-away id
-                        if (RightHand_Split.Length > 1)
+                        if (tokenParts.Length > 1)
                         {
-                            giveAwayId = int.Parse(RightHand_Split[1]);
+                            giveAwayId = int.Parse(tokenParts[1]);
                             int extraTime = 0;
-                            if (RightHand_Split.Length > 2)
+                            if (tokenParts.Length > 2)
                             {
-                                string[] countAndTime = RightHand_Split[2].Split('>');
+                                string[] countAndTime = tokenParts[2].Split('>');
                                 giveAwayCount = int.Parse(countAndTime[0]);
 
                                 if (countAndTime.Length == 2)
@@ -470,10 +470,10 @@ public class EnemyManager : Singleton<EnemyManager>
                     }
                     else if (enemyId == -3)//wait time..
                     {
-                        if (RightHand_Split.Length > 1)
+                        if (tokenParts.Length > 1)
                         {
                             // Sets the wait before the next token for this tick only.
-                            waitForSecond = (float)Convert.ToDouble(RightHand_Split[1]);//put deplay to generate next enemies..
+                            waitForSecond = (float)Convert.ToDouble(tokenParts[1]);//put deplay to generate next enemies..
 
                         }
                     }
@@ -499,14 +499,14 @@ public class EnemyManager : Singleton<EnemyManager>
                         // While RootUI.cleared is set, drop id and drop count stay 0.
                         if (!RootUI.cleared)
                         {
-                            if (RightHand_Split.Length > 1)
+                            if (tokenParts.Length > 1)
                             {
-                                dropId = int.Parse(RightHand_Split[1]);
+                                dropId = int.Parse(tokenParts[1]);
                             }
 
-                            if (RightHand_Split.Length > 2)
+                            if (tokenParts.Length > 2)
                             {
-                                dropCount = int.Parse(RightHand_Split[2]);
+                                dropCount = int.Parse(tokenParts[2]);
                             }
                         }
 
