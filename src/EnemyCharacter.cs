@@ -395,7 +395,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
     /// and sorting, the health bar and all static event handlers are set up here. RemoveEvents
     /// undoes the handler setup.
     /// </summary>
-    public virtual void Create(int DeadWeaponGiveAwayName = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "",bool positionOverride = false)
+    public virtual void Create(int DeadWeaponGiveAwayId = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "",bool positionOverride = false)
     {
         if (EnemyBorn != null)
         {
@@ -409,7 +409,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
         _deadWeaponGiveAwayCount = DeadWeaponGivAwayCount;
         if (DeadWeaponGivAwayCount > 0)
         {
-            _deadWeaponGiveAwayName = WeaponsManager.Instance.GetGiveAwayWeaponName(DeadWeaponGiveAwayName);
+            _deadWeaponGiveAwayName = WeaponsManager.Instance.GetGiveAwayWeaponName(DeadWeaponGiveAwayId);
             weaponUi = (WeaponsUI)FindObjectOfType(typeof(WeaponsUI));
         }
         this.version = version;
@@ -645,10 +645,10 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
     {
         if (other.CompareTag("NPC"))
         {
-            INPCCharacter temp = other.GetComponent<INPCCharacter>();
-            if (this.npcColliders != null && this.npcColliders.Contains(temp))
+            INPCCharacter npcChar = other.GetComponent<INPCCharacter>();
+            if (this.npcColliders != null && this.npcColliders.Contains(npcChar))
             {
-                this.npcColliders.Remove(temp);
+                this.npcColliders.Remove(npcChar);
             }
         }
     }
@@ -699,7 +699,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
         {
             if (collidingWithMainChar)
             {
-                DisptachToMain(enemy);
+                DispatchToMain(enemy);
                 StopAndAttack();
             }
             else
@@ -714,12 +714,12 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
         }
         else
         {
-            DisptachToNPC(enemy);
+            DispatchToNPC(enemy);
             StopAndAttack();
         }
     }
 
-    protected void DisptachToMain(IEnemyCharacter enemy)
+    protected void DispatchToMain(IEnemyCharacter enemy)
     {
         if (EnemyAttack != null)
         {
@@ -727,7 +727,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
         }
     }
 
-    protected void DisptachToNPC(IEnemyCharacter enemy)
+    protected void DispatchToNPC(IEnemyCharacter enemy)
     {
         if (this.npcColliders != null)
         {

@@ -141,12 +141,12 @@ public class EnemyManager : Singleton<EnemyManager>
         {
             string name = row["Name"].ToString();
             // Database rows whose Name matches no child prefab are skipped.
-            IEnemyCharacter enemyCharacterNotUsedForNow = GetEnemyByName(name);
-            if (enemyCharacterNotUsedForNow != null)
+            IEnemyCharacter enemyCharacter = GetEnemyByName(name);
+            if (enemyCharacter != null)
             {
                 // Cells are parsed with int.Parse and Convert, so a malformed cell throws and the
                 // remaining rows are not bound.
-                enemyCharacterNotUsedForNow.Initialize(int.Parse(row["id"].ToString()),
+                enemyCharacter.Initialize(int.Parse(row["id"].ToString()),
                     name,
                     Convert.ToDouble(row["Health"].ToString()),
                     Convert.ToBoolean(row["CanFly"].ToString()),
@@ -204,7 +204,8 @@ public class EnemyManager : Singleton<EnemyManager>
 
     /// <summary>
     /// Token grammar: "0" is an empty tick, a leading '-' marks a control token, and anything else
-    /// is one or more enemies joined by '_', each written "id&gt;loc&gt;version|boost|move".
+    /// is one or more enemies joined by '_', each written
+    /// "id&gt;moreHealth&gt;version|dropId|dropCount".
     /// Example: "3&gt;1_5" adds enemies 3 and 5 and raises totalEnemy by 2.
     /// </summary>
     private void ParseIndividualElement(string s)
@@ -225,8 +226,8 @@ public class EnemyManager : Singleton<EnemyManager>
             {
                 foreach (string i in enemies_to_generate)
                 {
-                    // Only the part before '>' is the id; lane, version and the '|' extras are not
-                    // used for stats.
+                    // Only the part before '>' is the id; extra health, version and the '|' extras
+                    // are not used for stats.
                     int id = int.Parse(i.Split('|')[0].Split('>')[0]);
                     stats.AddEnemy(GetEnemyByID(id));
                 }
@@ -239,24 +240,24 @@ public class EnemyManager : Singleton<EnemyManager>
             string[] enemies_to_generate = s.Split('_');
             foreach (string individualInfo in enemies_to_generate)
             {
-                int amountDead = 0;
-                int newHealth = 0;
-                string[] healthInfo = individualInfo.Split('|');
-                int enemyId = int.Parse(healthInfo[0].Split('>')[0]);
+                int giveAwayId = 0;
+                int extraTime = 0;
+                string[] tokenParts = individualInfo.Split('|');
+                int enemyId = int.Parse(tokenParts[0].Split('>')[0]);
 
-                if (enemyId == -2 && healthInfo.Length > 1)
+                if (enemyId == -2 && tokenParts.Length > 1)
                 {
-                    amountDead = int.Parse(healthInfo[1]);
-                    if (healthInfo.Length > 2)
+                    giveAwayId = int.Parse(tokenParts[1]);
+                    if (tokenParts.Length > 2)
                     {
-                        string[] important_numbers = healthInfo[2].Split('>');
-                        if (important_numbers.Length == 2)
+                        string[] countAndTime = tokenParts[2].Split('>');
+                        if (countAndTime.Length == 2)
                         {
-                            newHealth = int.Parse(important_numbers[1]);
+                            extraTime = int.Parse(countAndTime[1]);
                         }
                     }
-                    string weaponName = WeaponsManager.Instance.GetGiveAwayWeaponName(amountDead);
-                    this.stats.AddOtherStats(weaponName, newHealth);
+                    string weaponName = WeaponsManager.Instance.GetGiveAwayWeaponName(giveAwayId);
+                    this.stats.AddOtherStats(weaponName, extraTime);
                 }
             }
         }
@@ -360,23 +361,23 @@ public class EnemyManager : Singleton<EnemyManager>
 
                 foreach (string i in enemies_to_generate)
                 {
-                    //points for weapons
-                    int pointToGenerateWeapon = 0;
-                    int weaponNameToGiveway = 0;
-                    //get variables for position and version name ..
-                    string[] RightHand_Split = i.Split('|');
-                    string[] info_split = RightHand_Split[0].Split('>');
+                    //give-away id and count
+                    int giveAwayId = 0;
+                    int giveAwayCount = 0;
+                    //get variables for extra health and version name ..
+                    string[] tokenParts = i.Split('|');
+                    string[] info_split = tokenParts[0].Split('>');
                     int enemyId = int.Parse(info_split[0]);
-                    int loc = 0;
-                    string V = String.Empty;
+                    int moreHealth = 0;
+                    string version = String.Empty;
                     if (info_split.Length == 2)
                     {
-                        loc = int.Parse(info_split[1]);
+                        moreHealth = int.Parse(info_split[1]);
                     }
                     if (info_split.Length == 3)
                     {
-                        loc = int.Parse(info_split[1]);
-                        V = "V" + info_split[2] + "_";
+                        moreHealth = int.Parse(info_split[1]);
+                        version = "V" + info_split[2] + "_";
                     }
 
                     // enemyLeft is spawned minus killed. A -1 token is re-read each tick until
@@ -386,39 +387,39 @@ public class EnemyManager : Singleton<EnemyManager>
                         continueOnSameIndex = true;
                     else if (enemyId == -2)
                     {//get weapon whick can be given away while playing..
-                        //number of enemies killed
-                        if (RightHand_Split.Length > 1)
+                        //give-away id
+                        if (tokenParts.Length > 1)
                         {
-                            pointToGenerateWeapon = int.Parse(RightHand_Split[1]);
-                            int health = 0;
-                            if (RightHand_Split.Length > 2)
+                            giveAwayId = int.Parse(tokenParts[1]);
+                            int extraTime = 0;
+                            if (tokenParts.Length > 2)
                             {
-                                string[] important_numbers = RightHand_Split[2].Split('>');
-                                weaponNameToGiveway = int.Parse(important_numbers[0]);
+                                string[] countAndTime = tokenParts[2].Split('>');
+                                giveAwayCount = int.Parse(countAndTime[0]);
 
-                                if (important_numbers.Length == 2)
+                                if (countAndTime.Length == 2)
                                 {
-                                    health = int.Parse(important_numbers[1]);
+                                    extraTime = int.Parse(countAndTime[1]);
                                 }
                             }
 
                             WeaponsUI weaponsUI = FindObjectOfType(typeof(WeaponsUI)) as WeaponsUI;
-                            string weaponName = WeaponsManager.Instance.GetGiveAwayWeaponName(pointToGenerateWeapon);
+                            string weaponName = WeaponsManager.Instance.GetGiveAwayWeaponName(giveAwayId);
                             // PlayedCount of the selected level node. A value above 0 means a
                             // replay, which takes the randomised branch.
-                            int level_id = NodesManager.Instance.GetNodeById(RootUI.selectedLevel).PlayedCount;
-                            // Give-aways with a threshold of 50 or more are skipped once
+                            int playedCount = NodesManager.Instance.GetNodeById(RootUI.selectedLevel).PlayedCount;
+                            // Give-away ids of 50 or more are skipped once
                             // NPCManager reports the weapon unlocked.
-                            if (pointToGenerateWeapon >= 50 && NPCManager.Instance.isUnlocked(weaponName))
+                            if (giveAwayId >= 50 && NPCManager.Instance.isUnlocked(weaponName))
                             {
                                 //already unlocked, nothing to give away..
                             }
-                            else if (level_id > 0)
+                            else if (playedCount > 0)
                             {//unlck without any condition..
 
-                                // Thresholds -1 and -2 hand out the named weapon directly.
-                                if (pointToGenerateWeapon == -1 || pointToGenerateWeapon == -2)//Give whatever..
-                                    weaponsUI.GenerateGiveAwayWeaponHolder(weaponName, weaponNameToGiveway, health);
+                                // Ids -1 and -2 hand out the named weapon directly.
+                                if (giveAwayId == -1 || giveAwayId == -2)//Give whatever..
+                                    weaponsUI.GenerateGiveAwayWeaponHolder(weaponName, giveAwayCount, extraTime);
                                 else
                                 {
 
@@ -441,38 +442,38 @@ public class EnemyManager : Singleton<EnemyManager>
                                             // The amount is reduced randomly. A primary weapon
                                             // given in place of a secondary one is multiplied by
                                             // 20, and a secondary weapon gives 1.
-                                            weaponNameToGiveway = UnityEngine.Random.Range(1, weaponNameToGiveway);
-                                            if (weaponNameToGiveway != 0)
+                                            giveAwayCount = UnityEngine.Random.Range(1, giveAwayCount);
+                                            if (giveAwayCount != 0)
                                             {
                                                 if (givingAwayWeapon.IsPrimary)
                                                 {
                                                     if (requestedWeapon.IsPrimary)
                                                     {
-                                                        weaponNameToGiveway = UnityEngine.Random.Range(1, weaponNameToGiveway);
+                                                        giveAwayCount = UnityEngine.Random.Range(1, giveAwayCount);
                                                     }
                                                     else
-                                                        weaponNameToGiveway = weaponNameToGiveway * 20;
+                                                        giveAwayCount = giveAwayCount * 20;
                                                 }
                                                 else
-                                                    weaponNameToGiveway = 1;
+                                                    giveAwayCount = 1;
 
                                                 weaponName = givingAwayWeapon.Name;
-                                                weaponsUI.GenerateGiveAwayWeaponHolder(weaponName, weaponNameToGiveway, health);
+                                                weaponsUI.GenerateGiveAwayWeaponHolder(weaponName, giveAwayCount, extraTime);
                                             }
                                         }
                                     }
                                 }
                             }
                             else
-                                weaponsUI.GenerateGiveAwayWeaponHolder(weaponName, weaponNameToGiveway, health);
+                                weaponsUI.GenerateGiveAwayWeaponHolder(weaponName, giveAwayCount, extraTime);
                         }
                     }
                     else if (enemyId == -3)//wait time..
                     {
-                        if (RightHand_Split.Length > 1)
+                        if (tokenParts.Length > 1)
                         {
                             // Sets the wait before the next token for this tick only.
-                            waitForSecond = (float)Convert.ToDouble(RightHand_Split[1]);//put deplay to generate next enemies..
+                            waitForSecond = (float)Convert.ToDouble(tokenParts[1]);//put deplay to generate next enemies..
 
                         }
                     }
@@ -484,38 +485,38 @@ public class EnemyManager : Singleton<EnemyManager>
                     }
                     else if (enemyId == -5)//coinPouch..
                     {
-                        WeaponsUI gun = FindObjectOfType(typeof(WeaponsUI)) as WeaponsUI;
+                        WeaponsUI weaponsUI = FindObjectOfType(typeof(WeaponsUI)) as WeaponsUI;
 
-                        if (gun != null)
-                            gun.GenerateCoinPouchHolder();
+                        if (weaponsUI != null)
+                            weaponsUI.GenerateCoinPouchHolder();
                     }
                     else
                     {
-                        int healthBoostOrDropItem = 0;
-                        int bonusMove = 0;
+                        int dropId = 0;
+                        int dropCount = 0;
 
 
-                        // While RootUI.cleared is set, health boost and bonus move stay 0.
+                        // While RootUI.cleared is set, drop id and drop count stay 0.
                         if (!RootUI.cleared)
                         {
-                            if (RightHand_Split.Length > 1)
+                            if (tokenParts.Length > 1)
                             {
-                                healthBoostOrDropItem = int.Parse(RightHand_Split[1]);
+                                dropId = int.Parse(tokenParts[1]);
                             }
 
-                            if (RightHand_Split.Length > 2)
+                            if (tokenParts.Length > 2)
                             {
-                                bonusMove = int.Parse(RightHand_Split[2]);
+                                dropCount = int.Parse(tokenParts[2]);
                             }
                         }
 
                         EnemyCharacter enemy_aka_prefab = GetEnemyByID(enemyId);
                         if (enemy_aka_prefab != null)
                         {
-                            EnemyCharacter dummy = Instantiate(enemy_aka_prefab);
-                            dummy.gameObject.name = enemy_aka_prefab.name; //add a good indentification..
-                            dummy.Create(healthBoostOrDropItem, bonusMove, loc, V);
-                            dummy.transform.parent = this.enemies;
+                            EnemyCharacter spawnedEnemy = Instantiate(enemy_aka_prefab);
+                            spawnedEnemy.gameObject.name = enemy_aka_prefab.name; //add a good indentification..
+                            spawnedEnemy.Create(dropId, dropCount, moreHealth, version);
+                            spawnedEnemy.transform.parent = this.enemies;
 
                             enemyGenerated++;
                             enemyLeft++;
@@ -535,8 +536,7 @@ public class EnemyManager : Singleton<EnemyManager>
                     {
                         // Listeners get true only for ids 0 to 9. Control tokens and higher ids
                         // report false.
-                        bool enemy = enemyId >= 0 && enemyId < 10;
-                        Generated(enemy);
+                        Generated(enemyId >= 0 && enemyId < 10);
                     }
                 }
 

@@ -20,9 +20,9 @@ public class FlyChar : EnemyCharacter
     /// Movement is held until the entry tween, to x 5..7 and y -2..1, completes. Only then are
     /// movement and, if allowed, shooting enabled.
     /// </summary>
-    public override void Create(int DeadWeaponGiveAwayName = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "", bool positionOverride = false)
+    public override void Create(int DeadWeaponGiveAwayId = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "", bool positionOverride = false)
     {
-        base.Create(DeadWeaponGiveAwayName, DeadWeaponGivAwayCount, moreHealth, version, positionOverride);
+        base.Create(DeadWeaponGiveAwayId, DeadWeaponGivAwayCount, moreHealth, version, positionOverride);
         canMove = false;
 
         if (walkSound != null)
@@ -134,9 +134,9 @@ public class FlyChar : EnemyCharacter
     void ShootToMainChar()
     {
         GameObject closestObject = GetClosestObject();
-        Vector2 tagetThingy = mainCharPos;
-        tagetThingy.y += UnityEngine.Random.Range(0.5f, 1.5f);
-        tagetThingy.x += 1;
+        Vector2 targetPosition = mainCharPos;
+        targetPosition.y += UnityEngine.Random.Range(0.5f, 1.5f);
+        targetPosition.x += 1;
         if (closestObject != null)
         {
             float distance = this.transform.position.x - closestObject.transform.position.x;
@@ -150,7 +150,7 @@ public class FlyChar : EnemyCharacter
                 }
                 this.npcColliders.Add(closestObject.GetComponent<INPCCharacter>());
                 collidingWithMainChar = false;
-                tagetThingy = closestObject.transform.position;
+                targetPosition = closestObject.transform.position;
             }
             else
             {
@@ -164,7 +164,7 @@ public class FlyChar : EnemyCharacter
         var bullet = Instantiate(Bullet, transform.position, Quaternion.identity);
         bullet.name = "FlyCharBullet";
         // Damage is dispatched when the tween lands, not when the bullet is fired.
-        bullet.transform.DOMove(tagetThingy, 0.3f).OnComplete(
+        bullet.transform.DOMove(targetPosition, 0.3f).OnComplete(
             delegate () // the Delegate
             {
                 publishEvent(this);
@@ -176,14 +176,14 @@ public class FlyChar : EnemyCharacter
     protected override void publishEvent(IEnemyCharacter enemy)
     {
         if (collidingWithMainChar)//depening on its movement and all..
-            DisptachToMain(enemy);
+            DispatchToMain(enemy);
         else
-            DisptachToNPC(enemy);
+            DispatchToNPC(enemy);
     }
 
     public override string ToString()
     {
-        return string.Format("FlyChar");
+        return "FlyChar";
     }
 
     protected override void OnDestroy()

@@ -27,7 +27,7 @@ public class GiveAwayWeapon : MonoBehaviour {
 	public GiveAwayWeaponHolder parentRef;
 
 	public override string ToString() {
-		return string.Format(gameObject.name.ToString());
+		return string.Format(gameObject.name);
 	}
 
 	public void Initialize(string paramName, int count, GiveAwayWeaponHolder parentRef, HudUI hudUI) {
@@ -49,12 +49,11 @@ public class GiveAwayWeapon : MonoBehaviour {
 		if (paramName == "Coin") {
             CallBackScript call = MessagePool.Instance.GetPooledObject();
             call.transform.position = this.transform.position;
-            int count1 = count;
+            int shownCount = count;
             // On a cleared level, the displayed amount is divided by ReplayCoinsDevider using
             // integer division. For example, 25 with a divider of 2 shows 12.
-            count1 = RootUI.cleared ? count1/GameData.Instance.ReplayCoinsDevider : count1;
-            string text = count1.ToString();
-            call.Tween(text);
+            shownCount = RootUI.cleared ? shownCount/GameData.Instance.ReplayCoinsDevider : shownCount;
+            call.Tween(shownCount.ToString());
             if (CoinsRecieved != null) CoinsRecieved(count);
 			return;
 		}

@@ -29,9 +29,9 @@ public class Gunner : EnemyCharacter
         }
     }
 
-    public override void Create(int DeadWeaponGiveAwayName = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "", bool positionOverride = false)
+    public override void Create(int DeadWeaponGiveAwayId = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "", bool positionOverride = false)
     {
-        base.Create(DeadWeaponGiveAwayName, DeadWeaponGivAwayCount, moreHealth, version, positionOverride);
+        base.Create(DeadWeaponGiveAwayId, DeadWeaponGivAwayCount, moreHealth, version, positionOverride);
         // Both speeds are captured after base.Create has set speed.
         origionalSpeed = this.speed;
         backSpeed = -this.speed;
@@ -41,9 +41,9 @@ public class Gunner : EnemyCharacter
     protected override void publishEvent(IEnemyCharacter enemy)
     {
         if (collidingWithMainChar)//depening on its movement and all..
-            DisptachToMain(enemy);
+            DispatchToMain(enemy);
         else
-            DisptachToNPC(enemy);
+            DispatchToNPC(enemy);
     }
 
     protected void WalkRandom()
@@ -70,8 +70,7 @@ public class Gunner : EnemyCharacter
         }
         else
         {
-            int rndm = UnityEngine.Random.Range(0, 5);
-            if (rndm == 0)
+            if (UnityEngine.Random.Range(0, 5) == 0)
             {
                 this.speed = backSpeed;
                 Invoke("Attack", time); //after a random interval gunner will shoot..

@@ -77,8 +77,8 @@ public class LarvaRiderCharacter : EnemyCharacter {
     /// "V2_" spawns already on foot: the prefix is removed from the state names, walking switches
     /// to the naked run, and speed is tripled when makeSpeedDouble is set.
     /// </summary>
-    public override void Create(int DeadWeaponGiveAwayName = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "", bool positionOverride = false) {
-        base.Create(DeadWeaponGiveAwayName, DeadWeaponGivAwayCount, moreHealth, version, positionOverride);
+    public override void Create(int DeadWeaponGiveAwayId = 0, int DeadWeaponGivAwayCount = 0, float moreHealth = 0, string version = "", bool positionOverride = false) {
+        base.Create(DeadWeaponGiveAwayId, DeadWeaponGivAwayCount, moreHealth, version, positionOverride);
         if (version == "V2_") {
             this.walkState = this.walkState.Replace(version, string.Empty);
             this.attackState = this.attackState.Replace(version, string.Empty);
@@ -118,7 +118,7 @@ public class LarvaRiderCharacter : EnemyCharacter {
                             currentState = jumpState;
                             this._armatureComponent.armature.animation.Play(jumpState, 1);
                             if (BlastAnimation != null) {
-                                ArmatureComponentRemoveScript blast = (ArmatureComponentRemoveScript)Instantiate(BlastAnimation, transform.position, Quaternion.identity);
+                                ArmatureComponentRemoveScript blast = Instantiate(BlastAnimation, transform.position, Quaternion.identity);
                                 if (blast != null) {
                                     blast.Initialize(this.blastState);
                                 }
@@ -179,7 +179,7 @@ public class LarvaRiderCharacter : EnemyCharacter {
                     currentState = this.jumpState;
                     this._armatureComponent.armature.animation.Play(this.jumpState, 1);
                     if (BlastAnimation != null) {
-                        ArmatureComponentRemoveScript blast = (ArmatureComponentRemoveScript)Instantiate(BlastAnimation, transform.position, Quaternion.identity);
+                        ArmatureComponentRemoveScript blast = Instantiate(BlastAnimation, transform.position, Quaternion.identity);
                         if (blast != null) {
                             blast.Initialize(this.blastState);
                         }
