@@ -4,7 +4,7 @@ using DG.Tweening;
 using BitStrap;
 
 public delegate void GiveAwayWeaponEvent(int count);
-public delegate void GiveAwayWeaponCollectEvent(string paramName, UnityEngine.Transform giveAway);
+public delegate void GiveAwayWeaponCollectEvent(string dropName, UnityEngine.Transform giveAway);
 
 
 /// <summary>
@@ -20,7 +20,7 @@ public class GiveAwayWeapon : MonoBehaviour {
 	public static event GiveAwayWeaponCollectEvent Collect;
 	[SerializeField] private int count;
 	private SqliteDatabase database;
-	private string paramName;
+	private string dropName;
 	private Weapon weaponInstance;
 	private SpriteRenderer spriteRend;
     private HudUI hudUI;
@@ -30,23 +30,23 @@ public class GiveAwayWeapon : MonoBehaviour {
 		return string.Format(gameObject.name);
 	}
 
-	public void Initialize(string paramName, int count, GiveAwayWeaponHolder parentRef, HudUI hudUI) {
+	public void Initialize(string dropName, int count, GiveAwayWeaponHolder parentRef, HudUI hudUI) {
 		this.parentRef = parentRef;
 		this.count = count;
-		this.paramName = paramName;
+		this.dropName = dropName;
         this.hudUI = hudUI;
 		// Coin, Health and Potions have no weapon entry, so weaponInstance stays null for them.
-		if (paramName == "Coin" || paramName == "Health" || paramName == "Potions") {
+		if (dropName == "Coin" || dropName == "Health" || dropName == "Potions") {
 			
 		}
 		else {
-			this.weaponInstance = WeaponsManager.Instance.GetWeaponByName(paramName);
+			this.weaponInstance = WeaponsManager.Instance.GetWeaponByName(dropName);
 		} 
 		this.spriteRend = GetComponent<SpriteRenderer>();
 	}
 
 	public void UpdateDataBase() {
-		if (paramName == "Coin") {
+		if (dropName == "Coin") {
             CallBackScript call = MessagePool.Instance.GetPooledObject();
             call.transform.position = this.transform.position;
             int shownCount = count;
@@ -57,16 +57,16 @@ public class GiveAwayWeapon : MonoBehaviour {
             if (CoinsRecieved != null) CoinsRecieved(count);
 			return;
 		}
-		else if (paramName == "Health") {
+		else if (dropName == "Health") {
 			if (HealthChanged != null) HealthChanged(count);
 			return;
 		}
-        else if (paramName == "Potions") {
+        else if (dropName == "Potions") {
             if (PotionChanged != null) PotionChanged(count);
             return;
         }
-        else if (paramName == "Beaver" || paramName == "Pig" || paramName == "Chicken") {
-            Singleton<NPCManager>.Instance.UnlockNPC(paramName, false);
+        else if (dropName == "Beaver" || dropName == "Pig" || dropName == "Chicken") {
+            Singleton<NPCManager>.Instance.UnlockNPC(dropName, false);
             if (NPCFound != null) NPCFound(count);
             return;
         }
@@ -82,14 +82,14 @@ public class GiveAwayWeapon : MonoBehaviour {
 		// If several rows share the name, the last matching row wins. If none match, the stored
 		// count starts from 0.
 		foreach(DataRow data in rows) {
-			if (data["name"].ToString().Equals(paramName)) newCount = int.Parse(data["counts"].ToString());
+			if (data["name"].ToString().Equals(dropName)) newCount = int.Parse(data["counts"].ToString());
 		}
 		newCount += count;
 		weaponInstance.Count = newCount;
 		// The transform is detached from the holder so it outlives the holder's destruction when
 		// Collect listeners take it.
 		transform.SetParent(null, true);
-		if (Collect != null) Collect(paramName, transform);
+		if (Collect != null) Collect(dropName, transform);
 	}
 	
 	void OnDestroy() {
@@ -101,7 +101,7 @@ public class GiveAwayWeapon : MonoBehaviour {
 		}
 		// Enabling a Coin, Health or Potions icon shrinks it to half size over 0.25 seconds, then
 		// flies it to its HUD element over 0.5 seconds. The match is on the GameObject name, not
-		// paramName.
+		// dropName.
 		set {
 			spriteRend.enabled = value;
             if (value) {

@@ -167,7 +167,7 @@ public class MainChar : MonoBehaviour
 		// change weapon ui
 		OnWeponSwitchHandler(current_weapon);
 		
-		// starting enemy bar
+		// starting health bar
 		if (hudUI != null) {
 			hudUI.StartHealthBar(origionalHealth);
 		}
