@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Helper animals (issue 7): the NPC card bar charges with the elixir of the enemies killed, a click
+/// Helper animals: the NPC card bar charges with the elixir of the enemies killed, a click
 /// summons the helper, which walks to the enemies, hits them, takes their blows and dies; it pauses
 /// with the game, and NPCManager keeps the unlocks and levels in the database.
 /// </summary>

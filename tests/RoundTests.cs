@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Playing a round (issue 5): level 1 of a new game through the player — the tutorial, tapping to
+/// Playing a round: level 1 of a new game through the player — the tutorial, tapping to
 /// shoot, the HUD, the attack on the hero and the win — then the rules these rest on.
 /// </summary>
 public class RoundTests
