@@ -65,7 +65,7 @@ public class MainMenuUI : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Music is reapplied from GameData even when the toggle is missing or the flag is set.
+	/// Sfx is reapplied from GameData even when the toggle is missing or the flag is set.
 	/// </summary>
 	public void OnSfxUpdate () {
 		if (sfx != null) { 
