@@ -509,9 +509,6 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
         }
     }
 
-
-
-
     public string SubTitle
     {
         get
